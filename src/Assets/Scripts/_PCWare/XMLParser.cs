@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class XMLParser: MonoBehaviour
+{
+	void Awake()
+	{
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+public class CShaderSwitch : MonoBehaviour
+{
+    public static void SwitchShaders(bool useEnhanced)
+    {
+    }
+}
