@@ -11,7 +11,7 @@ public class CControlEvents : MonoBehaviour {
 // main event processing function
 // ---------------------------------------------------------------------------------------------
   
-  public static void ProcessControlEvents(string event_name, int event_idx, bool state, Vector3 pos, int char_idx, string event_string = "") {
+  public static void ProcessControlEvents(string event_name, int event_idx, bool state, Vector3 pos = default(Vector3), int char_idx = -1, string event_string = "") {
     CCharStateManager stateman_comp = null;
     CCharData char_dat_comp = null;
     if (char_idx != (-1)) {
@@ -325,7 +325,7 @@ public class CControlEvents : MonoBehaviour {
               action_par_4.Action = ECharActions.HEAL ;
               action_par_4.FollowingAction = ECharActions.NOTDEF;									
             } else {
-              action_par_4.Destination = chars[0].GetChestPos(false) ;
+              action_par_4.Destination = chars[0].GetChestPos() ;
             }
             CCharacterManager.GetActiveCharActionManagerComp().InitAction(action_par_4);
           } else {

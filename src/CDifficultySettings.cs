@@ -3,6 +3,7 @@ using UnityEngine;
 public enum EDiffMode: int
 {
 	CASUAL,
+	DEFAULT = CASUAL,
 	VETERAN
 }
 

@@ -445,7 +445,7 @@ public class CControls : MonoBehaviour, IInputHandler
             {
                 CCharacter  topchar = ray_hits[hitidx].collider.gameObject.GetComponent<CCharacter>();
 
-                if(topchar && topchar.GetCharType() == ECharType.OPERATOR && topchar.GetCurrState() ==  EState.IDLE)
+                if(topchar && topchar.GetCharType() == ECharType.OPERATOR && topchar.GetCurrState() ==  ECharStates.IDLE)
                 {
                     if(topchar.GetCharDataComponent().GetCurrAP() > 0)
                     {
@@ -560,7 +560,7 @@ public class CControls : MonoBehaviour, IInputHandler
 
         if (Application.loadedLevelName.Contains("Scene_Starter"))
         {  //simulate choose exit that will quit the app (prevent it in main menu)
-            if (CGUIMainMenu.GetMenuState() == EMenuState.MAIN_MENU)
+            if (CGUIMainMenu.GetMenuState() == CGUIMainMenu.EMenuState.MAIN_MENU)
             {
                 if (!initedByBButton)
                 {
@@ -678,7 +678,7 @@ public class CControls : MonoBehaviour, IInputHandler
         }
         else if(CGUIActCharPanel.IsPanelVisible())
         {
-            CGUIActCharPanel.ToggleActiveCharPanel(false, EGUIPanelButtonType.BIN_DISCARD);
+            CGUIActCharPanel.ToggleActiveCharPanel(false, (int)EGUIPanelButtonType.BIN_DISCARD);
         }
         else
         {

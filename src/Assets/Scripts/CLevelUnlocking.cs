@@ -2,6 +2,10 @@ using UnityEngine;
 
 public class CLevelUnlocking : MonoBehaviour
 {
+	// campaign indices (0 is the boot camp)
+	public const int CAMPAIGN_BT = 1;
+	public const int CAMPAIGN_CLIFF = 2;
+
 	public static void InitLevelUnlocking()
 	{
 		if ( GetCampaignUnlockState( 1 ) && !GetCampaignUnlockState(2) )

@@ -984,7 +984,7 @@ public class CCharacterManager : MonoBehaviour
     }
     
     
-    public static void EnableEnemySelRing( bool enable, CCharacter enemy  )
+    public static void EnableEnemySelRing( bool enable, CCharacter enemy = null )
     {
         // disable all selection rings    
         if ( s_ActiveEnemySelRing )
@@ -1137,7 +1137,7 @@ public class CCharacterManager : MonoBehaviour
     }
     
     
-    public static void ToggleCharColliders( CCharacter character, bool ragdoll_coll_state, bool hit_zone_state )
+    public static void ToggleCharColliders( CCharacter character, bool ragdoll_coll_state, bool hit_zone_state = true )
     {
         character.ToggleRagdollBasedColliders( ragdoll_coll_state );
         character.ToggleHitZoneBasedColliders( hit_zone_state );

@@ -545,7 +545,7 @@ public class CTools : MonoBehaviour
         return test_pos;
     }
 
-    public static GameObject CreateGOFromRes(string path, string go_name, string parent_name)
+    public static GameObject CreateGOFromRes(string path, string go_name, string parent_name = "")
     {
         GameObject new_go = GameObject.Find(go_name);
 

@@ -155,7 +155,7 @@ public class CCharAnimation : MonoBehaviour
         }
     }
 
-	public static string GetAnimNameForCoverEnv(CCoverEnvelope cover_env, CCharacter chr)
+	public static string GetAnimNameForCoverEnv(CCoverEnvelope cover_env, CCharacter chr = null)
 	{
 		string result = string.Empty;
 		switch (cover_env.m_CoverType)
@@ -396,7 +396,7 @@ public class CCharAnimation : MonoBehaviour
         return m_CheckForEnemyPeekAnimation;
     }
 
-	public static string GetCoverEnvelopeAnim(CCoverEnvelope envelope, ECoverDirection coverDirection, CCharacter chr)
+	public static string GetCoverEnvelopeAnim(CCoverEnvelope envelope, ECoverDirection coverDirection, CCharacter chr = null)
 	{
 		string result = string.Empty;
 		if (!envelope)

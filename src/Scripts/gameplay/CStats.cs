@@ -254,7 +254,7 @@ public class CStats: MonoBehaviour
         s_GameStatsList.Add ( entry );
     }
 
-    public static void AdjValue( EStats stat, int int_val, float float_val, string str_val, bool bool_val, bool add_val = false )
+    public static void AdjValue( EStats stat, int int_val, float float_val = 0f, string str_val = "", bool bool_val = false, bool add_val = true )
     {
         // Track Stat
         GetStatEntry ( GetStatInternalName ( stat ) ).StoreValue ( int_val, float_val, str_val, bool_val, add_val );

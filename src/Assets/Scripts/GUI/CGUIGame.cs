@@ -310,7 +310,7 @@ public class CGUIGame : MonoBehaviour
         return s_Instance.m_InventoryShown;
     }
     
-    public static void ToggleInfoText( bool show, EInfoTextType type )
+    public static void ToggleInfoText( bool show, EInfoTextType type = EInfoTextType.NONE )
     {
         if( show )
         {
@@ -410,7 +410,7 @@ public class CGUIGame : MonoBehaviour
         s_Instance.m_ReloadButton.SetActive( show );
     }
 
-    public static string GetBasicColorButtonName( int char_idx, bool is_active_char, bool has_stored_action )
+    public static string GetBasicColorButtonName( int char_idx, bool is_active_char, bool has_stored_action = false )
     {
         string outName = string.Empty;
 

@@ -174,7 +174,7 @@ public class CCharMovement : MonoBehaviour
 		// Reset idle anim at destination position
 			if (dest_envelope != null)
 				SetIdleAnimAtDestPos(CCharAnimation.GetAnimNameForCoverEnv(dest_envelope, m_CCharacter));
-			else if (m_CCharacter.IsAwareOfEnemy() || (m_CCharacter.GetCharType() == ECharTypes.PLAYER))
+			else if (m_CCharacter.IsAwareOfEnemy() || (m_CCharacter.GetCharType() == ECharType.OPERATOR))
 				SetIdleAnimAtDestPos(CCharAnimDefs.GetAnimName(ECharAnimations.IDLE_CROUCH, m_CCharacter));
 			else
 				SetIdleAnimAtDestPos(CCharAnimDefs.GetAnimName(ECharAnimations.IDLE_STAND, m_CCharacter));
@@ -701,7 +701,7 @@ public class CCharMovement : MonoBehaviour
 			return true;
 		
 		// Infinite move distance cheat
-		if (m_CCharacter.GetCharType() == ECharTypes.PLAYER && CLevelInit.InfiniteMoveDistEnabled())
+		if (m_CCharacter.GetCharType() == ECharType.OPERATOR && CLevelInit.InfiniteMoveDistEnabled())
 			return true;
 		
 		int currAP = m_CCharacter.GetCharDataComponent().GetCurrAP();

@@ -142,7 +142,7 @@ public class CCharRing : MonoBehaviour
         {
             newRingType = ECharRingType.OPERATOR_ACTIVE;
         }
-        else if (m_Character.GetCharType() == ECharTypes.OPERATOR)
+        else if (m_Character.GetCharType() == ECharType.OPERATOR)
         {
             if (m_Character.GetCharDataComponent().GetCurrAP() > 0 && m_Character.GetCurrState() != ECharStates.INCAPACITATED && CTurnManager.GetCurrState() != ETurnState.ENM_ACTION_UNDERWAY)
             {
@@ -212,7 +212,7 @@ public class CCharRing : MonoBehaviour
             Init(true);
         }
 
-        if (m_Character.GetCharType() == ECharTypes.OPERATOR)
+        if (m_Character.GetCharType() == ECharType.OPERATOR)
             RefreshAPRing();
     }
 

@@ -148,7 +148,7 @@ public class CCharInventory : MonoBehaviour
 		return count;
 	}
 	
-	public void DestroyItem(string itemIntName, int count)
+	public void DestroyItem(string itemIntName, int count = 1)
 	{
 		CInvItemDef item 		= CArmory.GetItemForName(itemIntName);
 		

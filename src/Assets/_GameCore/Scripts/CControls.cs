@@ -211,7 +211,7 @@ public class CLevelTapSolver : MonoBehaviour {
     #region static_resolve_touch
 
 	// PURPOSE: Cast a ray to tap and shoot for the level object and return all results
-    public static RaycastHit[] GetTappedLevelObjects(Vector2 screen_touch_pos, uint layerMask, bool use_sphere = false)
+    public static RaycastHit[] GetTappedLevelObjects(Vector2 screen_touch_pos, uint layerMask = uint.MaxValue, bool use_sphere = false)
     {
         Camera cam = CCameraManager.GetStrategyCamera().GetCameraComponent();
         Ray ray = cam.ScreenPointToRay(new Vector3(screen_touch_pos.x, screen_touch_pos.y, 0));

@@ -228,7 +228,7 @@ public class CLevelSpotSelection : MonoBehaviour, IOnDemandUpdate
 
         if (resetStoredAPCost) // in case the request was aborted
         {
-            CCharDataComponent charData = CCharacterManager.GetActiveChar().GetCharDataComponent();
+            CCharData charData = CCharacterManager.GetActiveChar().GetCharDataComponent();
             charData.StoreCurrentActionAPCost(0);
         }
 

@@ -210,7 +210,7 @@ public class CGamepadControls : MonoBehaviour
 		}
 	}
 	
-	public static void EnableControls(bool enable, uint allowed)
+	public static void EnableControls(bool enable = true, uint allowed = 0)
 	{
 		s_IgnoreControls = !enable;
 		s_AllowedControls = allowed;

@@ -376,7 +376,7 @@ public class CCharDestGhost : MonoBehaviour, IOnDemandUpdate
 		return s_Instance.enabled ;
 	}
 	
-	public static void ShowGhost(bool show, Vector2 screen_pos, bool is_gamepad)
+	public static void ShowGhost(bool show, Vector2 screen_pos, bool is_gamepad = false)
 	{
 		
 		//If the singleton hasn't been asigned yet or it cannot be found, just avoid the show, it's not loaded yet or it's not a playable level

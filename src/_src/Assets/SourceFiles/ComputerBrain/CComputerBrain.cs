@@ -57,7 +57,7 @@ public class CComputerBrain : MonoBehaviour
 			CGUITurnProgressBar.SetProgressBarValue(processedDoersAPCount / (float)totalDoersAPCount);
 			
 			//hra skoncila, kdyz je doveden, presun se o uroven vyse a vratime se k processTurnu v cturnmanageru
-			if (CLevelInit.GetMissionDoneState() != EMissionDoneState.NOT_DONE)
+			if (CLevelInit.GetMissionDoneState() != EMissionDoneResult.NOT_DONE)
 			{
 				yield break;
 			}
@@ -82,7 +82,7 @@ public class CComputerBrain : MonoBehaviour
 			processedDoersAPCount++;
 			CGUITurnProgressBar.SetProgressBarValue(processedDoersAPCount / (float)totalDoersAPCount);
 			
-			if (CLevelInit.GetMissionDoneState() != EMissionDoneState.NOT_DONE)
+			if (CLevelInit.GetMissionDoneState() != EMissionDoneResult.NOT_DONE)
 			{
 				yield break;
 			}

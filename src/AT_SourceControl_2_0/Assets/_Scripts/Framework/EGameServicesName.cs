@@ -1,0 +1,8 @@
+public enum EGameServicesName
+{
+	NONE,
+	ANDROID,
+	IOS,
+	KINDLE,
+	STEAM
+}

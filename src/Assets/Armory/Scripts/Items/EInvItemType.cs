@@ -1,0 +1,8 @@
+public enum EInvItemType
+{
+	NOTDEF,
+	WEAPONS,
+	ARMOR,
+	EXPLOSIVES,
+	MISC
+}

@@ -1,0 +1,10 @@
+public enum EGameLanguage
+{
+    ENGLISH,
+    FRENCH,
+    GERMAN,
+    SPANISH,
+    CZECH,
+    RUSSIAN,
+    ITALIAN
+}

@@ -1,0 +1,5 @@
+public enum ECharPatrolMode
+{
+    PATROL_PATH,
+    PATROL_RANDOM_SPOTS
+}

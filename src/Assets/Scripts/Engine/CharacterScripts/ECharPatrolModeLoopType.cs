@@ -1,0 +1,5 @@
+public enum ECharPatrolModeLoopType
+{
+    LOOP,
+    THERE_AND_BACK
+}

@@ -1,0 +1,6 @@
+public enum EGUIElement
+{
+    None,
+    Button,
+    FallthroughButton
+}

@@ -1,0 +1,7 @@
+public enum EInfoTextType
+{
+    NONE,
+    SELECT_AMONG_CHARS,
+    SETTING_GRENADE_TARGET,
+    STORING_EVENT
+}

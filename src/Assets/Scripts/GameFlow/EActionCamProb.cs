@@ -1,0 +1,6 @@
+public enum EActionCamProb
+{
+    HIGH,
+    LOW,
+    NEVER
+}

@@ -1,0 +1,5 @@
+public enum EActionCameraType
+{
+    RUN,
+    SHOOT
+}

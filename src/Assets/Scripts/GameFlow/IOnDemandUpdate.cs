@@ -1,0 +1,5 @@
+// an object CCameraManager updates after the cameras moved (AddUpdateAfter/RemoveUpdateAfter)
+public interface IOnDemandUpdate
+{
+    void UpdateOnDemand();
+}

@@ -1,0 +1,5 @@
+public enum ECharMoveType
+{
+	MOVE_WALK,
+	MOVE_RUN
+}

@@ -1,0 +1,12 @@
+public enum ETriggerStarterType
+{
+	OPERATOR,
+	SELECTED_OPERATOR,
+	ALL_OPERATORS,
+	TERRORIST,
+	ANYONE,
+	DEREK,
+	IAN,
+	MARCO,
+	STAN
+}

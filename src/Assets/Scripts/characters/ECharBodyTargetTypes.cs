@@ -1,0 +1,5 @@
+public enum ECharBodyTargetTypes
+{
+	CHEST,
+	HEAD
+}

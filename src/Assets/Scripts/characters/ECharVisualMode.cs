@@ -1,0 +1,7 @@
+public enum ECharVisualMode
+{
+	NONE,
+	NORMAL,
+	GHOST,
+	INVISIBLE
+}

@@ -1,0 +1,9 @@
+public enum EHitDamageType
+{
+	NOT_DEF,
+	SHOT,
+	CLOSE_COMBAT,
+	GRENADE_EXPLOSION,
+	MINE_EXPLOSION,
+	MORTAR_SHELL
+}

@@ -1,0 +1,7 @@
+// One slot of a character's inventory.
+public struct InventorySlotContent
+{
+    public bool         isUsed;
+    public CInvItemDef  itemType;
+    public int          itemCount;
+}

@@ -1,0 +1,6 @@
+public enum ETurnState
+{
+    WAITING_FOR_PLR_ACTION,
+    PLR_ACTION_UNDERWAY,
+    ENM_ACTION_UNDERWAY
+}

@@ -1,0 +1,5 @@
+public enum EActionCamera
+{
+	SHOOT_LEFT_SHOULDER,
+	SHOOT_RIGHT_SHOULDER
+}

@@ -1,0 +1,7 @@
+public enum EAIBehaviourSpecialType
+{
+    NONE,
+    SCRIPT,
+    DEFEND,
+    ATTACK_WAVE
+}

@@ -1,0 +1,6 @@
+public enum ECoverSearchDisposition
+{
+    DONT_CARE,
+    AGRESSIVE,
+    DEFENSIVE
+}

@@ -1,0 +1,9 @@
+public enum EWeaponType
+{
+	NONE,
+	PISTOL,
+	ASSAULT_RIFLE,
+	SHOTGUN,
+	SNIPER_RIFLE,
+	LIGHT_MACHINE_GUN
+}

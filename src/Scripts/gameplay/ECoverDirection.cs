@@ -1,0 +1,7 @@
+public enum ECoverDirection
+{
+    EMODFront,
+    EMODLeft,
+    EMODRight,
+    ECD_LEFT  = EMODLeft
+}

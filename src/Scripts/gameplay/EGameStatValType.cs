@@ -1,0 +1,7 @@
+public enum EGameStatValType
+{
+    INT,
+    FLOAT,
+    STRING,
+    BOOL
+}

@@ -1,0 +1,4 @@
+public enum EGUIPanelButtonType
+{
+    BIN_DISCARD
+}

@@ -1,0 +1,8 @@
+public enum EAbilities
+{
+    NULL,
+    BASIC_SHOT,
+    AIMED_SHOT,
+    KNIFE_ATTACK,
+    INVALID      = NULL
+}

@@ -1,0 +1,35 @@
+// The start: from Scene_Loader to the main menu, and the main menu's Play button.
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class MainMenuTests
+{
+	[Fact]
+	public void LoaderOpensTheMainMenuAndPlayOpensTheCampaignSelection()
+	{
+		string dataPath = Path.Combine(Path.GetTempPath(), "tactics-test-" + System.Guid.NewGuid().ToString("N"));
+		Program.Start(dataPath);
+		Assert.Equal("Scene_Loader", Application.loadedLevelName);
+		for (int i = 0; i < 300 && Application.loadedLevelName != "Scene_Starter"; ++i)
+		{
+			Engine.Frame();
+		}
+		Assert.Equal("Scene_Starter", Application.loadedLevelName);
+
+		Engine.RunSeconds(3.0f);
+		List<string> menu = Program.Show();
+		Assert.Contains("  UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonPlay/Label: PLAY", menu);
+		Assert.Contains("  UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonOptions/Label: OPTIONS", menu);
+		Assert.DoesNotContain(menu, line => line.Contains("PanelCampaingSelect") || line.Contains("TEXT NOT FOUND") || line.Contains("@"));
+
+		Program.Command("click UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonPlay");
+		Engine.RunSeconds(1.0f);
+		List<string> campaigns = Program.Show();
+		Assert.Equal(CGUIMainMenu.EMenuState.CAMPAIGN, CGUIMainMenu.GetMenuState());
+		Assert.Contains("  UI Root (2D)/Camera/Anchor/PanelCampaingSelect/ButtonBootCamp/Name: BOOT CAMP", campaigns);
+		Assert.DoesNotContain(campaigns, line => line.Contains("PanelMainMenu") || line.Contains("TEXT NOT FOUND") || line.Contains("@"));
+	}
+}
