@@ -9,7 +9,7 @@ public class CGeneratedMissionDef : MonoBehaviour
     public CTriggerZone m_MoveZone = null;          // HOLD_POSITION: the operators stay inside this zone
     public string m_SpawnGroupName = string.Empty;
 
-    public const string c_GenMissionCondPrefix = "GenMission_";
+    private const string c_GenMissionCondPrefix = "GenMission_";
 
     private static CGeneratedMissionDef s_CurrMission = null;
 

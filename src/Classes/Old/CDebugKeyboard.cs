@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Debug command line of debug builds. ShowKeyboard opens it; the typed letter and space keys build a command
+// Debug command line. ShowKeyboard opens it; the typed letter and space keys build a command
 // "<event> [<number> [<text>]]" that Enter runs as a control event.
 public class CDebugKeyboard : MonoBehaviour
 {

@@ -9,7 +9,7 @@ using System.Collections;
 //   P/Anchor Middle/MissionEndTextPanel             mission result: Label (UILabel), ButtonNext (CGUIButton "LoadNextLevel"),
 //                                                   ButtonRestart (CGUIButton "ReloadLevel"), ButtonMainMenu (CGUIButton "LoadMainMenu")
 //   P/Anchor Middle/ObjectiveLabel                  UILabel, "objectives updated"
-//   P/Anchor Middle/ButtonExitHeadCam               leaves the head camera
+//   P/Anchor Middle/ButtonExitHeadCam               head camera exit button (the scripts only hide it)
 //   P/AnchorTL/DbgConditions                        UILabel, debug conditions list
 //   P/AnchorTR/MenuIcon                             holds the in-game menu button (see CGUIIngameMenu)
 //   P/Anchor BL/ActiveCharHUD/Char1 New .. Char4 New    CGUIOperatorButton (m_CharIdx 0..3)
