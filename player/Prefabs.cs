@@ -10,6 +10,27 @@ public static class Prefabs
 	{
 		Engine.RegisterPrefab("Prefabs/LevelEssentials/Jukebox", BuildJukebox);
 		Engine.RegisterPrefab("Prefabs/GUI/GUIOptionsPanelContent", BuildOptionsContent);
+		Engine.RegisterPrefab("Prefabs/VisualEffects/SpotSelectionGizmo", BuildSpotSelectionGizmo);
+		Engine.RegisterPrefab("Prefabs/VisualEffects/RadiusSpereGizmo", BuildRadiusGizmo);
+	}
+
+	//--------------------------------------------------------------
+	// the gizmos of a spot selection in the level: a turning marker and the radius of a grenade's blast
+	//--------------------------------------------------------------
+
+	static GameObject BuildSpotSelectionGizmo()
+	{
+		GameObject gizmo = Scenes.Go(null, "SpotSelectionGizmo");
+		gizmo.AddComponent<Renderer>();
+		gizmo.AddComponent<CSpotSelectGizmo>();
+		return gizmo;
+	}
+
+	static GameObject BuildRadiusGizmo()
+	{
+		GameObject gizmo = Scenes.Go(null, "RadiusSpereGizmo");
+		gizmo.AddComponent<Renderer>();
+		return gizmo;
 	}
 
 	//--------------------------------------------------------------

@@ -36,29 +36,26 @@ public static class Program
 		Engine.Reset();
 		Directory.CreateDirectory(dataPath);
 		Engine.PersistentDataPath = dataPath;
-		Engine.ResourcesRoot = FindResources();
+		Engine.ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
 		Scenes.Register();
 		Engine.Start("Scene_Loader");
 	}
 
-	// src/Resources, next to Game.sln, above the program or the current folder
-	static string FindResources()
-	{
-		foreach (string start in new string[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
-		{
-			for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-			{
-				if (File.Exists(Path.Combine(dir.FullName, "Game.sln")))
-				{
-					return Path.Combine(dir.FullName, "src", "Resources");
-				}
-			}
-		}
-		throw new DirectoryNotFoundException("src/Resources not found above " + AppContext.BaseDirectory);
-	}
-
 	// runs one command; false when the player should end
 	public static bool Command(string line)
+	{
+		try
+		{
+			return Run(line);
+		}
+		catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+		{
+		}
+		Console.WriteLine("cannot read: " + line + " (click PATH, key KEYCODE, tap X Y, drag X1 Y1 X2 Y2, wait SECONDS, show, quit)");
+		return true;
+	}
+
+	static bool Run(string line)
 	{
 		string[] words = line.Trim().Split(new char[] { ' ' }, 2);
 		string rest = words.Length > 1 ? words[1].Trim() : string.Empty;
@@ -100,8 +97,7 @@ public static class Program
 			case "quit":
 				return false;
 			default:
-				Console.WriteLine("unknown command: " + line + " (click PATH, key KEYCODE, tap X Y, drag X1 Y1 X2 Y2, wait SECONDS, show, quit)");
-				break;
+				throw new FormatException();
 		}
 		return true;
 	}

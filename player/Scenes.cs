@@ -159,8 +159,8 @@ public static class Scenes
 
 		GameObject cameraMain = Go(null, "Camera Main");
 		cameraMain.AddComponent<Camera>();
-		Clip(cameraMain, "CameraMM_FromPoster2Basic", 3.0f);
-		GameObject soldier = Go(null, "Soldier_Anim");
+		cameraMain.AddComponent<Animation>();
+		GameObject soldier = Go(null, "Soldier_Anim");   // the idle clips last as long as CGUIMainMenu waits for them
 		Clip(soldier, "MainMenu", 2.13f);
 		Clip(soldier, "MainMenuDrink", 4.467f);
 		Clip(soldier, "MainMenuLookUp", 8.23f);
@@ -179,14 +179,14 @@ public static class Scenes
 		// main menu
 		GameObject mainPanel = Panel(anchor, "PanelMainMenu", true);
 		menu.m_MMPanel = mainPanel;
-		UIPlayAnimation mainShow = mainPanel.AddComponent<UIPlayAnimation>();
-		mainShow.target = mainPanel.GetComponent<Animation>();
-		mainShow.clipName = "Show";
+		UIPlayAnimation intro = mainPanel.AddComponent<UIPlayAnimation>();
+		intro.target = Clip(anchor, "MainMenuIntro", 0.5f);
+		intro.clipName = "MainMenuIntro";
 		GameObject play = Button(mainPanel, "ButtonPlay", "@MAINMENU_PLAY");
 		menu.m_ContinueGameButton = Button(mainPanel, "ButtonContinue", "@MAINMENU_CONTINUE", "LoadSavedGame");
 		GameObject team = Button(mainPanel, "ButtonTeam", "@MAINMENU_TEAM", "InitTeamMenu");
 		GameObject armory = Button(mainPanel, "ButtonArmory", "@MAINMENU_ARMORY", "ShowArmoryPanel");
-		GameObject options = Button(mainPanel, "ButtonOptions", "@MAINMENU_OPTIONS", "OpenOptionsMenuDelayed");
+		GameObject options = Button(mainPanel, "ButtonOptions", "@MAINMENU_OPTIONS", "RefreshOptions", "OpenOptionsMenuDelayed");
 		GameObject google = Button(mainPanel, "ButtonGooglePlay", "@MAINMENU_GOOGLE_PLAY", "GooglePlayPressed");
 		Add<UISprite>(google, "GamepadIcon");
 		menu.m_ExitButton = Button(mainPanel, "ButtonExit", "@MAINMENU_EXIT", "QuitGame");
