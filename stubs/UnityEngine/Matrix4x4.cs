@@ -79,64 +79,9 @@ namespace UnityEngine
             return result;
         }
 
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            Vector3 result = MultiplyPoint3x4(p);
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            return w != 0f && w != 1f ? result / w : result;
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {
             return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
-        // Gauss-Jordan elimination with partial pivoting; a singular matrix gives the zero matrix.
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                Matrix4x4 a = this, result = identity;
-                for (int column = 0; column < 4; column++)
-                {
-                    int pivot = column;
-                    for (int row = column + 1; row < 4; row++)
-                    {
-                        if (Math.Abs(a[row, column]) > Math.Abs(a[pivot, column])) pivot = row;
-                    }
-                    if (Math.Abs(a[pivot, column]) < 1e-12f)
-                    {
-                        return new Matrix4x4();
-                    }
-                    for (int k = 0; k < 4; k++)
-                    {
-                        float t = a[column, k]; a[column, k] = a[pivot, k]; a[pivot, k] = t;
-                        t = result[column, k]; result[column, k] = result[pivot, k]; result[pivot, k] = t;
-                    }
-                    float scale = 1f / a[column, column];
-                    for (int k = 0; k < 4; k++)
-                    {
-                        a[column, k] *= scale;
-                        result[column, k] *= scale;
-                    }
-                    for (int row = 0; row < 4; row++)
-                    {
-                        float factor = a[row, column];
-                        if (row == column || factor == 0f) continue;
-                        for (int k = 0; k < 4; k++)
-                        {
-                            a[row, k] -= factor * a[column, k];
-                            result[row, k] -= factor * result[column, k];
-                        }
-                    }
-                }
-                return result;
-            }
         }
     }
 }
