@@ -8,10 +8,15 @@ public static class Prefabs
 {
 	public static void Register()
 	{
-		Engine.RegisterPrefab("Prefabs/LevelEssentials/Jukebox", BuildJukebox);
-		Engine.RegisterPrefab("Prefabs/GUI/GUIOptionsPanelContent", BuildOptionsContent);
-		Engine.RegisterPrefab("Prefabs/VisualEffects/SpotSelectionGizmo", BuildSpotSelectionGizmo);
-		Engine.RegisterPrefab("Prefabs/VisualEffects/RadiusSpereGizmo", BuildRadiusGizmo);
+		Register("Prefabs/LevelEssentials/Jukebox", BuildJukebox);
+		Register("Prefabs/GUI/GUIOptionsPanelContent", BuildOptionsContent);
+		Register("Prefabs/VisualEffects/SpotSelectionGizmo", BuildSpotSelectionGizmo);
+		Register("Prefabs/VisualEffects/RadiusSpereGizmo", BuildRadiusGizmo);
+	}
+
+	static void Register(string resourcePath, System.Func<GameObject> build)
+	{
+		Engine.RegisterPrefab(resourcePath, () => { GameObject prefab = build(); Scenes.Serialized(); return prefab; });
 	}
 
 	//--------------------------------------------------------------
@@ -57,28 +62,60 @@ public static class Prefabs
 		GameObject content = Scenes.Go(null, "GUIOptionsPanelContent");
 		CGUIOptionsContent script = content.AddComponent<CGUIOptionsContent>();
 
+		// the buttons send control events (CGUIButton); a check box's CGUIButton is told of its changes and starts from its setting's pref
 		GameObject basic = Scenes.Go(content, "BasicOptions");
 		script.m_BasicPanel = basic;
-		Scenes.Button(basic, "ButtonBack", "@MAINMENU_BACK");
+		EventButton(basic, "ButtonBack", "@MAINMENU_BACK", "CloseIngameOptionsMenu");
 		Scenes.Label(basic, "GFXText", string.Empty);
 		Scenes.Label(basic, "DiffText", string.Empty);
-		Scenes.Button(basic, "ButtonLanguage", string.Empty);
-		Scenes.Button(basic, "ButtonActionCam", string.Empty);
-		Scenes.Button(basic, "ButtonAudio", "@OPTMENU_AUDIO");
-		foreach (string toggle in new string[] { "ButtonDifficulty", "ButtonGfx", "ButtonFOW", "ButtonGamepad" })
-		{
-			Scenes.Button(basic, toggle, null).AddComponent<UIToggle>();
-		}
+		Scenes.Button(basic, "ButtonLanguage", string.Empty);   // English only: the game sets the language to English (SetCurrGameLanguage)
+		EventButton(basic, "ButtonActionCam", string.Empty, "OptionsChangeActionCamProb");
+		Message(Scenes.Button(basic, "ButtonAudio", "@OPTMENU_AUDIO"), content, "OpenAudioControls");
+		CheckBox(basic, "ButtonDifficulty", "OptionsToggleDiff", "Prefs_VeteranDiffEnabled", false);
+		CheckBox(basic, "ButtonGfx", "OptionsToggleGFX", "Prefs_EnhGFXEnabled", true);
+		CheckBox(basic, "ButtonFOW", "OptionsToggleFOW", "Prefs_FOWEnabled", false);
+		GameObject gamepad = Scenes.Button(basic, "ButtonGamepad", "@OPTMENU_GAMEPAD");
+		gamepad.AddComponent<UIToggle>();
+		Message(gamepad, content, "ToggleGamepad");
 
 		GameObject audio = Scenes.Go(content, "AudioOptions", false);
 		script.m_AudioPanel = audio;
-		Scenes.Button(audio, "ButtonBack", "@MAINMENU_BACK");
-		Scenes.Button(audio, "ButtonSound", null).AddComponent<UIToggle>();
-		Scenes.Button(audio, "ButtonMusic", null).AddComponent<UIToggle>();
-		foreach (string slider in new string[] { "SliderMaster", "SliderMusic", "SliderSFX" })
+		Message(Scenes.Button(audio, "ButtonBack", "@MAINMENU_BACK"), content, "CloseAudioOptions");
+		CheckBox(audio, "ButtonSound", "OptionsToggleSFX", "Prefs_SFXEnabled", true);
+		CheckBox(audio, "ButtonMusic", "OptionsToggleMusic", "Prefs_MusicEnabled", true);
+		string[] sliders = { "Master", "Music", "SFX" };
+		string[] sliderHandlers = { "OnMasterSliderChange", "OnSliderMusicChange", "OnSliderSFXChange" };
+		for (int i = 0; i < sliders.Length; ++i)
 		{
-			Scenes.Add<UISlider>(audio, slider);
+			UISlider slider = Scenes.Add<UISlider>(audio, "Slider" + sliders[i]);
+			slider.eventReceiver = content;
+			slider.functionName = sliderHandlers[i];
+			Message(Scenes.Button(audio, "Button" + sliders[i] + "Minus", "-"), content, sliders[i] + "Minus");
+			Message(Scenes.Button(audio, "Button" + sliders[i] + "Plus", "+"), content, sliders[i] + "Plus");
 		}
 		return content;
+	}
+
+	static void Message(GameObject button, GameObject target, string handler)
+	{
+		UIButtonMessage message = button.AddComponent<UIButtonMessage>();
+		message.target = target;
+		message.functionName = handler;
+	}
+
+	static CGUIButton EventButton(GameObject parent, string name, string text, string clickEvent)
+	{
+		CGUIButton button = Scenes.Button(parent, name, text).AddComponent<CGUIButton>();
+		button.m_ClickEvent = clickEvent;
+		return button;
+	}
+
+	static void CheckBox(GameObject parent, string name, string clickEvent, string pref, bool prefDefault)
+	{
+		CGUIButton button = EventButton(parent, name, "@OPTMENU_" + name.Substring(6).ToUpper(), clickEvent);
+		button.m_InitBasedOnRegistry = pref;
+		button.m_InitBasedOnRegistryDefault = prefDefault;
+		UIToggle toggle = button.gameObject.AddComponent<UIToggle>();
+		toggle.functionName = "CheckBoxClicked";
 	}
 }

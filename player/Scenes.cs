@@ -1,6 +1,8 @@
 // The player's part of Unity's scene files: builds each scene the scripts load, as Unity would load it from its
 // scene file, with only the GameObjects, components and inspector values that the scripts look up, bind or need.
 // Art stays a blank placeholder. Every result comes from the game's own scripts.
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -8,12 +10,34 @@ public static class Scenes
 {
 	// the object whose scripts receive the buttons' messages in the scene being built
 	static GameObject s_Receiver;
+	// the objects built since the last Serialized(): their components get the values a scene file gives them
+	static List<GameObject> s_Built = new List<GameObject>();
 
 	public static void Register()
 	{
-		Engine.RegisterScene("Scene_Loader", BuildLoader);
-		Engine.RegisterScene("Scene_Starter", BuildStarter);
+		s_Built.Clear();
+		Engine.RegisterScene("Scene_Loader", () => { BuildLoader(); Serialized(); });
+		Engine.RegisterScene("Scene_Starter", () => { BuildStarter(); Serialized(); });
 		Prefabs.Register();
+	}
+
+	// a scene or prefab file stores an unset public string field as "": the built objects' components get that value
+	public static void Serialized()
+	{
+		foreach (GameObject go in s_Built)
+		{
+			foreach (Component component in go.GetComponents<Component>())
+			{
+				foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+				{
+					if (field.FieldType == typeof(string) && !field.IsInitOnly && !field.IsDefined(typeof(System.NonSerializedAttribute), false) && field.GetValue(component) == null)
+					{
+						field.SetValue(component, string.Empty);
+					}
+				}
+			}
+		}
+		s_Built.Clear();
 	}
 
 	//--------------------------------------------------------------
@@ -23,6 +47,7 @@ public static class Scenes
 	public static GameObject Go(GameObject parent, string name, bool active = true)
 	{
 		GameObject go = new GameObject(name);
+		s_Built.Add(go);
 		if (parent != null)
 		{
 			go.transform.parent = parent.transform;
@@ -184,7 +209,7 @@ public static class Scenes
 		intro.clipName = "MainMenuIntro";
 		GameObject play = Button(mainPanel, "ButtonPlay", "@MAINMENU_PLAY");
 		menu.m_ContinueGameButton = Button(mainPanel, "ButtonContinue", "@MAINMENU_CONTINUE", "LoadSavedGame");
-		GameObject team = Button(mainPanel, "ButtonTeam", "@MAINMENU_TEAM", "InitTeamMenu");
+		GameObject team = Button(mainPanel, "ButtonTeam", "@MAINMENU_TEAM", "InitTeamMenu", "SetStatsText");
 		GameObject armory = Button(mainPanel, "ButtonArmory", "@MAINMENU_ARMORY", "ShowArmoryPanel");
 		GameObject options = Button(mainPanel, "ButtonOptions", "@MAINMENU_OPTIONS", "RefreshOptions", "OpenOptionsMenuDelayed");
 		GameObject google = Button(mainPanel, "ButtonGooglePlay", "@MAINMENU_GOOGLE_PLAY", "GooglePlayPressed");
@@ -319,18 +344,21 @@ public static class Scenes
 		Switch(googleBack, googlePanel, mainPanel, "FocusMainMenu");
 	}
 
-	// the armory panel and its CGUIArmory; returns the exit button
+	// the armory panel and its CGUIArmory, which receives its buttons' messages; returns the exit button
 	static GameObject BuildArmory(GameObject panel, CGUIMainMenu menu)
 	{
+		GameObject receiver = s_Receiver;
+		s_Receiver = panel;
 		CGUIArmory armory = panel.AddComponent<CGUIArmory>();
 		GameObject top = Go(panel, "TopPart");
 		GameObject bottom = Go(panel, "BottomPart");
-		menu.m_BuyCredsGamePadButtIcon = Add<UISprite>(Button(top, "ButtonBuyCredits", "@ARMORY_SCREEN_BUY_CREDITS"), "GamePad");
+		GameObject buyCredits = Button(top, "ButtonBuyCredits", "@ARMORY_SCREEN_BUY_CREDITS", "OpenInappMenu");
+		menu.m_BuyCredsGamePadButtIcon = Add<UISprite>(buyCredits, "GamePad");
 		armory.m_AvailableCreditsText = Label(top, "Credits", string.Empty);
 		armory.m_ItemSlot = new GameObject[6];
 		for (int i = 0; i < 6; ++i)
 		{
-			armory.m_ItemSlot[i] = Button(bottom, "PoolSlot" + (i + 1), null);
+			armory.m_ItemSlot[i] = Button(bottom, "PoolSlot" + (i + 1), null, "PoolSlotItemSelectedClick");
 			Add<UISprite>(armory.m_ItemSlot[i], "Icon");
 			Label(armory.m_ItemSlot[i], "ItemName", string.Empty);
 			Label(armory.m_ItemSlot[i], "ItemCount", string.Empty);
@@ -339,18 +367,27 @@ public static class Scenes
 		armory.m_SelItemDesc = Label(top, "ItemDesc", string.Empty);
 		armory.m_UpgradesList = Label(top, "Upgrades", string.Empty);
 		armory.m_PreviewImage = Add<UISprite>(top, "Preview");
-		armory.m_FilterButton = Label(Button(bottom, "ButtonFilter", null), "Label", string.Empty);
+		armory.m_FilterButton = Label(Button(bottom, "ButtonFilter", null, "ChangeFilter"), "Label", string.Empty);
 		armory.m_SelItemInArmory = Label(top, "ItemInArmory", string.Empty);
 		armory.m_SelItemUpgradeText = Label(top, "UpgradeText", string.Empty);
 		armory.m_ItemCostText = Label(top, "ItemCost", string.Empty);
-		armory.m_ArrowMoveLeft = Add<UISprite>(Button(bottom, "ButtonLeft", null), "Arrow");
-		armory.m_ArrowMoveRight = Add<UISprite>(Button(bottom, "ButtonRight", null), "Arrow");
+		armory.m_ArrowMoveLeft = Add<UISprite>(Button(bottom, "ButtonLeft", null, "ShowPrevItem"), "Arrow");
+		armory.m_ArrowMoveRight = Add<UISprite>(Button(bottom, "ButtonRight", null, "ShowNextItem"), "Arrow");
 		armory.m_UpgradeStars = new UISprite[] { Add<UISprite>(top, "Star1"), Add<UISprite>(top, "Star2"), Add<UISprite>(top, "Star3") };
-		armory.m_UpgradeButton = Button(bottom, "ButtonUpgrade", string.Empty);
-		armory.m_BuyButton = Button(bottom, "ButtonBuy", string.Empty);
+		// CGUIArmory sets these two labels itself: plain text, not "@KEY" (CText would put a key's text back on every refresh)
+		armory.m_UpgradeButton = Button(bottom, "ButtonUpgrade", "UPGRADES", "ToggleUpgrades");
+		armory.m_BuyButton = Button(bottom, "ButtonBuy", "BUY", "BuySelected");
 		Add<UISprite>(armory.m_BuyButton, "GamePad");
-		armory.m_DbgAddCreditsButton = Button(top, "ButtonDbgAddCredits", "ADD CREDITS");
-		armory.m_ExitButton = Button(bottom, "ButtonExitArm", "@MAINMENU_BACK");
+		armory.m_DbgAddCreditsButton = Button(top, "ButtonDbgAddCredits", "ADD CREDITS", "DbgAddCredits");
+		armory.m_ExitButton = Button(bottom, "ButtonExitArm", "@MAINMENU_BACK", "ExitArmory");
+
+		// the in-app store the armory opens: nothing can be bought in it; its back button returns to the armory
+		s_Receiver = receiver;
+		Message(buyCredits, "RefreshTextLabels");
+		armory.m_InAppPanel = Panel(panel.transform.parent.gameObject, "PanelInApp", false);
+		armory.m_InAppPanel.AddComponent<CGUIInapp>();
+		Label(armory.m_InAppPanel, "Title", "@ARMORY_SCREEN_BUY_CREDITS");
+		Switch(Button(armory.m_InAppPanel, "ButtonBack", "@MAINMENU_BACK", "ShowArmoryPanel"), armory.m_InAppPanel, panel, "FocusArmory");
 		return armory.m_ExitButton;
 	}
 }

@@ -1,17 +1,18 @@
 // The start: from Scene_Loader to the main menu, and the main menu's Play button.
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+
+// the engine stand-in is one static world: tests run one after the other
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public class MainMenuTests
 {
 	[Fact]
 	public void LoaderOpensTheMainMenuAndPlayOpensTheCampaignSelection()
 	{
-		string dataPath = Path.Combine(Path.GetTempPath(), "tactics-test-" + System.Guid.NewGuid().ToString("N"));
-		Program.Start(dataPath);
+		TestGame.Player();
 		Assert.Equal("Scene_Loader", Application.loadedLevelName);
 		for (int i = 0; i < 300 && Application.loadedLevelName != "Scene_Starter"; ++i)
 		{
@@ -23,6 +24,7 @@ public class MainMenuTests
 		List<string> menu = Program.Show();
 		Assert.Contains("  UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonPlay/Label: PLAY", menu);
 		Assert.Contains("  UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonOptions/Label: OPTIONS", menu);
+		Assert.Null(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonContinue"));
 		Assert.DoesNotContain(menu, line => line.Contains("PanelCampaingSelect") || line.Contains("TEXT NOT FOUND") || line.Contains("@"));
 
 		Program.Command("click UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonPlay");
@@ -31,5 +33,6 @@ public class MainMenuTests
 		Assert.Equal(CGUIMainMenu.EMenuState.CAMPAIGN, CGUIMainMenu.GetMenuState());
 		Assert.Contains("  UI Root (2D)/Camera/Anchor/PanelCampaingSelect/ButtonBootCamp/Name: BOOT CAMP", campaigns);
 		Assert.DoesNotContain(campaigns, line => line.Contains("PanelMainMenu") || line.Contains("TEXT NOT FOUND") || line.Contains("@"));
+		Assert.Empty(Engine.Exceptions);
 	}
 }

@@ -27,12 +27,15 @@ public class CGUIInapp : MonoBehaviour
     }
 
     //-------------------------------------------------------------------
+    // back to the armory that opened the panel
     public static void Close()
     {
         s_IsActive = false;
         if (s_Instance != null)
         {
             s_Instance.gameObject.SetActive(false);
+            GameObject.Find("UI Root (2D)/Camera/Anchor").transform.Find("PanelArmory").gameObject.SetActive(true);
+            CGUIArmory.ArmoryOpened();
         }
     }
 

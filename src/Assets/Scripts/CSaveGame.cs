@@ -94,7 +94,9 @@ public class CSaveGame
     private static void WriteGlobals(XmlWriter writer)
     {
         Write(writer, "CurrentCamp", CLevelInit.GetCurrCampaignIdx());
-        Write(writer, "CurrentLvl", CLevelInit.GetCurrLevelIdx());
+        // the main menu's numbering, which Continue hands to CGUIMainMenu.LoadGame: boot camp mission k+1 is Scene_0_k
+        int lvl = CLevelInit.GetCurrLevelIdx();
+        Write(writer, "CurrentLvl", CLevelInit.GetCurrCampaignIdx() == 0 && lvl > 0 ? lvl + 1 : lvl);
         if (CLevelInit.IsGeneratedMission())
         {
             Write(writer, "GeneratedMissionType", CLevelInit.GetGeneratedMissionType());

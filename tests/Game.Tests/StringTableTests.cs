@@ -1,0 +1,39 @@
+// The string table (CText): what every screen shows comes from Texts/AT_STRINGS.xml.
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class StringTableTests
+{
+	[Fact]
+	public void LoadingScreenShowsItsTextsFromTheStringTable()
+	{
+		TestGame.Player();
+		for (int i = 0; i < 300 && Application.loadedLevelName == "Scene_Loader"; ++i)
+		{
+			Engine.Frame();
+		}
+		List<string> screen = Program.Show();
+		Assert.Contains("  GUILoader/Camera/Panel/LoadingText: LOADING...", screen);
+		Assert.Contains(screen, line => line.StartsWith("  GUILoader/Camera/Panel/TriviaText: TIP: ") && line.Length > 45 && !line.Contains("TEXT NOT FOUND"));
+	}
+
+	// on a computer the "_PC" entry replaces its touch twin; lookups fall back to any case; a missing key is reported
+	[Fact]
+	public void ComputerTextsReplaceTouchTextsAndMissingKeysAreReported()
+	{
+		string table = Path.Combine(Path.GetTempPath(), "tactics-texts-" + System.Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(table, "Texts"));
+		File.WriteAllText(Path.Combine(table, "Texts", "AT_STRINGS.xml"),
+			"<Texts>\n<HINT_MOVE text=\"Tap the ground\" character=\"\" />\n<HINT_MOVE_PC text=\"Click the ground\" character=\"\" />\n" +
+			"<GREETING text=\"Hello\" character=\"\" />\n<GREETING_IAN text=\"Hi, I'm Ian\" character=\"Ian\" />\n</Texts>\n");
+		TestGame.Scene("Scene_Loader", () => new GameObject("GUILoader").AddComponent<CText>(), null, table);
+
+		Assert.Equal("Click the ground", CText.GetText("HINT_MOVE"));
+		Assert.Equal("Click the ground", CText.GetText("@hint_move"));
+		Assert.Equal("Hi, I'm Ian", CText.GetText("GREETING", "IAN"));
+		Assert.StartsWith("TEXT NOT FOUND, PLEASE REPORT:\nNO_SUCH_KEY", CText.GetText("NO_SUCH_KEY"));
+	}
+}

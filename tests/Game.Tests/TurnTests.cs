@@ -1,0 +1,49 @@
+// Turns (CTurnManager, put on _GeneralManager and switched on by CLevelInit, with CCharacterManager and CComputerBrain):
+// the HUD's END TURN button hands the turn to the enemy, whose turn hands it back (TestGame.Level: no enemy stands in it).
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class TurnTests
+{
+	const string c_EndTurn = "_GUIHUD/GUICamera/Anchor/EndTurn/ButtonEndTurn";
+
+	[Fact]
+	public void EndTurnHandsTheTurnToTheEnemyAndBackToThePlayer()
+	{
+		TestGame.Level();
+		Assert.True(CTurnManager.IsTurnModeActive());
+		Assert.Equal(ETurnState.WAITING_FOR_PLR_ACTION, CTurnManager.GetCurrState());
+		Assert.Equal(1, CTurnManager.GetCurrentTurn());
+
+		UICamera.Click(GameObject.Find(c_EndTurn));
+		Assert.Equal(ETurnState.ENM_ACTION_UNDERWAY, CTurnManager.GetCurrState());
+		Assert.Null(GameObject.Find(c_EndTurn));
+		Assert.NotNull(GameObject.Find("_GUIHUD/GUICamera/Anchor/EnemyTurnIndicator"));
+
+		Engine.RunSeconds(1.0f);
+		Assert.Equal(ETurnState.WAITING_FOR_PLR_ACTION, CTurnManager.GetCurrState());
+		Assert.Equal(2, CTurnManager.GetCurrentTurn());
+		Assert.NotNull(GameObject.Find(c_EndTurn));
+		Assert.Null(GameObject.Find("_GUIHUD/GUICamera/Anchor/EnemyTurnIndicator"));
+	}
+
+	// out of turn mode (no enemy about) there is no turn to end; the mission's "StartTurnMode" brings the turns back
+	[Fact]
+	public void TurnsEndOnlyInTurnMode()
+	{
+		TestGame.Level();
+		CControlEvents.ProcessControlEvents("EndTurnMode", 0, false);
+		UICamera.Click(GameObject.Find(c_EndTurn));
+		Engine.RunSeconds(1.0f);
+		Assert.False(CTurnManager.IsTurnModeActive());
+		Assert.Equal(ETurnState.WAITING_FOR_PLR_ACTION, CTurnManager.GetCurrState());
+		Assert.Equal(1, CTurnManager.GetCurrentTurn());
+
+		CControlEvents.ProcessControlEvents("StartTurnMode", 0, false);
+		Assert.True(CTurnManager.IsTurnModeActive());
+		UICamera.Click(GameObject.Find(c_EndTurn));
+		Engine.RunSeconds(1.0f);
+		Assert.Equal(2, CTurnManager.GetCurrentTurn());
+	}
+}
