@@ -56,4 +56,18 @@ public class ArmoryTests
 		Assert.Contains("[cc0000]", GameObject.Find(c_Panel + "TopPart/ItemCost").GetComponent<UILabel>().text);
 		Assert.Equal(credits, CCredits.GetCurrent());
 	}
+
+	// the right arrow pages on only while items lie beyond the sixth slot (the explosives fit on one page)
+	[Fact]
+	public void PagingStopsAtTheLastItem()
+	{
+		OpenArmory();
+		Program.Command("click " + c_Panel + "BottomPart/ButtonFilter");
+		Assert.InRange(CArmory.GetArmoryItemCount(EInvItemType.EXPLOSIVES, false), 2, 5);
+		Program.Command("click " + c_Panel + "BottomPart/ButtonRight");
+		Program.Command("click " + c_Panel + "BottomPart/PoolSlot2");
+		Assert.Equal(CText.GetText(CArmory.GetArmoryItem(1, EInvItemType.EXPLOSIVES, false).m_ItemName),
+			GameObject.Find(c_Panel + "TopPart/ItemName").GetComponent<UILabel>().text);
+		Assert.Empty(Engine.Exceptions);
+	}
 }

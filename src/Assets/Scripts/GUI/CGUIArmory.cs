@@ -94,7 +94,7 @@ public class CGUIArmory : MonoBehaviour
 
 	void ShowNextItem()
 	{
-		if( CArmory.GetArmoryItemCount( s_Instance.m_CurrFilterValue, false ) == ( s_Instance.m_FirstItemShownIdx + 6 ) )
+		if( CArmory.GetArmoryItemCount( s_Instance.m_CurrFilterValue, false ) <= ( s_Instance.m_FirstItemShownIdx + 6 ) )
 			return; // can't increment by page anymore!
 		if( m_ShowingUpgrades == true )
 			return;
