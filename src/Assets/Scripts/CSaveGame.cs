@@ -59,6 +59,7 @@ public class CSaveGame
             WriteCharacters(writer);
             WriteTriggers(writer);
             WriteObjectives(writer);
+            WriteMortars(writer);
             WriteStatsAndConditions(writer);
             writer.WriteEndElement();
         }
@@ -267,6 +268,23 @@ public class CSaveGame
             writer.WriteStartElement("DetectedTrigger");
             Write(writer, "DetectedTriggerName", trigger.name);
             Write(writer, "DetectedTriggerIsActive", trigger.m_IsActive);
+            writer.WriteEndElement();
+        }
+        writer.WriteEndElement();
+    }
+
+    private static void WriteMortars(XmlWriter writer)
+    {
+        writer.WriteStartElement("Mortars");
+        Write(writer, "MortarFireActive", CMortarExplosion.s_MortarFireActive);
+        foreach (CMortarExplosion zone in Object.FindObjectsOfType(typeof(CMortarExplosion)) as CMortarExplosion[])
+        {
+            writer.WriteStartElement("MortarExplosion");
+            Write(writer, "MortarZoneName", zone.name);
+            Write(writer, "MortarZoneIsActive", zone.m_IsEnabled);
+            Write(writer, "MortarZoneKeepDisabled", zone.m_KeepDisabled);
+            Write(writer, "MortarZoneTurnsTillExpl", zone.m_TurnsTillExpl);
+            Write(writer, "MortarZoneTurnsSinceActive", zone.m_TurnsSinceActive);
             writer.WriteEndElement();
         }
         writer.WriteEndElement();

@@ -6,12 +6,12 @@ public class CMortarExplosion : MonoBehaviour
 {
     private const int   c_TurnsBetweenShells = 2;
 
-    private static bool s_MortarFireActive = false;
+    public static bool  s_MortarFireActive = false;
 
-    private bool        m_IsEnabled = true;
-    private bool        m_KeepDisabled = false;
-    private int         m_TurnsTillExpl = c_TurnsBetweenShells;
-    private int         m_TurnsSinceActive = 0;
+    public  bool        m_IsEnabled = true;
+    public  bool        m_KeepDisabled = false;
+    public  int         m_TurnsTillExpl = c_TurnsBetweenShells;
+    public  int         m_TurnsSinceActive = 0;
     private int         m_LastTurn;
 
     //-------------------------------------------------------------------
