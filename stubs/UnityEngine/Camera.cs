@@ -95,7 +95,6 @@ namespace UnityEngine
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 
         // From the near plane, away from the camera's eye (straight ahead for an orthographic camera).
         public Ray ViewportPointToRay(Vector3 position)

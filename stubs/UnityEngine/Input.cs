@@ -1,5 +1,5 @@
 // Stand-in for Unity 4's UnityEngine.Input, Touch, TouchPhase, KeyCode and DeviceOrientation (a stand-in, not the
-// engine's code). The player's commands set keys, the mouse and touches for a frame through UnityEngine.StandIn.Engine;
+// engine's code). The player's commands set keys and the mouse for a frame through UnityEngine.StandIn.Engine;
 // there is no gamepad and no tilt.
 using System;
 using System.Collections.Generic;
@@ -12,13 +12,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public Touch(int fingerId, Vector2 position, TouchPhase phase)
-        {
-            this.fingerId = fingerId;
-            this.position = position;
-            this.phase = phase;
-        }
-
         public int fingerId { get; }
         public Vector2 position { get; }
         public TouchPhase phase { get; }
@@ -29,13 +22,12 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>();
         internal static Vector2 s_PendingMouse;
         internal static bool s_PendingLeft;
-        internal static Touch[] s_PendingTouches;
         static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
         static Vector3 s_Mouse, s_PreviousMouse;
         static bool s_Left, s_PreviousLeft;
-        static Touch[] s_Touches = new Touch[0];
+        static readonly Touch[] s_Touches = new Touch[0];   // a desktop player: no touch screen
 
-        // Keys pressed for this frame (down and held now, up the next frame), the mouse, this frame's touches.
+        // Keys pressed for this frame (down and held now, up the next frame), the mouse.
         internal static void NextFrame()
         {
             s_Up.Clear();
@@ -48,8 +40,6 @@ namespace UnityEngine
             s_Mouse = s_PendingMouse;
             s_PreviousLeft = s_Left;
             s_Left = s_PendingLeft;
-            s_Touches = s_PendingTouches ?? new Touch[0];
-            s_PendingTouches = null;
         }
 
         internal static void Reset()
@@ -60,8 +50,6 @@ namespace UnityEngine
             s_PendingMouse = Vector2.zero;
             s_Mouse = s_PreviousMouse = Vector3.zero;
             s_PendingLeft = s_Left = s_PreviousLeft = false;
-            s_PendingTouches = null;
-            s_Touches = new Touch[0];
         }
 
         public static bool GetKey(KeyCode key) { return s_Down.Contains(key); }

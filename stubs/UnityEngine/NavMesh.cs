@@ -89,7 +89,6 @@ namespace UnityEngine
         public ObstacleAvoidanceType obstacleAvoidanceType { get; set; } = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
 
         public bool pathPending { get { return false; } }
-        public bool hasPath { get { return m_HasPath; } }
         public Vector3 velocity { get { return m_Velocity; } }
 
         public Vector3 destination

@@ -85,12 +85,6 @@ namespace UnityEngine
         public bool useLightProbes { get; set; }
         public bool receiveShadows { get; set; } = true;
 
-        public Material sharedMaterial
-        {
-            get { return m_SharedMaterial; }
-            set { m_SharedMaterial = value; m_Instanced = false; }
-        }
-
         // As in Unity, reading it gives this renderer its own copy of the shared material (" (Instance)").
         public Material material
         {

@@ -20,7 +20,6 @@
 //   List<T> AllActiveComponents<T>() where T : Component     components of the active objects of the scene
 //   void PressKey(KeyCode key)                   the key is down (GetKeyDown, GetKey) during the next frame, up the frame after
 //   void SetMouse(Vector2 position, bool leftDown)    mouse position and left button from the next frame on
-//   void SetTouches(Touch[] touches)             the touches of the next frame only
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -87,8 +86,6 @@ namespace UnityEngine.StandIn
             Input.s_PendingMouse = position;
             Input.s_PendingLeft = leftDown;
         }
-
-        public static void SetTouches(Touch[] touches) { Input.s_PendingTouches = touches; }
 
         public static List<T> AllActiveComponents<T>() where T : Component
         {
