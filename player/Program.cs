@@ -129,7 +129,8 @@ public static class Program
 		Engine.Frame();
 	}
 
-	// what the screen shows: the scene's name, then the text of every active, enabled UILabel in hierarchy order
+	// what the screen shows: the scene's name, then the text of every active, enabled UILabel in hierarchy order; in a
+	// level also each character: its name, HP, AP and the screen point of its chest, where a tap hits it
 	public static List<string> Show()
 	{
 		List<string> lines = new List<string>();
@@ -139,6 +140,17 @@ public static class Program
 			if (transform.parent == null)
 			{
 				ShowLabels(transform, transform.name, lines);
+			}
+		}
+		CCameraStrategy strategy = CCameraManager.GetStrategyCamera();
+		if (CLevelInit.IsPlayableLvl() && strategy != null && strategy.GetCameraComponent() != null)
+		{
+			foreach (CCharacter character in UnityEngine.Object.FindObjectsOfType(typeof(CCharacter)))
+			{
+				CCharData data = character.GetCharDataComponent();
+				Vector3 point = strategy.GetCameraComponent().WorldToScreenPoint(character.GetChestPos());
+				lines.Add(string.Format(CultureInfo.InvariantCulture, "  {0}: HP {1}, AP {2}, {3}, tap {4:0} {5:0}", character.name,
+					data.GetHP(), data.GetCurrAP(), character.GetCurrState(), point.x, point.y));
 			}
 		}
 		return lines;

@@ -18,10 +18,12 @@ public static class Scenes
 		s_Built.Clear();
 		Engine.RegisterScene("Scene_Loader", () => { BuildLoader(); Serialized(); });
 		Engine.RegisterScene("Scene_Starter", () => { BuildStarter(); Serialized(); });
+		Levels.Register();
 		Prefabs.Register();
 	}
 
-	// a scene or prefab file stores an unset public string field as "": the built objects' components get that value
+	// a scene or prefab file stores an unset public string field as "", an unset array or list as an empty one: the
+	// built objects' components get that value
 	public static void Serialized()
 	{
 		foreach (GameObject go in s_Built)
@@ -30,14 +32,35 @@ public static class Scenes
 			{
 				foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 				{
-					if (field.FieldType == typeof(string) && !field.IsInitOnly && !field.IsDefined(typeof(System.NonSerializedAttribute), false) && field.GetValue(component) == null)
+					if (field.IsInitOnly || field.IsDefined(typeof(System.NonSerializedAttribute), false) || field.GetValue(component) != null)
+					{
+					}
+					else if (field.FieldType == typeof(string))
 					{
 						field.SetValue(component, string.Empty);
+					}
+					else if (field.FieldType.IsArray)
+					{
+						field.SetValue(component, System.Array.CreateInstance(field.FieldType.GetElementType(), 0));
+					}
+					else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+					{
+						field.SetValue(component, System.Activator.CreateInstance(field.FieldType));
 					}
 				}
 			}
 		}
 		s_Built.Clear();
+	}
+
+	// what the game's own editor code made while a scene was built (characters, cover envelopes) is saved with it
+	public static void Saved(GameObject go)
+	{
+		s_Built.Add(go);
+		foreach (Transform child in go.transform)
+		{
+			Saved(child.gameObject);
+		}
 	}
 
 	//--------------------------------------------------------------

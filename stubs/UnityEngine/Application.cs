@@ -20,7 +20,8 @@ namespace UnityEngine
 
         public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
+        // false while a scene is built: what the scene file holds was made in the editor, not in play
+        public static bool isPlaying { get { return Engine.s_LoadList == null; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static int targetFrameRate { get; set; } = -1;
         public static string loadedLevelName { get { return Engine.s_LoadedLevelName; } }

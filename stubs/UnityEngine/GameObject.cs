@@ -97,6 +97,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = this;
             m_Components.Add(c);
+            Engine.s_Structure++;
             return c;
         }
 

@@ -59,12 +59,10 @@ namespace UnityEngine
             return false;
         }
 
+        // The mesh the scene was baked with (Engine.NavMesh), which paths do not follow.
         public static NavMeshTriangulation CalculateTriangulation()
         {
-            NavMeshTriangulation triangulation = new NavMeshTriangulation();
-            triangulation.vertices = new Vector3[0];
-            triangulation.indices = new int[0];
-            return triangulation;
+            return Engine.NavMesh;
         }
     }
 

@@ -108,9 +108,17 @@ namespace UnityEngine
         //-----------------------------------------------------------------------------------------
 
         // Enabled colliders of active objects whose layer is in the mask.
+        static List<Collider> s_Active;
+        static int s_ActiveStructure = -1;
+
         static IEnumerable<Collider> Colliders(int layerMask)
         {
-            foreach (Collider collider in Engine.AllActiveComponents<Collider>())
+            if (s_ActiveStructure != Engine.s_Structure || s_Active == null)
+            {
+                s_Active = Engine.AllActiveComponents<Collider>();
+                s_ActiveStructure = Engine.s_Structure;
+            }
+            foreach (Collider collider in s_Active)
             {
                 if (collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0)
                 {

@@ -1,6 +1,6 @@
 // Stand-in for Unity 4's UnityEngine.Transform (a stand-in, not the engine's code): the hierarchy and the local
-// position, rotation and scale of an object; world values are worked out through the parents. Setting `parent`
-// keeps the world position, rotation and scale, as in Unity 4.
+// position, rotation and scale of an object; world values are worked out through the parents (and kept until a local
+// value or a parent changes anywhere). Setting `parent` keeps the world position, rotation and scale, as in Unity 4.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -13,9 +13,41 @@ namespace UnityEngine
         internal Transform m_Parent;
         internal readonly List<Transform> m_Children = new List<Transform>();
 
-        public Vector3 localPosition { get; set; }
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
-        public Vector3 localScale { get; set; } = Vector3.one;
+        static int s_Version;           // bumped by every change of a local value or a parent: older world values are stale
+        int m_WorldVersion = -1;
+        Matrix4x4 m_LocalToWorld;
+        Quaternion m_WorldRotation;
+        Vector3 m_WorldScale;
+        Vector3 m_LocalPosition;
+        Quaternion m_LocalRotation = Quaternion.identity;
+        Vector3 m_LocalScale = Vector3.one;
+
+        public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; s_Version++; } }
+        public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; s_Version++; } }
+        public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; s_Version++; } }
+
+        void UpdateWorld()
+        {
+            if (m_WorldVersion == s_Version)
+            {
+                return;
+            }
+            Matrix4x4 local = Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
+            if (m_Parent == null)
+            {
+                m_LocalToWorld = local;
+                m_WorldRotation = m_LocalRotation;
+                m_WorldScale = m_LocalScale;
+            }
+            else
+            {
+                m_Parent.UpdateWorld();
+                m_LocalToWorld = m_Parent.m_LocalToWorld * local;
+                m_WorldRotation = m_Parent.m_WorldRotation * m_LocalRotation;
+                m_WorldScale = Vector3.Scale(m_Parent.m_WorldScale, m_LocalScale);
+            }
+            m_WorldVersion = s_Version;
+        }
 
         //---------------------------------------------------------------------------------------------------------
         // Hierarchy
@@ -43,6 +75,7 @@ namespace UnityEngine
                     m_Parent.m_Children.Remove(this);
                 }
                 m_Parent = value;
+                s_Version++;
                 if (value != null)
                 {
                     value.m_Children.Add(this);
@@ -81,13 +114,13 @@ namespace UnityEngine
         // World values
         public Vector3 position
         {
-            get { return m_Parent == null ? localPosition : m_Parent.TransformPoint(localPosition); }
+            get { UpdateWorld(); return new Vector3(m_LocalToWorld.m03, m_LocalToWorld.m13, m_LocalToWorld.m23); }
             set { localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
         }
 
         public Quaternion rotation
         {
-            get { return m_Parent == null ? localRotation : m_Parent.rotation * localRotation; }
+            get { UpdateWorld(); return m_WorldRotation; }
             set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
 
@@ -105,7 +138,7 @@ namespace UnityEngine
 
         public Vector3 lossyScale
         {
-            get { return m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale); }
+            get { UpdateWorld(); return m_WorldScale; }
         }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
@@ -115,8 +148,11 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 point)
         {
-            Vector3 inParent = localPosition + localRotation * Vector3.Scale(localScale, point);
-            return m_Parent == null ? inParent : m_Parent.TransformPoint(inParent);
+            UpdateWorld();
+            Matrix4x4 m = m_LocalToWorld;
+            return new Vector3(m.m00 * point.x + m.m01 * point.y + m.m02 * point.z + m.m03,
+                m.m10 * point.x + m.m11 * point.y + m.m12 * point.z + m.m13,
+                m.m20 * point.x + m.m21 * point.y + m.m22 * point.z + m.m23);
         }
 
         public Vector3 InverseTransformPoint(Vector3 point)

@@ -29,7 +29,7 @@ public class StringTableTests
 		File.WriteAllText(Path.Combine(table, "Texts", "AT_STRINGS.xml"),
 			"<Texts>\n<HINT_MOVE text=\"Tap the ground\" character=\"\" />\n<HINT_MOVE_PC text=\"Click the ground\" character=\"\" />\n" +
 			"<GREETING text=\"Hello\" character=\"\" />\n<GREETING_IAN text=\"Hi, I'm Ian\" character=\"Ian\" />\n</Texts>\n");
-		TestGame.Scene("Scene_Loader", () => new GameObject("GUILoader").AddComponent<CText>(), null, table);
+		TestGame.Scene("Scene_Loader", () => new GameObject("GUILoader").AddComponent<CText>(), table);
 
 		Assert.Equal("Click the ground", CText.GetText("HINT_MOVE"));
 		Assert.Equal("Click the ground", CText.GetText("@hint_move"));

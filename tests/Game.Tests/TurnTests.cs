@@ -1,5 +1,5 @@
 // Turns (CTurnManager, put on _GeneralManager and switched on by CLevelInit, with CCharacterManager and CComputerBrain):
-// the HUD's END TURN button hands the turn to the enemy, whose turn hands it back (TestGame.Level: no enemy stands in it).
+// the HUD's END TURN button hands the turn to the enemy, whose turn hands it back.
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -7,6 +7,14 @@ using Xunit;
 public class TurnTests
 {
 	const string c_EndTurn = "_GUIHUD/GUICamera/Anchor/EndTurn/ButtonEndTurn";
+
+	static void WaitForPlayersTurn()
+	{
+		for (int i = 0; i < 1800 && CTurnManager.GetCurrState() != ETurnState.WAITING_FOR_PLR_ACTION; ++i)
+		{
+			Engine.Frame();
+		}
+	}
 
 	[Fact]
 	public void EndTurnHandsTheTurnToTheEnemyAndBackToThePlayer()
@@ -21,11 +29,12 @@ public class TurnTests
 		Assert.Null(GameObject.Find(c_EndTurn));
 		Assert.NotNull(GameObject.Find("_GUIHUD/GUICamera/Anchor/EnemyTurnIndicator"));
 
-		Engine.RunSeconds(1.0f);
+		WaitForPlayersTurn();
 		Assert.Equal(ETurnState.WAITING_FOR_PLR_ACTION, CTurnManager.GetCurrState());
 		Assert.Equal(2, CTurnManager.GetCurrentTurn());
 		Assert.NotNull(GameObject.Find(c_EndTurn));
 		Assert.Null(GameObject.Find("_GUIHUD/GUICamera/Anchor/EnemyTurnIndicator"));
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	// out of turn mode (no enemy about) there is no turn to end; the mission's "StartTurnMode" brings the turns back
@@ -43,7 +52,7 @@ public class TurnTests
 		CControlEvents.ProcessControlEvents("StartTurnMode", 0, false);
 		Assert.True(CTurnManager.IsTurnModeActive());
 		UICamera.Click(GameObject.Find(c_EndTurn));
-		Engine.RunSeconds(1.0f);
+		WaitForPlayersTurn();
 		Assert.Equal(2, CTurnManager.GetCurrentTurn());
 	}
 }

@@ -8,6 +8,7 @@
 //   bool QuitRequested { get; set; }             set by Application.Quit (unless an OnApplicationQuit calls CancelQuit)
 //   List<Exception> Exceptions { get; }          exceptions thrown by game code the engine called; like Unity, the
 //                                                engine prints them ("Type: message" on stdout, the stack on stderr) and goes on
+//   NavMeshTriangulation NavMesh { get; set; }   the scene's baked navigation mesh (NavMesh.CalculateTriangulation)
 //   event Action FrameEnd                        raised once a frame, after every component's Internal_Frame
 //   void RegisterScene(string name, Action build)            build makes the scene's objects; Awake/OnEnable run after it
 //   void RegisterPrefab(string resourcePath, Func<GameObject> build)   Resources.Load(path) gives the template, built once
@@ -43,11 +44,13 @@ namespace UnityEngine.StandIn
         internal static int s_Defer;                     // > 0: Awake/OnEnable wait (scene build, Instantiate)
         internal static string s_PendingLevel;
         internal static string s_LoadedLevelName = "";
+        internal static int s_Structure;                 // bumped when objects or components come, go, or change activity
 
         public static string PersistentDataPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "UnityStandIn");
         public static string ResourcesRoot { get; set; }
         public static bool QuitRequested { get; set; }
         public static List<Exception> Exceptions { get; } = new List<Exception>();
+        public static NavMeshTriangulation NavMesh { get; set; } = new NavMeshTriangulation { vertices = new Vector3[0], indices = new int[0] };
         public static event Action FrameEnd;
 
         //---------------------------------------------------------------------------------------------------------
@@ -250,6 +253,7 @@ namespace UnityEngine.StandIn
 
         internal static void AddObject(GameObject go)
         {
+            s_Structure++;
             if (s_BuildingPrefab > 0)
             {
                 go.m_IsTemplate = true;
@@ -292,6 +296,7 @@ namespace UnityEngine.StandIn
         // go's activeInHierarchy was 'wasActive' before a SetActive or a parent change.
         internal static void ActiveChanged(GameObject go, bool wasActive)
         {
+            s_Structure++;
             if (s_Defer > 0 || wasActive == go.activeInHierarchy)
             {
                 return;
@@ -354,6 +359,7 @@ namespace UnityEngine.StandIn
 
         internal static void DestroyNow(Object obj)
         {
+            s_Structure++;
             if (obj is GameObject go)
             {
                 if (go.m_Destroyed || go.m_Dying)

@@ -157,7 +157,8 @@ public class CGUIHUD : MonoBehaviour
 
     //-------------------------------------------------------------------
     // ---------------- mission briefing and mission result ----------------
-    // the briefing lists the mission objectives (a generated mission's background first)
+    // the briefing lists the mission objectives (a generated mission's background first) over the datapad, which the
+    // level start opens with it (CLevelInit waits while it is open) and the equip screen closes
     public static void ShowMissionText(bool show)
     {
         if (s_Instance == null)
@@ -165,6 +166,14 @@ public class CGUIHUD : MonoBehaviour
             return;
         }
         s_MissionTextVisible = show;
+        if (show || CGUIDatapad.GetIsActivatedAtLvlStart())
+        {
+            if (!show)
+            {
+                CGUIDatapad.ExitIntel();
+            }
+            CGUIDatapad.EnableDatapad(show, show);
+        }
 
         if (show)
         {

@@ -1,0 +1,241 @@
+// The player's part of the level scene files: one level builder, with each level's own objects on top. As Scenes.cs,
+// only what the level's scripts look up, bind or need to exist; what the editor made when a level was built (the
+// characters by CCharacterCreator.Create, the cover envelopes by CCoverEnvelopesGen from the baked navigation mesh)
+// is made here by the same game code. Flat ground, a few crates and walls, small distances: no art.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+public static class Levels
+{
+	const float c_GroundHalfSize = 20.0f;
+	const float c_NavHeight = 0.05f;
+	const float c_AgentRadius = 0.4f;
+
+	// the demo's levels (never Scene_1_1, whose presence makes the game the full game: CTools.IsDemo)
+	public static void Register()
+	{
+		Register("Scene_0_0", BootCamp);
+		Register("Scene_2_4", NoDeal);
+		LevelPrefabs.Register();
+	}
+
+	// a level scene of that name: the common level with the level's own objects on top
+	public static void Register(string sceneName, Action<GameObject> gameplay)
+	{
+		Engine.RegisterScene(sceneName, () => { Build(gameplay); Scenes.Serialized(); });
+	}
+
+	//--------------------------------------------------------------
+	// the common level: managers, ground and cover, characters' folder, gameplay folder
+	//--------------------------------------------------------------
+
+	static void Build(Action<GameObject> gameplay)
+	{
+		Scenes.Go(null, "_GeneralManager").AddComponent<CLevelInit>();
+		Scenes.Go(null, "_CameraManager").AddComponent<CCameraManager>();
+		Scenes.Go(null, "_CharDestGhost").AddComponent<CCharDestGhost>();
+		Scenes.Go(null, "_AI").AddComponent<CComputerBrain>();
+		GameObject input = Scenes.Go(null, "_Input");
+		input.AddComponent<CInput>();
+		input.AddComponent<CControls>();
+		Scenes.Go(null, "_Cutscenes").AddComponent<CCutscenesManager>();
+		Scenes.Go(null, "_AmbientSounds").AddComponent<CAmbientSoundManager>();
+		GameObject audio = Scenes.Go(null, "Audio");
+		Scenes.Add<AudioSource>(audio, "AmbientSounds");
+		Scenes.Add<AudioSource>(audio, "RadioMusic");
+		Scenes.Add<AudioSource>(audio, "RadioTalk");
+
+		GameObject level = Scenes.Go(null, "_Level");
+		Block(level, "Ground", new Vector3(0.0f, -0.5f, 0.0f), new Vector3(2.0f * c_GroundHalfSize, 1.0f, 2.0f * c_GroundHalfSize));
+		List<Bounds> cover = new List<Bounds>();
+		cover.Add(Block(level, "Crate1", new Vector3(4.0f, 0.5f, 3.0f), new Vector3(2.0f, 1.0f, 1.0f)));
+		cover.Add(Block(level, "Crate2", new Vector3(-3.0f, 0.5f, 6.0f), new Vector3(2.0f, 1.0f, 1.0f)));
+		cover.Add(Block(level, "Wall1", new Vector3(0.0f, 1.25f, 10.0f), new Vector3(6.0f, 2.5f, 0.5f)));
+		Engine.NavMesh = Bake(cover);
+
+		GameObject characters = Scenes.Go(null, "_Characters");
+		characters.AddComponent<CCharacterManager>();
+		GameObject gameplayRoot = Scenes.Go(null, "_Gameplay");
+		gameplay(gameplayRoot);
+
+		GameObject start = GameObject.Find("_Characters/Operator1");
+		CCoverEnvelopesGen.SetParams(1.0f, 1.8f, 1.0f, start);
+		CCoverEnvelopesGen.Generate();
+		Scenes.Saved(GameObject.Find("_CoverEnvelopes"));
+	}
+
+	// a box of the level: ground or cover (cover generator, line of sight, grenade obstacle); returns its bounds
+	static Bounds Block(GameObject parent, string name, Vector3 center, Vector3 size)
+	{
+		BoxCollider box = Scenes.Add<BoxCollider>(parent, name);
+		box.transform.position = center;
+		box.size = size;
+		box.gameObject.AddComponent<Renderer>();
+		CPhysicalLayers layers = box.gameObject.AddComponent<CPhysicalLayers>();
+		layers.m_CoverGenerator = layers.m_CameraLineOfSight = layers.m_GrenadeObstacle = layers.m_CameraCollision = true;
+		layers.UpdateLayers();
+		return new Bounds(center, size);
+	}
+
+	// the baked navigation mesh, a little above the ground: the ground cut into cells along the edges of the cover (grown
+	// by the agent's radius), less the cells that cover takes
+	static NavMeshTriangulation Bake(List<Bounds> cover)
+	{
+		List<float> xs = new List<float> { -c_GroundHalfSize, c_GroundHalfSize };
+		List<float> zs = new List<float> { -c_GroundHalfSize, c_GroundHalfSize };
+		foreach (Bounds b in cover)
+		{
+			xs.AddRange(new float[] { b.min.x - c_AgentRadius, b.max.x + c_AgentRadius });
+			zs.AddRange(new float[] { b.min.z - c_AgentRadius, b.max.z + c_AgentRadius });
+		}
+		xs.Sort();
+		zs.Sort();
+		List<Vector3> vertices = new List<Vector3>();
+		List<int> indices = new List<int>();
+		for (int x = 0; x + 1 < xs.Count; ++x)
+		{
+			for (int z = 0; z + 1 < zs.Count; ++z)
+			{
+				Vector3 center = new Vector3(0.5f * (xs[x] + xs[x + 1]), c_NavHeight, 0.5f * (zs[z] + zs[z + 1]));
+				if (xs[x + 1] - xs[x] < 0.001f || zs[z + 1] - zs[z] < 0.001f ||
+					cover.Exists(b => Mathf.Abs(center.x - b.center.x) < b.extents.x + c_AgentRadius && Mathf.Abs(center.z - b.center.z) < b.extents.z + c_AgentRadius))
+				{
+					continue;
+				}
+				Vector3[] corners = { new Vector3(xs[x], c_NavHeight, zs[z]), new Vector3(xs[x], c_NavHeight, zs[z + 1]),
+					new Vector3(xs[x + 1], c_NavHeight, zs[z + 1]), new Vector3(xs[x + 1], c_NavHeight, zs[z]) };
+				int[] ids = new int[4];
+				for (int i = 0; i < 4; ++i)
+				{
+					ids[i] = vertices.FindIndex(v => (v - corners[i]).sqrMagnitude < 1e-6f);
+					if (ids[i] < 0)
+					{
+						ids[i] = vertices.Count;
+						vertices.Add(corners[i]);
+					}
+				}
+				indices.AddRange(new int[] { ids[0], ids[1], ids[2], ids[0], ids[2], ids[3] });
+			}
+		}
+		NavMeshTriangulation mesh = new NavMeshTriangulation();
+		mesh.vertices = vertices.ToArray();
+		mesh.indices = indices.ToArray();
+		return mesh;
+	}
+
+	// a character made as the editor made it (CCharacterCreator.Create), at its place
+	public static CCharacter Character(ECharType type, EWeaponList weapon, Vector3 position, int variant = 0)
+	{
+		GameObject character = CCharacterCreator.Create(type, weapon, variant);
+		character.transform.position = position;
+		Scenes.Saved(character);
+		return character.GetComponent<CCharacter>();
+	}
+
+	// a mission objective (CMissionObjective): active from the start in the given level mode (BASIC_TUTORIAL: in any)
+	static CMissionObjective Objective(GameObject gameplay, string internalName, bool active, CTransLevelData.ELevelMode mode,
+		CMissionObjective.EMissionObjectiveType type = CMissionObjective.EMissionObjectiveType.PRIMARY)
+	{
+		CMissionObjective objective = Scenes.Add<CMissionObjective>(gameplay, internalName);
+		objective.m_ObjectiveInternalName = internalName;
+		objective.m_ObjectiveNameTextId = "OBJ_NAME_" + internalName.ToUpper();
+		objective.m_ObjectiveDescTextId = "OBJ_DESC_" + internalName.ToUpper();
+		objective.m_Active = active;
+		objective.m_InitActiveOnMode = mode;
+		objective.m_ObjectiveType = type;
+		return objective;
+	}
+
+	// a trigger zone that operators set off: a cube scaled to the zone, its trigger box and (unseen) renderer
+	static CTriggerZone Zone(GameObject gameplay, string name, Vector3 center, Vector3 size)
+	{
+		BoxCollider box = Scenes.Add<BoxCollider>(gameplay, name);
+		box.transform.position = center;
+		box.transform.localScale = size;
+		box.isTrigger = true;
+		box.gameObject.AddComponent<Renderer>();
+		CTriggerZone zone = box.gameObject.AddComponent<CTriggerZone>();
+		zone.m_InitedBy = ETriggerStarterType.OPERATOR;
+		return zone;
+	}
+
+	// a dialog (CIngameDialog) of text ids of the string table
+	static CIngameDialog Dialog(GameObject gameplay, string internalName, bool playOnLevelInit, params string[] textIds)
+	{
+		CIngameDialog dialog = Scenes.Add<CIngameDialog>(gameplay, "[Dialog] " + internalName);
+		dialog.m_InternalName = internalName;
+		dialog.m_PlayOnLevelInit = playOnLevelInit;
+		dialog.m_DialogTextIds = textIds;
+		return dialog;
+	}
+
+	// the way out: the mission's exit zone, marked on the datapad's map
+	static CTriggerZone ExitZone(GameObject gameplay, Vector3 center, string objective)
+	{
+		CTriggerZone zone = Zone(gameplay, "[zone trig] Move to Exit Zone", center, new Vector3(4.0f, 2.0f, 4.0f));
+		zone.m_InitedBy = ETriggerStarterType.ALL_OPERATORS;
+		zone.m_RunEventsOnInit = new EGameEvent[] { EGameEvent.OBJECTIVE_COMPLETED };
+		zone.m_RunEventsOnInitPar = new string[] { objective };
+		zone.m_CreatePOI = true;
+		zone.m_POIText = "POI_EXIT_ZONE";
+		Scenes.Go(zone.gameObject, "Target_Particle");
+		return zone;
+	}
+
+	//--------------------------------------------------------------
+	// Scene_0_0: Boot Camp (mission 1 the basic tutorial, mission 2 the XP zones)
+	//--------------------------------------------------------------
+
+	static void BootCamp(GameObject gameplay)
+	{
+		// the tutorial wakes Operator2, Terrorist1 and Terrorist2 (the XP training wakes the operators: CCharacter)
+		for (int i = 0; i < 4; ++i)
+		{
+			Character(ECharType.OPERATOR, EWeaponList.WEAP_M4A1_CARBINE, new Vector3(2.0f * i, 0.0f, 0.0f)).m_StartInSleepMode = i > 0;
+		}
+		for (int i = 0; i < 3; ++i)
+		{
+			Character(ECharType.TERRORIST, EWeaponList.WEAP_AK74, new Vector3(-4.0f + 4.0f * i, 0.0f, 14.0f)).m_StartInSleepMode = i < 2;
+		}
+
+		CTransLevelData.ELevelMode tutorial = CTransLevelData.ELevelMode.BASIC_TUTORIAL;
+		Objective(gameplay, "Obj_TakeCover", true, tutorial);
+		Objective(gameplay, "Obj_Reload", false, tutorial);
+		Objective(gameplay, "Obj_TerminateEnemies", false, tutorial);
+		Objective(gameplay, "Obj_HealMarco", false, tutorial);
+		Dialog(gameplay, "Dlg_Tut1", true, "DLG_TUT_1_1", "DLG_TUT_1_2");
+		Dialog(gameplay, "Dlg_Tut3", false, "DLG_TUT_3_1");
+		Dialog(gameplay, "Dlg_Tut4", false, "DLG_TUT_4_1");
+		Dialog(gameplay, "Dlg_Tut6", false, "DLG_TUT_6_1");
+
+		Objective(gameplay, "Obj_GatherXP", true, CTransLevelData.ELevelMode.EXP_ZONES);
+		Objective(gameplay, "Obj_BootCampExit", true, CTransLevelData.ELevelMode.EXP_ZONES);
+		ExitZone(gameplay, new Vector3(0.0f, 1.0f, -12.0f), "Obj_BootCampExit").m_ActiveInLevelmode = CTransLevelData.ELevelMode.EXP_ZONES;
+	}
+
+	//--------------------------------------------------------------
+	// Scene_2_4: Operation No Deal, mission 4 (the demo's mission); Terrorist16 stands at the gate that the demo leaves
+	// out (CCharacter)
+	//--------------------------------------------------------------
+
+	static void NoDeal(GameObject gameplay)
+	{
+		for (int i = 0; i < 4; ++i)
+		{
+			Character(ECharType.OPERATOR, EWeaponList.WEAP_M4A1_CARBINE, new Vector3(2.0f * i, 0.0f, 0.0f));
+		}
+		// three guards in the yard; the others sleep in the compound until the mission wakes them
+		for (int i = 1; i <= 16; ++i)
+		{
+			Character(ECharType.TERRORIST, EWeaponList.WEAP_AK74, i <= 3 ? new Vector3(-6.0f + 4.0f * i, 0.0f, 14.0f) : new Vector3(-16.0f + 2.0f * i, 0.0f, 19.0f)).m_StartInSleepMode = i > 3;
+		}
+
+		CTransLevelData.ELevelMode any = CTransLevelData.ELevelMode.NOT_DEF;
+		Objective(gameplay, "Obj_NoDealEliminate", true, any);
+		Objective(gameplay, "Obj_NoDealExit", true, any);
+		Dialog(gameplay, "Dlg_NoDeal_Start", true, "DLG_2_4_START_1", "DLG_2_4_START_2");
+		ExitZone(gameplay, new Vector3(0.0f, 1.0f, -12.0f), "Obj_NoDealExit");
+	}
+}

@@ -1,0 +1,94 @@
+// The level scenes of the player (Levels.cs): reached from the main menu, with the briefing, the equip screen and the
+// HUD, and the cover envelopes that the game's own generator made from the level's cover.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class LevelTests
+{
+	const string c_Equip = "_GUIEquip/2D Camera/Panel/";
+
+	static int Stock(string item)
+	{
+		return CArmory.GetAvailableItemCount(CArmory.GetItemForName(item));
+	}
+
+	// Operation No Deal, mission 4: the briefing lists the objectives on the datapad; the equip screen moves items
+	// between the armory's stock and the operators; START MISSION gives the squad the HUD
+	[Fact]
+	public void MainMenuToBriefingEquipScreenAndHUD()
+	{
+		TestGame.MainMenu();
+		CLevelUnlocking.SetCampaignUnlockState(2, true);
+		CLevelUnlocking.SetLevelUnlockState(2, 4, true);
+		foreach (string button in new string[] { "PanelMainMenu/ButtonPlay", "PanelCampaingSelect/ButtonOpNoDeal", "PanelMissionPanel/ButtonMission4" })
+		{
+			Program.Command("click " + TestGame.c_Menu + button);
+			Engine.RunSeconds(1.0f);
+		}
+		for (int i = 0; i < 600 && !(Application.loadedLevelName == TestGame.c_Level && CGUIDatapad.IsDatapadActive()); ++i)
+		{
+			Engine.Frame();
+		}
+		Engine.RunSeconds(1.0f);
+		Assert.Contains("  _GUIDatapad/Camera/AnchorCenterObj/Objectives/Primary: [0C3618]ELIMINATE THE GUARDS[-] / [333333]Take out the terrorists guarding the compound.[-] /  / [0C3618]REACH THE EXIT ZONE[-] / [333333]Move the squad to the exit zone.[-] /  / ", Program.Show());
+
+		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonExit");
+		Assert.True(CGUIEquipScreen.IsEquipScreenActive());
+		Assert.False(CGUIDatapad.IsDatapadActive());
+		Program.Command("click " + c_Equip + "Panel2/ButtonNextChar");
+		Assert.Contains("  " + c_Equip + "Panel2/CharName: MARCO", Program.Show());
+		CCharInventory marco = CCharacterManager.GetCharForIdx(1).GetInventoryComponent();
+		int morphine = Stock("Morphine");
+		Program.Command("click " + c_Equip + "AnchorBottom/Panel/PoolSlot5");
+		Program.Command("click " + c_Equip + "Panel3/ButtonEquip");
+		Assert.Equal(morphine - 1, Stock("Morphine"));
+		Assert.Equal(1, marco.GetItemCount(CArmory.GetItemForName("Morphine")));
+		Program.Command("click " + c_Equip + "Panel3/ButtonRemove");
+		Assert.Equal(morphine, Stock("Morphine"));
+		Assert.Equal(0, marco.GetItemCount(CArmory.GetItemForName("Morphine")));
+
+		Program.Command("click " + c_Equip + "Panel2/ButtonExit");
+		TestGame.WaitForControls();
+		List<string> screen = Program.Show();
+		Assert.False(CGUIEquipScreen.IsEquipScreenActive());
+		Assert.Contains("  _GUIHUD/GUICamera/Anchor/Panel HUD/Anchor BL/ActiveCharHUD/Char4 New/Name: DEREK", screen);
+		Assert.Contains("  _GUIHUD/GUICamera/Anchor/EndTurn/ButtonEndTurn/Label: END TURN", screen);
+		Assert.Contains(screen, line => line.StartsWith("  Operator1: HP 100, AP 2, IDLE, tap "));
+		Assert.DoesNotContain(screen, line => line.Contains("Terrorist16") || line.Contains("TEXT NOT FOUND") || line.Contains("@"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// Boot Camp, mission 1, on a fresh start: the basic tutorial begins at once (no briefing, no equip screen) with Ian
+	// alone awake; the cover envelopes lie along the crates and walls, on the side the squad can walk
+	[Fact]
+	public void BootCampStartsTheTutorialWithCoverAlongTheCrates()
+	{
+		TestGame.MainMenu();
+		foreach (string button in new string[] { "PanelMainMenu/ButtonPlay", "PanelCampaingSelect/ButtonBootCamp", "PanelMissionPanel/ButtonMission1" })
+		{
+			Program.Command("click " + TestGame.c_Menu + button);
+			Engine.RunSeconds(1.0f);
+		}
+		for (int i = 0; i < 600 && (Application.loadedLevelName != "Scene_0_0" || CLevelInit.GetTimePlayerGotControls() == 0.0f); ++i)
+		{
+			Engine.Frame();
+		}
+		Engine.RunSeconds(1.0f);
+		Assert.True(CTutorial.IsActive());
+		Assert.False(CGUIDatapad.IsDatapadActive());
+		Assert.False(CGUIEquipScreen.IsEquipScreenActive());
+		List<string> screen = Program.Show();
+		Assert.Contains("  _GUIHUD/GUICamera/Anchor/Panel HUD/Anchor BL/ActiveCharHUD/Char1 New/Name: IAN", screen);
+		Assert.DoesNotContain(screen, line => line.Contains("Char2 New"));
+		Assert.Contains(screen, line => line.StartsWith("  Operator2: HP 100, AP 2, SLEEPING, tap "));
+
+		CCoverEnvelope[] envelopes = Object.FindObjectsOfType(typeof(CCoverEnvelope)) as CCoverEnvelope[];
+		Bounds crate = GameObject.Find("_Level/Crate1").GetComponent<BoxCollider>().bounds;
+		Assert.Contains(envelopes, envelope => Mathf.Abs(envelope.transform.position.x - crate.center.x) <= crate.extents.x + 0.5f &&
+			Mathf.Abs(envelope.transform.position.z - crate.center.z) <= crate.extents.z + 0.5f);
+		Assert.DoesNotContain(envelopes, envelope => crate.Contains(envelope.transform.position));
+		Assert.Empty(Engine.Exceptions);
+	}
+}
