@@ -48,11 +48,11 @@ public static class Levels
 		Scenes.Add<AudioSource>(audio, "RadioTalk");
 
 		GameObject level = Scenes.Go(null, "_Level");
-		Block(level, "Ground", new Vector3(0.0f, -0.5f, 0.0f), new Vector3(2.0f * c_GroundHalfSize, 1.0f, 2.0f * c_GroundHalfSize));
+		Block(level, "Ground", new Vector3(0.0f, -0.5f, 0.0f), new Vector3(2.0f * c_GroundHalfSize, 1.0f, 2.0f * c_GroundHalfSize)).m_GrenadeObstacle = false;
 		List<Bounds> cover = new List<Bounds>();
-		cover.Add(Block(level, "Crate1", new Vector3(4.0f, 0.5f, 3.0f), new Vector3(2.0f, 1.0f, 1.0f)));
-		cover.Add(Block(level, "Crate2", new Vector3(-3.0f, 0.5f, 6.0f), new Vector3(2.0f, 1.0f, 1.0f)));
-		cover.Add(Block(level, "Wall1", new Vector3(0.0f, 1.25f, 10.0f), new Vector3(6.0f, 2.5f, 0.5f)));
+		cover.Add(Block(level, "Crate1", new Vector3(4.0f, 0.5f, 3.0f), new Vector3(2.0f, 1.0f, 1.0f)).collider.bounds);
+		cover.Add(Block(level, "Crate2", new Vector3(-3.0f, 0.5f, 6.0f), new Vector3(2.0f, 1.0f, 1.0f)).collider.bounds);
+		cover.Add(Block(level, "Wall1", new Vector3(0.0f, 1.25f, 10.0f), new Vector3(6.0f, 2.5f, 0.5f)).collider.bounds);
 		Engine.NavMesh = Bake(cover);
 
 		GameObject characters = Scenes.Go(null, "_Characters");
@@ -66,8 +66,8 @@ public static class Levels
 		Scenes.Saved(GameObject.Find("_CoverEnvelopes"));
 	}
 
-	// a box of the level: ground or cover (cover generator, line of sight, grenade obstacle); returns its bounds
-	static Bounds Block(GameObject parent, string name, Vector3 center, Vector3 size)
+	// a box of the level: ground or cover (cover generator, line of sight, grenade obstacle)
+	static CPhysicalLayers Block(GameObject parent, string name, Vector3 center, Vector3 size)
 	{
 		BoxCollider box = Scenes.Add<BoxCollider>(parent, name);
 		box.transform.position = center;
@@ -75,8 +75,7 @@ public static class Levels
 		box.gameObject.AddComponent<Renderer>();
 		CPhysicalLayers layers = box.gameObject.AddComponent<CPhysicalLayers>();
 		layers.m_CoverGenerator = layers.m_CameraLineOfSight = layers.m_GrenadeObstacle = layers.m_CameraCollision = true;
-		layers.UpdateLayers();
-		return new Bounds(center, size);
+		return layers;
 	}
 
 	// the baked navigation mesh, a little above the ground: the ground cut into cells along the edges of the cover (grown

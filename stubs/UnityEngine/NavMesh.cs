@@ -73,6 +73,7 @@ namespace UnityEngine
         // Where it goes and how far it got: play state, which a copy made by Instantiate does not take over.
         [System.NonSerialized] Vector3 m_Destination;
         [System.NonSerialized] Vector3 m_Position;      // the agent; the transform follows it while updatePosition is on
+        [System.NonSerialized] bool m_PathPending;
         [System.NonSerialized] Vector3 m_Velocity;
         [System.NonSerialized] bool m_HasPath;
         [System.NonSerialized] bool m_Stopped;
@@ -86,7 +87,8 @@ namespace UnityEngine
         public bool updateRotation { get; set; } = true;
         public ObstacleAvoidanceType obstacleAvoidanceType { get; set; } = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
 
-        public bool pathPending { get { return false; } }
+        // As in Unity, a new destination's path is worked out by the next frame.
+        public bool pathPending { get { return m_PathPending; } }
         public Vector3 velocity { get { return m_Velocity; } }
 
         public Vector3 destination
@@ -105,6 +107,7 @@ namespace UnityEngine
         // A new destination also ends a Stop().
         public bool SetDestination(Vector3 target)
         {
+            m_PathPending = true;
             m_Position = AgentPosition;
             m_Destination = target;
             m_HasPath = true;
@@ -124,6 +127,7 @@ namespace UnityEngine
         // Once a frame: one step of speed * deltaTime along the straight path, turning toward the way it goes.
         internal override void Internal_Frame()
         {
+            m_PathPending = false;
             m_Velocity = Vector3.zero;
             if (!m_HasPath || m_Stopped || Time.deltaTime <= 0f)
             {
