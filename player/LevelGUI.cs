@@ -268,23 +268,80 @@ public static class LevelGUI
 	}
 
 	//--------------------------------------------------------------
-	// the panels of the active operator's actions and of the selected enemy
+	// the panels of the active operator's actions and of the selected enemy: each button shows while its condition
+	// holds (CGUIButton.IsButtonValid: AP, the item it uses, the condition the interactions set)
 	//--------------------------------------------------------------
 
 	static GameObject CharInteractPanels()
 	{
 		GameObject panels = Scenes.Go(null, "GUICharInteractPanels");
-		GameObject anchor = Scenes.Go(Scenes.Add<Camera>(panels, "Camera").gameObject, "Anchor");
+		Camera camera = Scenes.Add<Camera>(panels, "Camera");
+		GameObject anchor = Scenes.Go(camera.gameObject, "Anchor");
+
 		GameObject enemy = Scenes.Add<UIPanel>(anchor, "EnemyPanel").gameObject;
 		CGUIEnemyPanel enemyPanel = enemy.AddComponent<CGUIEnemyPanel>();
-		enemyPanel.m_ButtonHintHeader = Scenes.Label(enemy, "HintHeader", string.Empty);
-		enemyPanel.m_ButtonHintText = Scenes.Label(enemy, "HintText", string.Empty);
+		enemyPanel.m_Camera = camera;
+		enemyPanel.m_Buttons = new CGUIButton[]
+		{
+			PanelButton(enemy, "ButtonShoot", "SHOOT", "FireAtSelectedEnemy", 1, "ActCharHasAmmo", null, EAbilities.BASIC_SHOT),
+			PanelButton(enemy, "ButtonAimedShot", "AIMED SHOT", "FireAtSelectedEnemyPrecise", 2, "ActCharHasAmmo", null, EAbilities.AIMED_SHOT),
+			PanelButton(enemy, "ButtonKnife", "KNIFE", "KnifeAttackSelEnemy", 1, "SelEnemyCanBeKnifeKilled", null, EAbilities.KNIFE_ATTACK)
+		};
+		PanelTexts(enemy, out enemyPanel.m_MajorInfoLabel, out enemyPanel.m_MinorInfoLabel, out enemyPanel.m_InfoBcg, out enemyPanel.m_ButtonHintHeader, out enemyPanel.m_ButtonHintText, out enemyPanel.m_ButtonHintBcg);
+
 		GameObject act = Scenes.Add<UIPanel>(anchor, "ActCharPanel").gameObject;
 		CGUIActCharPanel actPanel = act.AddComponent<CGUIActCharPanel>();
-		actPanel.m_Buttons = new CGUIButton[] { Scenes.Add<CGUIButton>(act, "Button") };
-		actPanel.m_ButtonHintHeader = Scenes.Label(act, "HintHeader", string.Empty);
-		actPanel.m_ButtonHintText = Scenes.Label(act, "HintText", string.Empty);
+		actPanel.m_Camera = camera;
+		actPanel.m_Buttons = new CGUIButton[]
+		{
+			PanelButton(act, "ButtonReload", "RELOAD", "ActCharReload", 1, "ActCharCanReload", null),
+			PanelButton(act, "ButtonFragGrenade", "FRAG GRENADE", "SelectGrenadeTarget", 1, null, "FragGrenade"),
+			PanelButton(act, "ButtonFlashBang", "FLASHBANG", "SelectFlashBangTarget", 1, null, "FlashBang"),
+			PanelButton(act, "ButtonSmokeGrenade", "SMOKE GRENADE", "SelectSmokeGrenadeTarget", 1, null, "SmokeGrenade"),
+			PanelButton(act, "ButtonHeal", "HEAL", "HealNearChar", 1, "InjuredCharNearActChar", "Medkit"),
+			PanelButton(act, "ButtonRevive", "REVIVE", "UseMorphine", 1, "IncapCharNearActChar", "Morphine"),
+			PanelButton(act, "ButtonLoot", "LOOT", "LootNearObj", 1, "LootableObjNearActChar", null),
+			PanelButton(act, "ButtonMine", "LAY MINE", "LayMine", 1, null, "ProximityMine"),
+			PanelButton(act, "ButtonRemoteMine", "LAY REMOTE MINE", "LayRemoteMine", 1, "ActCharNotLaidRemoteMine", "RemoteCtrlExplosives"),
+			PanelButton(act, "ButtonDetonate", "DETONATE", "ExplodeRemoteMine", 0, "ActCharLaidRemoteMine", null),
+			PanelButton(act, "ButtonSilencerOn", "SILENCER ON", "EquipSilencer", 0, "ActCharCanEquipSilencer", null),
+			PanelButton(act, "ButtonSilencerOff", "SILENCER OFF", "UnEquipSilencer", 0, "ActCharCanUnEquipSilencer", null),
+			PanelButton(act, "ButtonCover", "EXTRA COVER", "ActivateCharCover", 1, "ActCharNotInCoverState", null)
+		};
+		for (int i = 0; i < actPanel.m_Buttons.Length; ++i)
+		{
+			actPanel.m_Buttons[i].m_ButtonSortIndex = i;
+		}
+		PanelTexts(act, out actPanel.m_MajorInfoLabel, out actPanel.m_MinorInfoLabel, out UISprite unused, out actPanel.m_ButtonHintHeader, out actPanel.m_ButtonHintText, out actPanel.m_ButtonHintBcg);
 		return panels;
+	}
+
+	// a panel's button: its label (plain text: nothing refreshes the panels' labels), icon, background, AP cost marks
+	// and the chance of success (InfoText)
+	static CGUIButton PanelButton(GameObject panel, string name, string text, string clickEvent, int apCost, string condition, string item, EAbilities ability = EAbilities.INVALID)
+	{
+		CGUIButton button = Button(panel, name, text, clickEvent);
+		button.m_APCost = apCost;
+		button.m_ValidCondition = condition;
+		button.m_TiedToInvItemName = item;
+		button.m_InitAbility = ability;
+		Scenes.Add<UISprite>(button.gameObject, "Icon");
+		Scenes.Add<UISprite>(button.gameObject, "Background");
+		Scenes.Add<UISprite>(button.gameObject, "APCost1");
+		Scenes.Add<UISprite>(button.gameObject, "APCost2");
+		Scenes.Label(button.gameObject, "InfoText", string.Empty);
+		button.gameObject.SetActive(false);
+		return button;
+	}
+
+	static void PanelTexts(GameObject panel, out UILabel major, out UILabel minor, out UISprite bcg, out UILabel hintHeader, out UILabel hintText, out UISprite hintBcg)
+	{
+		major = Scenes.Label(panel, "MajorInfo", string.Empty);
+		minor = Scenes.Label(panel, "MinorInfo", string.Empty);
+		bcg = Scenes.Add<UISprite>(panel, "InfoBcg");
+		hintHeader = Scenes.Label(panel, "HintHeader", string.Empty);
+		hintText = Scenes.Label(panel, "HintText", string.Empty);
+		hintBcg = Scenes.Add<UISprite>(panel, "HintBcg");
 	}
 
 	//--------------------------------------------------------------

@@ -127,6 +127,7 @@ public static class LevelPrefabs
 		CWeaponData data = go.AddComponent<CWeaponData>();
 		data.m_WeaponType = CWeaponList.GetWeaponTypeForListEntry(weapon);
 		data.m_MaxAmmo = magazine;
+		data.m_WeaponDisplayName = "WEAPON_NAME_" + go.name.ToUpper();
 		data.m_ShotSound = new AudioClip();
 		data.m_SilencedShotSound = new AudioClip();
 		Scenes.Go(go, "Nozzle").transform.localPosition = new Vector3(0.0f, 0.0f, 0.6f);

@@ -52,7 +52,7 @@ public static class Levels
 		List<Bounds> cover = new List<Bounds>();
 		cover.Add(Block(level, "Crate1", new Vector3(4.0f, 0.5f, 3.0f), new Vector3(2.0f, 1.0f, 1.0f)).collider.bounds);
 		cover.Add(Block(level, "Crate2", new Vector3(-3.0f, 0.5f, 6.0f), new Vector3(2.0f, 1.0f, 1.0f)).collider.bounds);
-		cover.Add(Block(level, "Wall1", new Vector3(0.0f, 1.25f, 10.0f), new Vector3(6.0f, 2.5f, 0.5f)).collider.bounds);
+		cover.Add(Block(level, "Wall1", new Vector3(-10.0f, 1.25f, 8.0f), new Vector3(6.0f, 2.5f, 0.5f)).collider.bounds);
 		Engine.NavMesh = Bake(cover);
 
 		GameObject characters = Scenes.Go(null, "_Characters");

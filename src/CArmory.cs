@@ -63,6 +63,7 @@ public class CArmory
 
 		s_Items.Add(item);
 		s_StartStock[name] = startStock;
+		CGUIActCharPanel.CorrectButtonPrefabLinks(go);   // the action panel's buttons that use this item
 		return item;
 	}
 

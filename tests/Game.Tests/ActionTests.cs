@@ -1,5 +1,5 @@
 // The operators' actions in a level, from the player's taps (CInput -> CControls -> CLevelTapSolver -> CCharDestGhost ->
-// CCharActionManager): selecting an operator, moving him.
+// CCharActionManager, the panels' CGUIButtons -> CControlEvents): selecting an operator, moving him, shooting, reloading.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -32,6 +32,44 @@ public class ActionTests
 		Assert.True(Vector3.Distance(start, marco.transform.position) > 3.0f);
 		Assert.Equal(1, marco.GetCharDataComponent().GetCurrAP());
 		Assert.Equal(ECharStates.IDLE, marco.GetCurrState());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	const string c_Panels = "_GUICharInteractPanel/Camera/Anchor/";
+
+	// a tap on a visible enemy opens his panel with the chances to hit (CCombatMath); a basic shot costs one AP and one
+	// round and hurts him or misses; the active operator's panel reloads: the magazine is full again for one AP
+	[Fact]
+	public void ShootTheTappedEnemyThenReload()
+	{
+		TestGame.Level();
+		CCharacter ian = CCharacterManager.GetActiveChar();
+		CCharacter enemy = GameObject.Find("_Characters/Terrorist1").GetComponent<CCharacter>();
+		Program.Command(TapOn("Terrorist1"));
+		Engine.RunSeconds(1.0f);
+		List<string> screen = Program.Show();
+		Assert.Equal(enemy, CCharacterManager.GetSelectedEnemy());
+		float chance = CCombatMath.GetAbilityProb(EAbilities.BASIC_SHOT, ian, enemy);
+		Assert.Contains("  " + c_Panels + "EnemyPanel/ButtonShoot/InfoText: " + Mathf.RoundToInt(chance * 100) + "%", screen);
+		Assert.Contains(screen, line => line.StartsWith("  " + c_Panels + "EnemyPanel/ButtonAimedShot/InfoText: "));
+
+		Program.Command("click " + c_Panels + "EnemyPanel/ButtonShoot");
+		Engine.RunSeconds(6.0f);
+		CCharWeaponManager weapon = ian.GetWeaponManagerComponent();
+		Assert.Equal(1, ian.GetCharDataComponent().GetCurrAP());
+		Assert.Equal(29, weapon.GetAmmoCount());
+		Assert.True(enemy.GetCharDataComponent().GetHP() < 100.0f || Program.Show().Exists(line => line.EndsWith(": MISSED")));
+
+		Program.Command("key Escape");
+		Engine.RunSeconds(1.0f);
+		Program.Command(TapOn("Operator1"));
+		Engine.RunSeconds(1.0f);
+		Program.Command("click " + c_Panels + "ActCharPanel/ButtonReload");
+		Engine.RunSeconds(1.0f);
+		Assert.Contains(Program.Show(), line => line.EndsWith(": RELOADING"));
+		Engine.RunSeconds(3.0f);
+		Assert.Equal(30, weapon.GetAmmoCount());
+		Assert.Equal(0, ian.GetCharDataComponent().GetCurrAP());
 		Assert.Empty(Engine.Exceptions);
 	}
 }
