@@ -18,6 +18,13 @@ public static class LevelGUI
 		Register("Prefabs/GUI/GUIMapCharDot", () => { GameObject dot = Scenes.Add<TweenColor>(null, "GUIMapCharDot").gameObject; dot.AddComponent<CGUIDatapadCharDot>(); return dot; });
 		Register("Prefabs/GUI/GUIPOIEntry", POIEntry);
 		Register("Prefabs/GUI/GUIFloatNames", FloatNames);
+		Register("Prefabs/GUI/GUIInteractIconEntry", () =>
+		{
+			GameObject icon = Scenes.Add<CGUIInteractIcon>(null, "GUIInteractIconEntry").gameObject;
+			icon.AddComponent<BoxCollider>();
+			Scenes.Add<UISprite>(icon, "Icon");
+			return icon;
+		});
 		Register("Prefabs/GUI/GUIFlyOutText", () => { GameObject text = Scenes.Add<CGUIFlyOutText>(null, "GUIFlyOutText").gameObject; Scenes.Label(text, "Label", string.Empty); return text; });
 	}
 

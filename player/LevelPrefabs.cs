@@ -23,6 +23,8 @@ public static class LevelPrefabs
 		Register("Prefabs/Characters/ActionCameras", ActionCameras);
 		Register("Prefabs/Characters/BodyTarget", () => Scenes.Add<CCharBodyTarget>(null, "BodyTarget").gameObject);
 		Register("Prefabs/Covering/CoverEnvelope", CoverEnvelope);
+		Register("Prefabs/Particles/Explosion", () => Scenes.Add<ParticleSystem>(null, "Explosion").gameObject);
+		Register("Prefabs/Props/GrenadeModel", () => { GameObject grenade = Scenes.Add<Renderer>(null, "GrenadeModel").gameObject; grenade.AddComponent<CGrenade>(); return grenade; });
 		foreach (string particles in new string[] { "HitBlood", "HitDust" })
 		{
 			string name = particles;

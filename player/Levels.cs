@@ -228,7 +228,7 @@ public static class Levels
 		// three guards in the yard; the others sleep in the compound until the mission wakes them
 		for (int i = 1; i <= 16; ++i)
 		{
-			Character(ECharType.TERRORIST, EWeaponList.WEAP_AK74, i <= 3 ? new Vector3(-6.0f + 4.0f * i, 0.0f, 14.0f) : new Vector3(-16.0f + 2.0f * i, 0.0f, 19.0f)).m_StartInSleepMode = i > 3;
+			Character(ECharType.TERRORIST, EWeaponList.WEAP_AK74, i <= 3 ? new Vector3(-6.0f + 4.0f * i, 0.0f, 10.0f) : new Vector3(-16.0f + 2.0f * i, 0.0f, 19.0f)).m_StartInSleepMode = i > 3;
 		}
 
 		CTransLevelData.ELevelMode any = CTransLevelData.ELevelMode.NOT_DEF;

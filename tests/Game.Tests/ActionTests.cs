@@ -1,5 +1,5 @@
 // The operators' actions in a level, from the player's taps (CInput -> CControls -> CLevelTapSolver -> CCharDestGhost ->
-// CCharActionManager, the panels' CGUIButtons -> CControlEvents): selecting an operator, moving him, shooting, reloading.
+// CCharActionManager, the panels' CGUIButtons -> CControlEvents): selecting an operator, moving him, shooting, reloading, a grenade.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -70,6 +70,32 @@ public class ActionTests
 		Engine.RunSeconds(3.0f);
 		Assert.Equal(30, weapon.GetAmmoCount());
 		Assert.Equal(0, ian.GetCharDataComponent().GetCurrAP());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// a frag grenade from the operator's panel: the spot within reach, the blast hurts who stands in it, one grenade less
+	[Fact]
+	public void FragGrenadeThrownAtTheTappedSpotHurtsWhoIsInTheBlast()
+	{
+		TestGame.Level();
+		CCharacter ian = CCharacterManager.GetActiveChar();
+		CInvItemDef frag = CArmory.GetItemForName("FragGrenade");
+		int grenades = ian.GetInventoryComponent().GetItemCount(frag);
+		Assert.True(grenades > 0);
+		CCharacter enemy = GameObject.Find("_Characters/Terrorist1").GetComponent<CCharacter>();
+		string spot = TapOn("Terrorist1").Replace("tap ", string.Empty);
+		float[] point = System.Array.ConvertAll(spot.Split(' '), float.Parse);
+
+		Program.Command(TapOn("Operator1"));
+		Engine.RunSeconds(1.0f);
+		Program.Command("click " + c_Panels + "ActCharPanel/ButtonFragGrenade");
+		Engine.RunSeconds(1.0f);
+		// beside the enemy, on the ground (a tap on him would select him)
+		Program.Command("tap " + (point[0] - 18) + " " + (point[1] - 17));
+		Engine.RunSeconds(6.0f);
+		Assert.True(enemy.GetCharDataComponent().GetHP() < 100.0f);
+		Assert.Equal(grenades - 1, ian.GetInventoryComponent().GetItemCount(frag));
+		Assert.Equal(1, ian.GetCharDataComponent().GetCurrAP());
 		Assert.Empty(Engine.Exceptions);
 	}
 }

@@ -16,9 +16,9 @@ public class SaveGameTests
 	{
 		string dataPath = TestGame.Level();
 		CCharacter op = CCharacterManager.GetActiveChar();
-		op.GetCharDataComponent().SetHP(40);
+		op.GetCharDataComponent().SetHP(80);
 		op.GetWeaponManagerComponent().SetAmmoCount(3);
-		op.transform.position = new Vector3(3.0f, 0.0f, 4.0f);
+		op.transform.position = new Vector3(1.0f, 0.0f, -3.0f);
 		GameObject.Find(c_ExitZone).GetComponent<CTriggerZone>().SetActiveState(false);
 		CConditions.Set("Cond_2_2_DisabledAlarmIdx1", true);
 		CConditions.Set("InjuredCharNearActChar", false);
@@ -33,7 +33,7 @@ public class SaveGameTests
 		float hp = op.GetCharDataComponent().GetHP();
 		Vector3 position = op.transform.position;
 		int ammo = op.GetWeaponManagerComponent().GetAmmoCount();
-		Assert.True(hp <= 40.0f && hp > 0.0f);
+		Assert.InRange(hp, 1.0f, 80.0f);
 
 		TestGame.MainMenu(dataPath);
 		Program.Command("click " + TestGame.c_Menu + "PanelMainMenu/ButtonContinue");
