@@ -192,7 +192,7 @@ public static class Levels
 		// the tutorial wakes Operator2, Terrorist1 and Terrorist2 (the XP training wakes the operators: CCharacter)
 		for (int i = 0; i < 4; ++i)
 		{
-			Character(ECharType.OPERATOR, EWeaponList.WEAP_M4A1_CARBINE, new Vector3(2.0f * i, 0.0f, 0.0f)).m_StartInSleepMode = i > 0;
+			Character(ECharType.OPERATOR, EWeaponList.WEAP_M4A1_CARBINE, new Vector3(1.5f * i, 0.0f, 0.0f)).m_StartInSleepMode = i > 0;
 		}
 		for (int i = 0; i < 3; ++i)
 		{
@@ -223,7 +223,7 @@ public static class Levels
 	{
 		for (int i = 0; i < 4; ++i)
 		{
-			Character(ECharType.OPERATOR, EWeaponList.WEAP_M4A1_CARBINE, new Vector3(2.0f * i, 0.0f, 0.0f));
+			Character(ECharType.OPERATOR, EWeaponList.WEAP_M4A1_CARBINE, new Vector3(1.5f * i, 0.0f, 0.0f));
 		}
 		// three guards in the yard; the others sleep in the compound until the mission wakes them
 		for (int i = 1; i <= 16; ++i)
@@ -235,6 +235,12 @@ public static class Levels
 		Objective(gameplay, "Obj_NoDealEliminate", true, any);
 		Objective(gameplay, "Obj_NoDealExit", true, any);
 		Dialog(gameplay, "Dlg_NoDeal_Start", true, "DLG_2_4_START_1", "DLG_2_4_START_2");
+		BoxCollider box = Scenes.Add<BoxCollider>(gameplay, "LootBox1");
+		box.transform.position = new Vector3(-1.0f, 0.0f, 1.0f);
+		box.center = new Vector3(0.0f, 0.3f, 0.0f);
+		box.size = new Vector3(0.6f, 0.6f, 0.6f);
+		box.gameObject.AddComponent<Renderer>();
+		box.gameObject.AddComponent<CLootBox>();
 		ExitZone(gameplay, new Vector3(0.0f, 1.0f, -12.0f), "Obj_NoDealExit");
 	}
 }

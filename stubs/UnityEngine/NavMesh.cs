@@ -1,6 +1,6 @@
 // Stand-in for Unity 4's navigation (not the engine's code): NavMesh, NavMeshAgent, NavMeshPath, NavMeshHit.
-// There is no baked mesh: every point is walkable, a path is the straight line from start to end, and an agent
-// walks that line at its speed, one step a frame.
+// Every point is walkable, a path is the straight line from start to end, and an agent walks that line at its speed,
+// one step a frame, on the ground it stands on (the levels are flat: a destination takes the agent's height).
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -109,7 +109,7 @@ namespace UnityEngine
         {
             m_PathPending = true;
             m_Position = AgentPosition;
-            m_Destination = target;
+            m_Destination = new Vector3(target.x, m_Position.y, target.z);
             m_HasPath = true;
             m_Stopped = false;
             return true;

@@ -1,5 +1,6 @@
 // The operators' actions in a level, from the player's taps (CInput -> CControls -> CLevelTapSolver -> CCharDestGhost ->
-// CCharActionManager, the panels' CGUIButtons -> CControlEvents): selecting an operator, moving him, shooting, reloading, a grenade.
+// CCharActionManager, the panels' CGUIButtons -> CControlEvents): selecting an operator, moving him, shooting, reloading, a grenade, healing,
+// looting.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -96,6 +97,35 @@ public class ActionTests
 		Assert.True(enemy.GetCharDataComponent().GetHP() < 100.0f);
 		Assert.Equal(grenades - 1, ian.GetInventoryComponent().GetItemCount(frag));
 		Assert.Equal(1, ian.GetCharDataComponent().GetCurrAP());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// the operator's panel offers what his surroundings allow: an injured operator beside him is healed with his
+	// medkit; the loot box beside him gives credits (counted for the mission's end)
+	[Fact]
+	public void HealTheInjuredOperatorAndLootTheBoxBeside()
+	{
+		TestGame.Level();
+		CCharacter ian = CCharacterManager.GetActiveChar();
+		CCharacter marco = CCharacterManager.GetCharForIdx(1);
+		marco.GetCharDataComponent().SetHP(50);
+		CInvItemDef medkit = CArmory.GetItemForName("Medkit");
+		int medkits = ian.GetInventoryComponent().GetItemCount(medkit);
+		Program.Command(TapOn("Operator1"));
+		Engine.RunSeconds(1.0f);
+		Program.Command("click " + c_Panels + "ActCharPanel/ButtonHeal");
+		Engine.RunSeconds(9.0f);
+		Assert.True(marco.GetCharDataComponent().GetHP() > 50.0f);
+		Assert.Equal(medkits - 1, ian.GetInventoryComponent().GetItemCount(medkit));
+
+		Program.Command(TapOn("Operator1"));
+		Engine.RunSeconds(1.0f);
+		Program.Command("click " + c_Panels + "ActCharPanel/ButtonLoot");
+		Engine.RunSeconds(6.0f);
+		Assert.True(GameObject.Find("_Gameplay/LootBox1").GetComponent<CLootBox>().GetLooted());
+		Assert.Contains(Program.Show(), line => line.Contains(": CREDITS FOUND: "));
+		Assert.True(CStats.GetCreditsAcquiredInLvl() > 0);
+		Assert.Equal(0, ian.GetCharDataComponent().GetCurrAP());
 		Assert.Empty(Engine.Exceptions);
 	}
 }
