@@ -128,4 +128,25 @@ public class ActionTests
 		Assert.Equal(0, ian.GetCharDataComponent().GetCurrAP());
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// the operators are selected by key (CInput: Alpha1..4) and by their HUD buttons; one without AP is not, and says so
+	[Fact]
+	public void KeysAndHUDButtonsSelectOperatorsThatHaveAP()
+	{
+		TestGame.Level();
+		Program.Command("key Alpha2");
+		Engine.RunSeconds(1.0f);
+		Assert.Equal(1, CCharacterManager.GetActiveCharIdx());
+		Program.Command("click _GUIHUD/GUICamera/Anchor/Panel HUD/Anchor BL/ActiveCharHUD/Char3 New");
+		Engine.RunSeconds(1.0f);
+		Assert.Equal(2, CCharacterManager.GetActiveCharIdx());
+		Assert.Contains("  _GUIFloatNames/GUIFNamesCamera/Anchor/FloatName3/Label: [ffff00]STANLEY", Program.Show());
+
+		CCharacterManager.GetCharForIdx(3).GetCharDataComponent().SetAP(0);
+		Program.Command(TapOn("Operator4"));
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(2, CCharacterManager.GetActiveCharIdx());
+		Assert.Contains(Program.Show(), line => line.EndsWith(": NO AP LEFT"));
+		Assert.Empty(Engine.Exceptions);
+	}
 }
