@@ -225,10 +225,12 @@ public static class Levels
 		{
 			Character(ECharType.OPERATOR, EWeaponList.WEAP_M4A1_CARBINE, new Vector3(1.5f * i, 0.0f, 0.0f));
 		}
-		// three guards in the yard; the others sleep in the compound until the mission wakes them
+		// two guards in the yard, one by the crates (a short walk from the squad); the others sleep in the compound until
+		// the mission wakes them
+		Vector3[] guards = { new Vector3(-2.0f, 0.0f, 10.0f), new Vector3(2.0f, 0.0f, 10.0f), new Vector3(6.5f, 0.0f, 3.5f) };
 		for (int i = 1; i <= 16; ++i)
 		{
-			Character(ECharType.TERRORIST, EWeaponList.WEAP_AK74, i <= 3 ? new Vector3(-6.0f + 4.0f * i, 0.0f, 10.0f) : new Vector3(-16.0f + 2.0f * i, 0.0f, 19.0f)).m_StartInSleepMode = i > 3;
+			Character(ECharType.TERRORIST, EWeaponList.WEAP_AK74, i <= 3 ? guards[i - 1] : new Vector3(-16.0f + 2.0f * i, 0.0f, 19.0f)).m_StartInSleepMode = i > 3;
 		}
 
 		CTransLevelData.ELevelMode any = CTransLevelData.ELevelMode.NOT_DEF;

@@ -1,6 +1,6 @@
 // The operators' actions in a level, from the player's taps (CInput -> CControls -> CLevelTapSolver -> CCharDestGhost ->
 // CCharActionManager, the panels' CGUIButtons -> CControlEvents): selecting an operator, moving him, shooting, reloading, a grenade, healing,
-// looting.
+// looting, the knife.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -147,6 +147,28 @@ public class ActionTests
 		Engine.RunSeconds(0.5f);
 		Assert.Equal(2, CCharacterManager.GetActiveCharIdx());
 		Assert.Contains(Program.Show(), line => line.EndsWith(": NO AP LEFT"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// Derek walks up to the guard by the crates; next to him the enemy panel offers the knife, whose stab kills
+	[Fact]
+	public void NextToAnEnemyTheKnifeKills()
+	{
+		TestGame.Level();
+		Program.Command("key Alpha4");
+		Engine.RunSeconds(1.0f);
+		Vector3 spot = CCameraManager.GetStrategyCamera().GetCameraComponent().WorldToScreenPoint(new Vector3(6.0f, 0.0f, 2.0f));
+		string tap = string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0:0} {1:0}", spot.x, spot.y);
+		Program.Command(tap);
+		Program.Command(tap);
+		Engine.RunSeconds(4.0f);
+		Program.Command(TapOn("Terrorist3"));
+		Engine.RunSeconds(1.0f);
+		Assert.Contains(Program.Show(), line => line.StartsWith("  " + c_Panels + "EnemyPanel/ButtonKnife/InfoText: "));
+		Program.Command("click " + c_Panels + "EnemyPanel/ButtonKnife");
+		Engine.RunSeconds(6.0f);
+		Assert.Equal(ECharStates.DEAD, GameObject.Find("_Characters/Terrorist3").GetComponent<CCharacter>().GetCurrState());
+		Assert.Equal(0, CCharacterManager.GetCharForIdx(3).GetCharDataComponent().GetCurrAP());
 		Assert.Empty(Engine.Exceptions);
 	}
 }
