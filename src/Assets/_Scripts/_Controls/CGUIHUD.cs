@@ -166,7 +166,7 @@ public class CGUIHUD : MonoBehaviour
             return;
         }
         s_MissionTextVisible = show;
-        if (show || CGUIDatapad.GetIsActivatedAtLvlStart())
+        if (show || (CGUIDatapad.IsDatapadActive() && CGUIDatapad.GetIsActivatedAtLvlStart()))
         {
             if (!show)
             {
