@@ -9,9 +9,10 @@ public static class LevelPrefabs
 {
 	public static void Register()
 	{
-		// each model and the material of its body (CCharVisAdjust tells the terrorists' variants by it)
-		string[] models = { "Soldier_Anim", "NigerSoldier_Anim", "PKKsoldier", "Worker_Terrorist_Yellow_Set", "BossSet" };
-		string[] bodies = { "Ralvebex_Soldier", "Ralvebex_NigerSoldier", "Ralvebex_PKK", "Ralvebex_TeroristWorker_Yellow", "Ralvebex_Boss" };
+		// each model and the material of its body (CCharVisAdjust tells the terrorists' variants by it); the light
+		// soldier model is the cover silhouettes' (CCoverEnvSilhouette)
+		string[] models = { "Soldier_Anim", "Soldier_Anim_LOD", "NigerSoldier_Anim", "PKKsoldier", "Worker_Terrorist_Yellow_Set", "BossSet" };
+		string[] bodies = { "Ralvebex_Soldier", "Ralvebex_Soldier", "Ralvebex_NigerSoldier", "Ralvebex_PKK", "Ralvebex_TeroristWorker_Yellow", "Ralvebex_Boss" };
 		for (int i = 0; i < models.Length; ++i)
 		{
 			string name = models[i];

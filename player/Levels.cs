@@ -35,7 +35,9 @@ public static class Levels
 	{
 		Scenes.Go(null, "_GeneralManager").AddComponent<CLevelInit>();
 		Scenes.Go(null, "_CameraManager").AddComponent<CCameraManager>();
-		Scenes.Go(null, "_CharDestGhost").AddComponent<CCharDestGhost>();
+		GameObject ghost = Scenes.Go(null, "_CharDestGhost");
+		ghost.AddComponent<CCharDestGhost>();
+		ghost.AddComponent<CCoverEnvSilhouette>();
 		Scenes.Go(null, "_AI").AddComponent<CComputerBrain>();
 		GameObject input = Scenes.Go(null, "_Input");
 		input.AddComponent<CInput>();

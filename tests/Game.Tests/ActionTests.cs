@@ -36,6 +36,23 @@ public class ActionTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// a tap by a crate snaps the destination to its cover envelope (CCoverEnvSilhouette); the operator ends in cover
+	[Fact]
+	public void TwoTapsByACrateTakeCover()
+	{
+		TestGame.Level();
+		Vector3 spot = CCameraManager.GetStrategyCamera().GetCameraComponent().WorldToScreenPoint(new Vector3(4.0f, 0.0f, 2.3f));
+		string tap = string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0:0} {1:0}", spot.x, spot.y);
+		Program.Command(tap);
+		Engine.RunSeconds(0.5f);
+		Program.Command(tap);
+		Engine.RunSeconds(4.0f);
+		CCharacter ian = CCharacterManager.GetActiveChar();
+		Assert.NotNull(ian.GetMovementComponent().GetCurrCoverEnv());
+		Assert.Equal(1, ian.GetCharDataComponent().GetCurrAP());
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	const string c_Panels = "_GUICharInteractPanel/Camera/Anchor/";
 
 	// a tap on a visible enemy opens his panel with the chances to hit (CCombatMath); a basic shot costs one AP and one
