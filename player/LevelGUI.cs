@@ -2,65 +2,46 @@
 // the datapad, the characters' interaction panels, the equip screen. Only the widgets the scripts look up (the
 // _GUIHUD/..., _GUIDatapad/..., _GUIEquip/... paths) or bind through their inspector fields; buttons fire the game's
 // control events (CGUIButton) or send their message to the screen's script (UIButtonMessage).
-using System;
 using UnityEngine;
-using UnityEngine.StandIn;
 
 public static class LevelGUI
 {
 	public static void Register()
 	{
-		Register("Prefabs/GUI/GUIHUD", HUD);
-		Register("Prefabs/GUI/CGUIDatapad", Datapad);
-		Register("Prefabs/GUI/GUICharInteractPanels", CharInteractPanels);
-		Register("Prefabs/GUI/GUIEquipMenu", EquipMenu);
-		Register("Prefabs/GUI/GUIPOIs", POIs);
-		Register("Prefabs/GUI/GUIMapCharDot", () => { GameObject dot = Scenes.Add<TweenColor>(null, "GUIMapCharDot").gameObject; dot.AddComponent<CGUIDatapadCharDot>(); return dot; });
-		Register("Prefabs/GUI/GUIPOIEntry", POIEntry);
-		Register("Prefabs/GUI/GUIFloatNames", FloatNames);
-		Register("Prefabs/GUI/GUIInteractIconEntry", () =>
+		Prefabs.Register("Prefabs/GUI/GUIHUD", HUD);
+		Prefabs.Register("Prefabs/GUI/CGUIDatapad", Datapad);
+		Prefabs.Register("Prefabs/GUI/GUICharInteractPanels", CharInteractPanels);
+		Prefabs.Register("Prefabs/GUI/GUIEquipMenu", EquipMenu);
+		Prefabs.Register("Prefabs/GUI/GUIPOIs", POIs);
+		Prefabs.Register("Prefabs/GUI/GUIMapCharDot", () => { GameObject dot = Scenes.Add<TweenColor>(null, "GUIMapCharDot").gameObject; dot.AddComponent<CGUIDatapadCharDot>(); return dot; });
+		Prefabs.Register("Prefabs/GUI/GUIPOIEntry", POIEntry);
+		Prefabs.Register("Prefabs/GUI/GUIFloatNames", FloatNames);
+		Prefabs.Register("Prefabs/GUI/GUIInteractIconEntry", () =>
 		{
 			GameObject icon = Scenes.Add<CGUIInteractIcon>(null, "GUIInteractIconEntry").gameObject;
 			icon.AddComponent<BoxCollider>();
 			Scenes.Add<UISprite>(icon, "Icon");
 			return icon;
 		});
-		Register("Prefabs/GUI/GUIFlyOutText", () => { GameObject text = Scenes.Add<CGUIFlyOutText>(null, "GUIFlyOutText").gameObject; Scenes.Label(text, "Label", string.Empty); return text; });
-	}
-
-	static void Register(string resourcePath, Func<GameObject> build)
-	{
-		Engine.RegisterPrefab(resourcePath, () => { GameObject prefab = build(); Scenes.Serialized(); return prefab; });
+		Prefabs.Register("Prefabs/GUI/GUIFlyOutText", () => { GameObject text = Scenes.Add<CGUIFlyOutText>(null, "GUIFlyOutText").gameObject; Scenes.Label(text, "Label", string.Empty); return text; });
 	}
 
 	// a button that fires a control event (CGUIButton, with a collider as the HUD's buttons have), with a label
 	static CGUIButton Button(GameObject parent, string name, string text, string clickEvent, int eventIdx = 0)
 	{
-		GameObject go = Scenes.Go(parent, name);
-		go.AddComponent<UIButtonKeys>();
+		GameObject go = Scenes.Button(parent, name, text);
 		go.AddComponent<BoxCollider>();
 		CGUIButton button = go.AddComponent<CGUIButton>();
 		button.m_ClickEvent = clickEvent;
 		button.m_EventIdx = eventIdx;
-		if (text != null)
-		{
-			Scenes.Label(go, "Label", text);
-		}
 		return button;
 	}
 
 	// a button that sends its message to the screen's script
 	static GameObject Message(GameObject parent, string name, string text, GameObject target, string handler)
 	{
-		GameObject go = Scenes.Go(parent, name);
-		go.AddComponent<UIButtonKeys>();
-		UIButtonMessage message = go.AddComponent<UIButtonMessage>();
-		message.target = target;
-		message.functionName = handler;
-		if (text != null)
-		{
-			Scenes.Label(go, "Label", text);
-		}
+		GameObject go = Scenes.Button(parent, name, text);
+		Prefabs.Message(go, target, handler);
 		return go;
 	}
 

@@ -3,7 +3,6 @@
 // Art stays a blank placeholder.
 using System;
 using UnityEngine;
-using UnityEngine.StandIn;
 
 public static class LevelPrefabs
 {
@@ -17,37 +16,32 @@ public static class LevelPrefabs
 		{
 			string name = models[i];
 			string body = bodies[i];
-			Register("Prefabs/Characters/" + name, () => Model(name, body));
+			Prefabs.Register("Prefabs/Characters/" + name, () => Model(name, body));
 		}
-		Register("Prefabs/Characters/RagdollTemplate", Ragdoll);
-		Register("Prefabs/Characters/Soldier_shadow_fixed", () => Scenes.Add<Renderer>(null, "Soldier_shadow_fixed").gameObject);
-		Register("Prefabs/Characters/ActionCameras", ActionCameras);
-		Register("Prefabs/Characters/BodyTarget", () => Scenes.Add<CCharBodyTarget>(null, "BodyTarget").gameObject);
-		Register("Prefabs/Covering/CoverEnvelope", CoverEnvelope);
-		Register("Prefabs/Particles/Explosion", () => Scenes.Add<ParticleSystem>(null, "Explosion").gameObject);
-		Register("Prefabs/Props/GrenadeModel", () => { GameObject grenade = Scenes.Add<Renderer>(null, "GrenadeModel").gameObject; grenade.AddComponent<CGrenade>(); return grenade; });
+		Prefabs.Register("Prefabs/Characters/RagdollTemplate", Ragdoll);
+		Prefabs.Register("Prefabs/Characters/Soldier_shadow_fixed", () => Scenes.Add<Renderer>(null, "Soldier_shadow_fixed").gameObject);
+		Prefabs.Register("Prefabs/Characters/ActionCameras", ActionCameras);
+		Prefabs.Register("Prefabs/Characters/BodyTarget", () => Scenes.Add<CCharBodyTarget>(null, "BodyTarget").gameObject);
+		Prefabs.Register("Prefabs/Covering/CoverEnvelope", CoverEnvelope);
+		Prefabs.Register("Prefabs/Particles/Explosion", () => Scenes.Add<ParticleSystem>(null, "Explosion").gameObject);
+		Prefabs.Register("Prefabs/Props/GrenadeModel", () => { GameObject grenade = Scenes.Add<Renderer>(null, "GrenadeModel").gameObject; grenade.AddComponent<CGrenade>(); return grenade; });
 		foreach (string particles in new string[] { "HitBlood", "HitDust" })
 		{
 			string name = particles;
-			Register("Prefabs/Particles/" + name, () => Scenes.Add<ParticleEmitter>(null, name).gameObject);
+			Prefabs.Register("Prefabs/Particles/" + name, () => Scenes.Add<ParticleEmitter>(null, name).gameObject);
 		}
-		Register("Prefabs/Cameras/CameraStrategy_PC", StrategyCamera);
+		Prefabs.Register("Prefabs/Cameras/CameraStrategy_PC", StrategyCamera);
 		foreach (string map in new string[] { "MapCamera", "MapCamera_PC", "MapCameraEnh_PC" })
 		{
-			Register("Prefabs/LevelEssentials/" + map, MapCamera);
+			Prefabs.Register("Prefabs/LevelEssentials/" + map, MapCamera);
 		}
 		int[] magazines = { 7, 30, 8, 10, 100, 75, 10, 30, 30, 30 };
 		foreach (EWeaponList weapon in Enum.GetValues(typeof(EWeaponList)))
 		{
 			EWeaponList each = weapon;
-			Register(CWeaponList.GetWeaponResPath(weapon), () => Weapon(each, magazines[(int)each]));
+			Prefabs.Register(CWeaponList.GetWeaponResPath(weapon), () => Weapon(each, magazines[(int)each]));
 		}
 		LevelGUI.Register();
-	}
-
-	static void Register(string resourcePath, Func<GameObject> build)
-	{
-		Engine.RegisterPrefab(resourcePath, () => { GameObject prefab = build(); Scenes.Serialized(); return prefab; });
 	}
 
 	//--------------------------------------------------------------

@@ -14,7 +14,7 @@ public static class Prefabs
 		Register("Prefabs/VisualEffects/RadiusSpereGizmo", BuildRadiusGizmo);
 	}
 
-	static void Register(string resourcePath, System.Func<GameObject> build)
+	public static void Register(string resourcePath, System.Func<GameObject> build)
 	{
 		Engine.RegisterPrefab(resourcePath, () => { GameObject prefab = build(); Scenes.Serialized(); return prefab; });
 	}
@@ -96,7 +96,7 @@ public static class Prefabs
 		return content;
 	}
 
-	static void Message(GameObject button, GameObject target, string handler)
+	public static void Message(GameObject button, GameObject target, string handler)
 	{
 		UIButtonMessage message = button.AddComponent<UIButtonMessage>();
 		message.target = target;

@@ -15,6 +15,13 @@ public class ActionTests
 		return "tap " + line.Substring(line.IndexOf("tap ") + 4);
 	}
 
+	// the screen point where a spot of the ground shows
+	static string TapAt(Vector3 ground)
+	{
+		Vector3 spot = CCameraManager.GetStrategyCamera().GetCameraComponent().WorldToScreenPoint(ground);
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0:0} {1:0}", spot.x, spot.y);
+	}
+
 	// a tap on an operator selects him; a tap on the ground shows the way and its AP cost, a second tap there walks it
 	[Fact]
 	public void TapSelectsAnOperatorAndTwoTapsOnTheGroundMoveHim()
@@ -41,8 +48,7 @@ public class ActionTests
 	public void TwoTapsByACrateTakeCover()
 	{
 		TestGame.Level();
-		Vector3 spot = CCameraManager.GetStrategyCamera().GetCameraComponent().WorldToScreenPoint(new Vector3(4.0f, 0.0f, 2.3f));
-		string tap = string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0:0} {1:0}", spot.x, spot.y);
+		string tap = TapAt(new Vector3(4.0f, 0.0f, 2.3f));
 		Program.Command(tap);
 		Engine.RunSeconds(0.5f);
 		Program.Command(tap);
@@ -174,8 +180,7 @@ public class ActionTests
 		TestGame.Level();
 		Program.Command("key Alpha4");
 		Engine.RunSeconds(1.0f);
-		Vector3 spot = CCameraManager.GetStrategyCamera().GetCameraComponent().WorldToScreenPoint(new Vector3(6.0f, 0.0f, 2.0f));
-		string tap = string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0:0} {1:0}", spot.x, spot.y);
+		string tap = TapAt(new Vector3(6.0f, 0.0f, 2.0f));
 		Program.Command(tap);
 		Program.Command(tap);
 		Engine.RunSeconds(4.0f);
