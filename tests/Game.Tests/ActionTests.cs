@@ -61,6 +61,19 @@ public class ActionTests
 
 	const string c_Panels = "_GUICharInteractPanel/Camera/Anchor/";
 
+	// a tap on the operator selects him, a tap on the active one opens his panel; then its button
+	static void UseFromPanel(string operatorName, string button)
+	{
+		if (CCharacterManager.GetActiveChar().name != operatorName)
+		{
+			Program.Command(TapOn(operatorName));
+			Engine.RunSeconds(1.0f);
+		}
+		Program.Command(TapOn(operatorName));
+		Engine.RunSeconds(1.0f);
+		Program.Command("click " + c_Panels + "ActCharPanel/" + button);
+	}
+
 	// a tap on a visible enemy opens his panel with the chances to hit (CCombatMath); a basic shot costs one AP and one
 	// round and hurts him or misses; the active operator's panel reloads: the magazine is full again for one AP
 	[Fact]
@@ -191,6 +204,103 @@ public class ActionTests
 		Engine.RunSeconds(6.0f);
 		Assert.Equal(ECharStates.DEAD, GameObject.Find("_Characters/Terrorist3").GetComponent<CCharacter>().GetCurrState());
 		Assert.Equal(0, CCharacterManager.GetCharForIdx(3).GetCharDataComponent().GetCurrAP());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// Marco's flashbang shakes the guard within its blast and not the one beyond it (CAreaDamage); his smoke between
+	// Ian and that other guard lowers Ian's chance to hit him (CTools.IsSmokeBetweenChars, CCombatMath)
+	[Fact]
+	public void FlashbangShakesWhoIsInTheBlastAndSmokeLowersTheChanceToHit()
+	{
+		TestGame.Level(null, "1 FlashBang", "1 SmokeGrenade");
+		CCharacter ian = CCharacterManager.GetActiveChar();
+		CCharacter near = GameObject.Find("_Characters/Terrorist1").GetComponent<CCharacter>();
+		CCharacter beyond = GameObject.Find("_Characters/Terrorist2").GetComponent<CCharacter>();
+		float chance = CCombatMath.GetAbilityProb(EAbilities.BASIC_SHOT, ian, beyond);
+
+		UseFromPanel("Operator2", "ButtonFlashBang");
+		Engine.RunSeconds(1.0f);
+		Program.Command(TapAt(new Vector3(-1.0f, 0.0f, 9.0f)));
+		Engine.RunSeconds(6.0f);
+		Assert.True(near.GetStateManagerComponent().IsShaken());
+		Assert.False(beyond.GetStateManagerComponent().IsShaken());
+		Assert.Equal(100.0f, near.GetCharDataComponent().GetHP());
+
+		UseFromPanel("Operator2", "ButtonSmokeGrenade");
+		Engine.RunSeconds(1.0f);
+		Program.Command(TapAt(new Vector3(1.5f, 0.0f, 5.0f)));
+		Engine.RunSeconds(6.0f);
+		Assert.True(CCombatMath.GetAbilityProb(EAbilities.BASIC_SHOT, ian, beyond) < chance);
+		CCharInventory marco = CCharacterManager.GetCharForIdx(1).GetInventoryComponent();
+		Assert.Equal(0, marco.GetItemCount(CArmory.GetItemForName("FlashBang")) + marco.GetItemCount(CArmory.GetItemForName("SmokeGrenade")));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// Marco lays a remote mine and walks off; his next turn he sets it off: mine and explosives are gone, Ian who
+	// stayed beside it is hurt
+	[Fact]
+	public void ARemoteMineGoesOffWhenItsLayerDetonatesIt()
+	{
+		TestGame.Level(null, "1 RemoteCtrlExplosives");
+		UseFromPanel("Operator2", "ButtonRemoteMine");
+		Engine.RunSeconds(4.0f);
+		Assert.NotNull(GameObject.Find("RemoteMine"));
+		string away = TapAt(new Vector3(3.0f, 0.0f, -4.0f));
+		Program.Command(away);
+		Engine.RunSeconds(0.5f);
+		Program.Command(away);
+		Engine.RunSeconds(4.0f);
+		Program.Command("click _GUIHUD/GUICamera/Anchor/EndTurn/ButtonEndTurn");
+		TurnTests.WaitForPlayersTurn();
+		Engine.RunSeconds(3.0f);
+		CCharacter ian = CCharacterManager.GetCharForIdx(0);
+		float hp = ian.GetCharDataComponent().GetHP();
+
+		UseFromPanel("Operator2", "ButtonDetonate");
+		Engine.RunSeconds(3.0f);
+		Assert.Null(GameObject.Find("RemoteMine"));
+		Assert.True(ian.GetCharDataComponent().GetHP() < hp);   // beside the mine
+		Assert.Equal(100.0f, CCharacterManager.GetCharForIdx(1).GetCharDataComponent().GetHP());
+		Assert.Equal(0, CCharacterManager.GetCharForIdx(1).GetInventoryComponent().GetItemCount(CArmory.GetItemForName("RemoteCtrlExplosives")));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// an operator shot down is incapacitated; Marco's morphine gets him back on his feet
+	[Fact]
+	public void MorphineRevivesAnIncapacitatedOperator()
+	{
+		TestGame.Level(null, "1 Morphine");
+		CCharacter ian = CCharacterManager.GetActiveChar();
+		ian.Hit(300, null, Vector3.forward);
+		Engine.RunSeconds(2.0f);
+		Assert.Equal(ECharStates.INCAPACITATED, ian.GetCurrState());
+
+		UseFromPanel("Operator2", "ButtonRevive");
+		Engine.RunSeconds(12.0f);
+		Assert.Equal(ECharStates.IDLE, ian.GetCurrState());
+		Assert.True(ian.GetCharDataComponent().GetHP() > 0.0f);
+		Assert.Equal(0, CCharacterManager.GetCharForIdx(1).GetInventoryComponent().GetItemCount(CArmory.GetItemForName("Morphine")));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// the silencer goes on and off Ian's rifle for no AP; extra cover costs one
+	[Fact]
+	public void SilencerOnAndOffThenExtraCover()
+	{
+		TestGame.Level();
+		CCharacter ian = CCharacterManager.GetActiveChar();
+		UseFromPanel("Operator1", "ButtonSilencerOn");
+		Engine.RunSeconds(3.0f);
+		Assert.True(ian.GetWeaponManagerComponent().HasSilencerAttached());
+		UseFromPanel("Operator1", "ButtonSilencerOff");
+		Engine.RunSeconds(3.0f);
+		Assert.False(ian.GetWeaponManagerComponent().HasSilencerAttached());
+		Assert.Equal(2, ian.GetCharDataComponent().GetCurrAP());
+
+		UseFromPanel("Operator1", "ButtonCover");
+		Engine.RunSeconds(3.0f);
+		Assert.Equal(ESpecialStates.EXTRA_COVER, ian.GetStateManagerComponent().GetCurrentSpecialState());
+		Assert.Equal(1, ian.GetCharDataComponent().GetCurrAP());
 		Assert.Empty(Engine.Exceptions);
 	}
 }

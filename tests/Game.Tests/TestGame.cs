@@ -71,10 +71,17 @@ static class TestGame
 
 	public const string c_Level = "Scene_2_4";
 	public const string c_Menu = "UI Root (2D)/Camera/Anchor/";
+	const string c_Equip = "_GUIEquip/2D Camera/Panel/";
 
-	public static string Level(string dataPath = null)
+	// items to equip ("2 Morphine": on the third operator, operators in order) are bought first, then equipped on the
+	// equip screen
+	public static string Level(string dataPath = null, params string[] equip)
 	{
 		dataPath = MainMenu(dataPath);
+		foreach (string order in equip)
+		{
+			CArmory.AddArmoryBoughtItem(CArmory.GetItemForName(order.Substring(2)), 1);
+		}
 		CLevelUnlocking.SetCampaignUnlockState(2, true);
 		CLevelUnlocking.SetLevelUnlockState(2, 4, true);
 		Program.Command("click " + c_Menu + "PanelMainMenu/ButtonPlay");
@@ -89,9 +96,35 @@ static class TestGame
 		Engine.RunSeconds(1.0f);
 		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonExit");
 		Engine.RunSeconds(1.0f);
-		Program.Command("click _GUIEquip/2D Camera/Panel/Panel2/ButtonExit");
+		int shown = 0;
+		foreach (string order in equip)
+		{
+			for (; shown < order[0] - '0'; ++shown)
+			{
+				Program.Command("click " + c_Equip + "Panel2/ButtonNextChar");
+			}
+			Equip(CText.GetText(CArmory.GetItemForName(order.Substring(2)).m_ItemName));
+		}
+		Program.Command("click " + c_Equip + "Panel2/ButtonExit");
 		WaitForControls();
 		return dataPath;
+	}
+
+	// the pool slot that shows the item, under one of the filters, then EQUIP
+	static void Equip(string itemName)
+	{
+		for (int filter = 0; filter < 4; ++filter)
+		{
+			string slot = Program.Show().Find(line => line.StartsWith("  " + c_Equip + "AnchorBottom/Panel/PoolSlot") && line.EndsWith("/ItemName: " + itemName));
+			if (slot != null)
+			{
+				Program.Command("click " + slot.Substring(2, slot.IndexOf("/ItemName") - 2));
+				Program.Command("click " + c_Equip + "Panel3/ButtonEquip");
+				Engine.RunSeconds(0.5f);   // a button takes no second click within half a second (CGUIButton)
+				return;
+			}
+			Program.Command("click " + c_Equip + "AnchorBottom/Panel/ButtonFilter");
+		}
 	}
 
 	// until the level gives the player the controls and its opening dialog (none in a restored game) is over

@@ -1,5 +1,5 @@
 // Turns (CTurnManager, put on _GeneralManager and switched on by CLevelInit, with CCharacterManager and CComputerBrain):
-// the HUD's END TURN button hands the turn to the enemy, whose turn hands it back.
+// the HUD's END TURN button hands the turn to the enemy (operators with AP left watch over it), whose turn hands it back.
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -8,7 +8,7 @@ public class TurnTests
 {
 	const string c_EndTurn = "_GUIHUD/GUICamera/Anchor/EndTurn/ButtonEndTurn";
 
-	static void WaitForPlayersTurn()
+	internal static void WaitForPlayersTurn()
 	{
 		for (int i = 0; i < 1800 && CTurnManager.GetCurrState() != ETurnState.WAITING_FOR_PLR_ACTION; ++i)
 		{
@@ -26,6 +26,7 @@ public class TurnTests
 
 		UICamera.Click(GameObject.Find(c_EndTurn));
 		Assert.Equal(ETurnState.ENM_ACTION_UNDERWAY, CTurnManager.GetCurrState());
+		Assert.Equal(ESpecialStates.OVERWATCH, CCharacterManager.GetCharForIdx(0).GetStateManagerComponent().GetCurrentSpecialState());   // AP left
 		Assert.Null(GameObject.Find(c_EndTurn));
 		Assert.NotNull(GameObject.Find("_GUIHUD/GUICamera/Anchor/EnemyTurnIndicator"));
 

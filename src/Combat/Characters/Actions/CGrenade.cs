@@ -5,6 +5,8 @@ using System.Collections;
 public class CGrenade : MonoBehaviour
 {
     private const float c_BaseMaxThrowDistance = 12.0f;
+    private const float c_SmokeRadius = 3.0f;
+    private const float c_SmokeLifeTime = 60.0f;
 
     private GameObject m_TrailGO = null;
     private Vector3 m_StartPos;
@@ -73,6 +75,17 @@ public class CGrenade : MonoBehaviour
 
             CAreaDamage.SimulateExplosion(pos, m_GrenadeType == 0 ? CAreaDamage.EExplosionType.FRAG_GRENADE : CAreaDamage.EExplosionType.FLASHBANG);
             CCharacterManager.NotifyCharactersAboutExplosion(ECharType.TERRORIST, pos);
+        }
+        else
+        {
+            // the smoke cloud: a shot through it has less chance to hit (CTools.IsSmokeBetweenChars, CCombatMath)
+            GameObject smoke = new GameObject("SmokeZone");
+            smoke.transform.position = pos;
+            SphereCollider cloud = smoke.AddComponent<SphereCollider>();
+            cloud.isTrigger = true;
+            cloud.radius = c_SmokeRadius;
+            smoke.AddComponent<CPhysicalLayers>().m_SmokeZone = true;
+            Destroy(smoke, c_SmokeLifeTime);
         }
 
         if (m_TrailGO)
