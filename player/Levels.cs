@@ -149,7 +149,7 @@ public static class Levels
 		return objective;
 	}
 
-	// a trigger zone that operators set off: a cube scaled to the zone, its trigger box and (unseen) renderer
+	// a trigger zone that operators set off: a cube scaled to the zone, its trigger box, (unseen) renderer and kinematic body
 	static CTriggerZone Zone(GameObject gameplay, string name, Vector3 center, Vector3 size)
 	{
 		BoxCollider box = Scenes.Add<BoxCollider>(gameplay, name);
@@ -157,6 +157,7 @@ public static class Levels
 		box.transform.localScale = size;
 		box.isTrigger = true;
 		box.gameObject.AddComponent<Renderer>();
+		box.gameObject.AddComponent<Rigidbody>().isKinematic = true;   // so that the characters' colliders set it off
 		CTriggerZone zone = box.gameObject.AddComponent<CTriggerZone>();
 		zone.m_InitedBy = ETriggerStarterType.OPERATOR;
 		return zone;
@@ -172,13 +173,16 @@ public static class Levels
 		return dialog;
 	}
 
-	// the way out: the mission's exit zone, marked on the datapad's map
+	// the way out: the mission's exit zone, marked on the datapad's map; all operators in it, with no enemy up within
+	// 10 m (else the zone says so and waits), complete its objective and win the mission
 	static CTriggerZone ExitZone(GameObject gameplay, Vector3 center, string objective)
 	{
 		CTriggerZone zone = Zone(gameplay, "[zone trig] Move to Exit Zone", center, new Vector3(4.0f, 2.0f, 4.0f));
 		zone.m_InitedBy = ETriggerStarterType.ALL_OPERATORS;
-		zone.m_RunEventsOnInit = new EGameEvent[] { EGameEvent.OBJECTIVE_COMPLETED };
-		zone.m_RunEventsOnInitPar = new string[] { objective };
+		zone.ActivatesWithNoActiveEnemies = true;
+		zone.m_RunEventsOnInit = new EGameEvent[] { EGameEvent.OBJECTIVE_COMPLETED, EGameEvent.CONTROL_EVENT };
+		zone.m_RunEventsOnInitPar = new string[] { objective, "EndZoneReached" };
+		Dialog(gameplay, "DlgNeedToKillEnemies", false, "DLG_NEED_TO_KILL_ENEMIES");
 		zone.m_CreatePOI = true;
 		zone.m_POIText = "POI_EXIT_ZONE";
 		Scenes.Go(zone.gameObject, "Target_Particle");
@@ -245,6 +249,11 @@ public static class Levels
 		box.size = new Vector3(0.6f, 0.6f, 0.6f);
 		box.gameObject.AddComponent<Renderer>();
 		box.gameObject.AddComponent<CLootBox>();
-		ExitZone(gameplay, new Vector3(0.0f, 1.0f, -12.0f), "Obj_NoDealExit");
+		// the guards down (no enemy up: CEnemyRemovedEvent), the first objective is done; the exit lies past their yard
+		CEnemyRemovedEvent guardsDown = Scenes.Add<CEnemyRemovedEvent>(gameplay, "[kill trig] Guards");
+		guardsDown.m_IsActive = true;
+		guardsDown.m_RunEventsOnInit = new EGameEvent[] { EGameEvent.OBJECTIVE_COMPLETED };
+		guardsDown.m_RunEventsOnInitPar = new string[] { "Obj_NoDealEliminate" };
+		ExitZone(gameplay, new Vector3(0.0f, 1.0f, 14.0f), "Obj_NoDealExit");
 	}
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-// Runs the scripted game events (objectives, dialogs, waking characters, XP spots). Lives on _GeneralManager.
+// Runs the scripted game events (objectives, dialogs, waking characters, XP spots, the level's control events). Lives on _GeneralManager.
 public class CGameEvents : MonoBehaviour
 {
 	// marks a dialog that runs no game event (CIngameDialog.m_GameEventToRun)
@@ -83,6 +83,10 @@ public class CGameEvents : MonoBehaviour
 				{
 					go.SetActive(true);
 				}
+				break;
+
+			case EGameEvent.CONTROL_EVENT:
+				CControlEvents.ProcessControlEvents(parameter, -1, false);
 				break;
 		}
 	}

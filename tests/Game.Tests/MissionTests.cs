@@ -1,0 +1,76 @@
+// The mission's scripting and its end in Scene_2_4: the kill trigger (CEnemyRemovedEvent) completes the first objective
+// once no guard is up; the exit zone (CTriggerZone, all operators, no enemy up nearby) completes the second and fires
+// the level's EndZoneReached (CGameEvents -> CControlEvents -> CMissionState): the end panel, rewards, the save cleared.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class MissionTests
+{
+	const string c_EndPanel = "_GUIHUD/GUICamera/Anchor/Panel HUD/Anchor Middle/MissionEndTextPanel/";
+
+	static CMissionObjective Objective(string name)
+	{
+		return GameObject.Find("_Gameplay/" + name).GetComponent<CMissionObjective>();
+	}
+
+	// the squad steps into the exit zone (past the guards' yard)
+	static void IntoTheExitZone()
+	{
+		for (int i = 0; i < 4; ++i)
+		{
+			CCharacterManager.GetCharForIdx(i).transform.position = new Vector3(-1.0f + 0.7f * i, 0.0f, 14.0f);
+		}
+		Engine.RunSeconds(1.0f);
+	}
+
+	// in the exit zone while the guards are up the squad is told to take them out first; once they are down (shot by Ian)
+	// the objectives are done and the mission is won: the sitrep, XP and credits gained and kept, no saved game to continue
+	[Fact]
+	public void TheExitZoneWaitsForTheGuardsThenWinsTheMission()
+	{
+		string dataPath = TestGame.Level();
+		IntoTheExitZone();
+		Assert.Contains(Program.Show(), line => line.EndsWith(": Not clear yet. We take out the enemies first."));
+		Assert.Equal(EMissionDoneResult.NOT_DONE, CLevelInit.GetMissionDoneState());
+		TestGame.WaitForControls(false);
+
+		int credits = CCredits.GetCurrent();
+		GameObject ian = CCharacterManager.GetCharForIdx(0).gameObject;
+		for (int i = 1; i <= 3; ++i)
+		{
+			GameObject.Find("_Characters/Terrorist" + i).GetComponent<CCharacter>().Hit(300, ian, Vector3.forward, false, EHitDamageType.SHOT);
+		}
+		Engine.RunSeconds(3.0f);
+		Assert.Equal(CMissionObjective.EMissionObjectiveState.COMPLETED, Objective("Obj_NoDealEliminate").GetObjectiveState());
+		Assert.Equal(CMissionObjective.EMissionObjectiveState.COMPLETED, Objective("Obj_NoDealExit").GetObjectiveState());
+		Assert.Equal(EMissionDoneResult.WON_OPERATORS_REACHED_EXIT_ZONE, CLevelInit.GetMissionDoneState());
+		string sitrep = Program.Show().Find(line => line.StartsWith("  " + c_EndPanel + "Label: "));
+		Assert.Contains("STATUS: MISSION ACCOMPLISHED", sitrep);
+		Assert.Contains("Enemies killed: 3", sitrep);
+		Assert.True(CCredits.GetCurrent() > credits);
+		credits = CCredits.GetCurrent();
+
+		Program.Command("click " + c_EndPanel + "ButtonMainMenu");
+		TestGame.MainMenu(dataPath);
+		Assert.Equal(credits, CCredits.GetCurrent());
+		Assert.Null(GameObject.Find(TestGame.c_Menu + "PanelMainMenu/ButtonContinue"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// all operators down: the mission is lost
+	[Fact]
+	public void AllOperatorsDownLoseTheMission()
+	{
+		TestGame.Level();
+		for (int i = 0; i < 4; ++i)
+		{
+			CCharacterManager.GetCharForIdx(i).Hit(300, null, Vector3.forward);
+		}
+		Engine.RunSeconds(3.0f);
+		Assert.Equal(EMissionDoneResult.FAIL_ALL_OPERATORS_INCAPACITATED, CLevelInit.GetMissionDoneState());
+		Assert.Contains(Program.Show(), line => line.StartsWith("  " + c_EndPanel + "Label: ") && line.Contains("MISSION FAILED"));
+		Assert.Empty(Engine.Exceptions);
+	}
+}
