@@ -183,6 +183,7 @@ public static class LevelGUI
 		Scenes.Add<CGUIGameInfo>(anchor, "GameInfo").m_GameInfoPanel = Scenes.Go(anchor.transform.Find("GameInfo").gameObject, "Panel");
 		CGUITutorialHints tutorial = Scenes.Add<CGUITutorialHints>(anchor, "TutorialHints");
 		tutorial.m_TutorialPanel = Scenes.Go(tutorial.gameObject, "Panel");
+		tutorial.m_TutorialPanel.AddComponent<Animation>();   // TutHintEnter, TutHintLeave
 		Button(tutorial.m_TutorialPanel, "ButtonHint", null, "TutorialHintPressed");
 		tutorial.m_GamepadButton = Scenes.Add<UISprite>(tutorial.m_TutorialPanel, "GamepadButton");
 		tutorial.m_TapHint = Scenes.Label(tutorial.m_TutorialPanel, "TapHint", string.Empty);

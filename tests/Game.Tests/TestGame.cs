@@ -128,9 +128,9 @@ static class TestGame
 	}
 
 	// until the level gives the player the controls and its opening dialog (none in a restored game) is over
-	public static void WaitForControls(bool openingDialog = true)
+	public static void WaitForControls(bool openingDialog = true, string level = c_Level)
 	{
-		for (int i = 0; i < 900 && (Application.loadedLevelName != c_Level || CLevelInit.GetTimePlayerGotControls() == 0.0f); ++i)
+		for (int i = 0; i < 900 && (Application.loadedLevelName != level || CLevelInit.GetTimePlayerGotControls() == 0.0f); ++i)
 		{
 			Engine.Frame();
 		}
@@ -142,7 +142,7 @@ static class TestGame
 		{
 			Engine.Frame();
 		}
-		Assert.Equal(c_Level, Application.loadedLevelName);
+		Assert.Equal(level, Application.loadedLevelName);
 		Assert.False(CGUICharIngameTalk.IsActive());
 		Engine.RunSeconds(2.5f);
 	}
