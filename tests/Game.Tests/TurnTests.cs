@@ -56,4 +56,36 @@ public class TurnTests
 		WaitForPlayersTurn();
 		Assert.Equal(2, CTurnManager.GetCurrentTurn());
 	}
+
+	// Space ends the turn as the button does (CInput); Escape opens the datapad, which stops the time: CONTINUE lets it
+	// run, RESTART starts the level again from its briefing
+	[Fact]
+	public void SpaceEndsTheTurnEscapePausesAndRestartStartsOver()
+	{
+		TestGame.Level();
+		Program.Command("key Space");
+		Assert.Equal(ETurnState.ENM_ACTION_UNDERWAY, CTurnManager.GetCurrState());
+		WaitForPlayersTurn();
+		Engine.RunSeconds(3.0f);
+		Assert.Equal(2, CTurnManager.GetCurrentTurn());
+
+		Program.Command("key Escape");
+		Engine.RunSeconds(1.0f);
+		Assert.True(CGUIDatapad.IsDatapadActive());
+		Assert.Equal(0.0f, Time.timeScale);
+		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonExit");
+		Engine.RunSeconds(1.0f);
+		Assert.Equal(1.0f, Time.timeScale);
+
+		Program.Command("key Escape");
+		Engine.RunSeconds(1.0f);
+		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonRestart");
+		for (int i = 0; i < 600 && !(Application.loadedLevelName == TestGame.c_Level && CGUIDatapad.IsDatapadActive()); ++i)
+		{
+			Engine.Frame();
+		}
+		Assert.True(CGUIDatapad.GetIsActivatedAtLvlStart());
+		Assert.Equal(1, CTurnManager.GetCurrentTurn());
+		Assert.Empty(Engine.Exceptions);
+	}
 }
