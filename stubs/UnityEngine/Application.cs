@@ -62,7 +62,7 @@ namespace UnityEngine
         }
 
         public static void CancelQuit() { s_QuitCancelled = true; }
-        public static void OpenURL(string url) { }
+        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url + " (no browser here)"); }
         public static void CaptureScreenshot(string filename) { }
     }
 

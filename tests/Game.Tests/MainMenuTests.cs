@@ -35,4 +35,25 @@ public class MainMenuTests
 		Assert.DoesNotContain(campaigns, line => line.Contains("PanelMainMenu") || line.Contains("TEXT NOT FOUND") || line.Contains("@"));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// the demo: BUY FULL GAME opens the store page (the stand-in writes its address); EXIT shows the demo panel, whose
+	// count down ends the game
+	[Fact]
+	public void TheDemoSendsToTheStoreAndItsExitCountsDownToTheEnd()
+	{
+		TestGame.MainMenu();
+		System.IO.TextWriter console = System.Console.Out;
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		System.Console.SetOut(log);
+		Program.Command("click UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonBuy");
+		System.Console.SetOut(console);
+		Assert.Contains("Application.OpenURL: http://store.steampowered.com/", log.ToString());
+
+		Program.Command("click UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonExit");
+		Engine.RunSeconds(1.0f);
+		Assert.Contains(Program.Show(), line => line.StartsWith("  UI Root (2D)/Camera/Anchor/PanelDemo/Counter: "));
+		Assert.False(Engine.QuitRequested);
+		Engine.RunSeconds(12.0f);
+		Assert.True(Engine.QuitRequested);
+	}
 }
