@@ -212,12 +212,25 @@ public static class Levels
 		Objective(gameplay, "Obj_Reload", false, tutorial);
 		Objective(gameplay, "Obj_TerminateEnemies", false, tutorial);
 		Objective(gameplay, "Obj_HealMarco", false, tutorial);
-		Dialog(gameplay, "Dlg_Tut1", true, "DLG_TUT_1_1", "DLG_TUT_1_2");
+		Dialog(gameplay, "Dlg_Tut1", false, "DLG_TUT_1_1", "DLG_TUT_1_2");   // CTutorialFlow plays it
 		Dialog(gameplay, "Dlg_Tut3", false, "DLG_TUT_3_1");
 		Dialog(gameplay, "Dlg_Tut4", false, "DLG_TUT_4_1");
 		Dialog(gameplay, "Dlg_Tut6", false, "DLG_TUT_6_1");
 
 		Objective(gameplay, "Obj_GatherXP", true, CTransLevelData.ELevelMode.EXP_ZONES);
+		// the XP training: two enemies that CLevelInit spawns, two XP spots, each shows its marker once taken
+		for (int i = 0; i < 2; ++i)
+		{
+			CCharacter enemy = Character(ECharType.TERRORIST, EWeaponList.WEAP_AK74, new Vector3(-6.0f + 12.0f * i, 0.0f, 18.0f));
+			enemy.m_StartInSleepMode = true;
+			enemy.m_SpawnGroupName = "GatherXPSpawnGrp";
+			CTriggerZone spot = Zone(gameplay, "[zone trig] XP Spot" + (i + 1), new Vector3(3.0f - 9.0f * i, 1.0f, 4.0f), new Vector3(2.0f, 2.0f, 2.0f));
+			spot.m_ActiveInLevelmode = CTransLevelData.ELevelMode.EXP_ZONES;
+			spot.m_RunEventsOnInit = new EGameEvent[] { EGameEvent.ACTIVATE_XP_GAIN_SPOT };
+			spot.m_RunEventsOnInitPar = new string[] { "25" };
+			spot.m_ValueStorage = Scenes.Go(gameplay, "XP Spot" + (i + 1) + " Taken");
+			spot.m_ValueStorage.SetActive(false);
+		}
 		Objective(gameplay, "Obj_BootCampExit", true, CTransLevelData.ELevelMode.EXP_ZONES);
 		ExitZone(gameplay, new Vector3(0.0f, 1.0f, -12.0f), "Obj_BootCampExit").m_ActiveInLevelmode = CTransLevelData.ELevelMode.EXP_ZONES;
 	}

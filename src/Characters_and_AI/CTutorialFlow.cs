@@ -1,11 +1,13 @@
 using UnityEngine;
 
 // The basic tutorial's own scripting (on _Gameplay of the boot camp level), for the steps that no action of the squad
-// takes (those move CTutorial's stage themselves): once the opening dialog is over its hint (stage 1), once the hint
-// is read the cover step (stage 2); with Terrorist3 down (stage 5) and Marco hit, his heal; with no enemy up and no heal
-// pending, the tutorial is won and opens Operation No Deal (the full game also Operation Tempest) and mission 2.
+// takes (those move CTutorial's stage themselves): the opening dialog (stage 1), once it is over the hint, once the
+// hint is read the cover step (stage 2); with Terrorist3 down (stage 5) and Marco hit, his heal; with no enemy up and
+// no heal pending, the tutorial is won and opens Operation No Deal (the full game also Operation Tempest) and mission 2.
 public class CTutorialFlow : MonoBehaviour
 {
+	private bool m_HintShown = false;
+
 	void Update()
 	{
 		if (!CTutorial.IsActive() || CLevelInit.GetTimePlayerGotControls() == 0.0f || CGUICharIngameTalk.IsActive() ||
@@ -17,8 +19,13 @@ public class CTutorialFlow : MonoBehaviour
 		int stage = CTutorial.GetCurrTutorialStage();
 		if (stage == 0)
 		{
-			CGUITutorialHints.ShowTutorialHint("TUT_HINT_COVER", 2);
+			CGUICharIngameTalk.PlayDialog("Dlg_Tut1");
 			CTutorial.NextTutorialStep();
+		}
+		else if (stage == 1 && !m_HintShown)
+		{
+			CGUITutorialHints.ShowTutorialHint("TUT_HINT_COVER", 2);
+			m_HintShown = true;
 		}
 		else if (stage == 1 && !CGUITutorialHints.IsVisible())
 		{

@@ -69,4 +69,57 @@ public class TutorialTests
 		Assert.True(CLevelUnlocking.GetLevelUnlockState(0, 2));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// Boot Camp, mission 2 (EXP_ZONES): CLevelInit spawns the XP training's enemies; an XP spot gives its XP, kept for
+	// the team screen, which spends it; the way out ends the training won (XP gathered)
+	[Fact]
+	public void TheXPTrainingsSpotGivesXPThatTheTeamScreenShows()
+	{
+		string dataPath = TestGame.MainMenu();
+		CLevelUnlocking.SetLevelUnlockState(0, 2, true);
+		foreach (string button in new string[] { "PanelMainMenu/ButtonPlay", "PanelCampaingSelect/ButtonBootCamp", "PanelMissionPanel/ButtonMission2" })
+		{
+			Program.Command("click " + TestGame.c_Menu + button);
+			Engine.RunSeconds(1.0f);
+		}
+		for (int i = 0; i < 600 && !(Application.loadedLevelName == "Scene_0_0" && CGUIDatapad.IsDatapadActive()); ++i)
+		{
+			Engine.Frame();
+		}
+		Engine.RunSeconds(1.0f);
+		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonExit");
+		Engine.RunSeconds(1.0f);
+		Program.Command("click _GUIEquip/2D Camera/Panel/Panel2/ButtonExit");
+		TestGame.WaitForControls(false, "Scene_0_0");
+		Assert.False(CTutorial.IsActive());
+		Assert.NotEqual(ECharStates.SLEEPING, GameObject.Find("_Characters/Terrorist4").GetComponent<CCharacter>().GetCurrState());
+
+		int xp = CExperiencePoints.GetCurrent();
+		Vector3 spot = CCameraManager.GetStrategyCamera().GetCameraComponent().WorldToScreenPoint(new Vector3(3.0f, 0.0f, 3.5f));
+		string tap = string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0:0} {1:0}", spot.x, spot.y);
+		Program.Command(tap);
+		Engine.RunSeconds(0.5f);
+		Program.Command(tap);
+		Engine.RunSeconds(5.0f);
+		Assert.Equal(xp + 25, CExperiencePoints.GetCurrent());
+		Assert.NotNull(GameObject.Find("_Gameplay/XP Spot1 Taken"));
+
+		for (int i = 0; i < 4; ++i)
+		{
+			CCharacterManager.GetOperatorForIdx(i).transform.position = new Vector3(-1.0f + 0.7f * i, 0.0f, -12.0f);
+		}
+		Engine.RunSeconds(3.0f);
+		Assert.Contains(Program.Show(), line => line.Contains("STATUS: MISSION ACCOMPLISHED") && line.Contains("XP gained: 25"));
+		Program.Command("click _GUIHUD/GUICamera/Anchor/Panel HUD/Anchor Middle/MissionEndTextPanel/ButtonMainMenu");
+		TestGame.MainMenu(dataPath);
+		Program.Command("click " + TestGame.c_Menu + "PanelMainMenu/ButtonTeam");
+		Engine.RunSeconds(1.0f);
+		Program.Command("click " + TestGame.c_Menu + "PanelTeam/SkillsPanel/ButtonSkillExplosives");
+		Engine.RunSeconds(1.0f);
+		xp = CExperiencePoints.GetCurrent();
+		Assert.Contains(Program.Show(), line => line.StartsWith("  " + TestGame.c_Menu + "PanelTeam/SkillDetailWindow/RaiseInfo: ") && line.EndsWith("(you have " + xp + " XP)"));
+		Program.Command("click " + TestGame.c_Menu + "PanelTeam/SkillDetailWindow/ButtonRaise");
+		Assert.True(CExperiencePoints.GetCurrent() < xp);
+		Assert.Empty(Engine.Exceptions);
+	}
 }

@@ -75,7 +75,14 @@ public class CGameEvents : MonoBehaviour
 				break;
 
 			case EGameEvent.ACTIVATE_XP_GAIN_SPOT:
-				if (go == null && !string.IsNullOrEmpty(parameter))
+				// a number as the parameter is the XP that the spot gives (CTriggerZone: the spot is its m_ValueStorage)
+				int xp;
+				if (int.TryParse(parameter, out xp))
+				{
+					CExperiencePoints.AddTempLevelXP(xp);
+					CExperiencePoints.Add(xp);
+				}
+				else if (go == null && !string.IsNullOrEmpty(parameter))
 				{
 					go = GameObject.Find(parameter);
 				}
