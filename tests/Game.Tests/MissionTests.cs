@@ -73,4 +73,26 @@ public class MissionTests
 		Assert.Contains(Program.Show(), line => line.StartsWith("  " + c_EndPanel + "Label: ") && line.Contains("MISSION FAILED"));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// the level's opening dialog shows its lines with the speaker, and any key moves it on
+	[Fact]
+	public void TheOpeningDialogShowsTheSpeakerAndAnyKeyMovesItOn()
+	{
+		TestGame.StartMission(null, new string[0]);
+		for (int i = 0; i < 150 && !CGUICharIngameTalk.IsActive(); ++i)
+		{
+			Engine.Frame();
+		}
+		Engine.RunSeconds(0.5f);
+		const string c_Talk = "  _GUIHUD/GUICamera/Anchor/CharIngameTalk/";
+		Assert.Contains(c_Talk + "CharName: MARCO", Program.Show());
+		Assert.Contains(c_Talk + "Text: The deal is off. Clear the compound and get out.", Program.Show());
+		Program.Command("key Return");
+		Engine.RunSeconds(0.5f);
+		Assert.Contains(c_Talk + "CharName: IAN", Program.Show());
+		Program.Command("key Return");
+		Engine.RunSeconds(1.0f);
+		Assert.False(CGUICharIngameTalk.IsActive());
+		Assert.Empty(Engine.Exceptions);
+	}
 }

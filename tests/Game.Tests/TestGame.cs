@@ -77,6 +77,14 @@ static class TestGame
 	// equip screen
 	public static string Level(string dataPath = null, params string[] equip)
 	{
+		dataPath = StartMission(dataPath, equip);
+		WaitForControls();
+		return dataPath;
+	}
+
+	// the same up to START MISSION's click
+	public static string StartMission(string dataPath, string[] equip)
+	{
 		dataPath = MainMenu(dataPath);
 		foreach (string order in equip)
 		{
@@ -106,7 +114,6 @@ static class TestGame
 			Equip(CText.GetText(CArmory.GetItemForName(order.Substring(2)).m_ItemName));
 		}
 		Program.Command("click " + c_Equip + "Panel2/ButtonExit");
-		WaitForControls();
 		return dataPath;
 	}
 
