@@ -46,11 +46,20 @@ public static class Prefabs
 	{
 		GameObject jukebox = Scenes.Go(null, "Jukebox");
 		CMusic music = jukebox.AddComponent<CMusic>();
-		music.m_AmbientTracks = new List<GameObject> { Scenes.Add<AudioSource>(jukebox, "Ambient1").gameObject, Scenes.Add<AudioSource>(jukebox, "Ambient2").gameObject };
-		music.m_ActionTracks = new List<GameObject> { Scenes.Add<AudioSource>(jukebox, "Action1").gameObject, Scenes.Add<AudioSource>(jukebox, "Action2").gameObject };
-		music.m_MissionFailedTrack = Scenes.Add<AudioSource>(jukebox, "MissionFailed").gameObject;
-		music.m_MissionSuccessTrack = Scenes.Add<AudioSource>(jukebox, "MissionSuccess").gameObject;
+		music.m_AmbientTracks = new List<GameObject> { Track(jukebox, "Ambient1"), Track(jukebox, "Ambient2") };
+		music.m_ActionTracks = new List<GameObject> { Track(jukebox, "Action1"), Track(jukebox, "Action2") };
+		music.m_MissionFailedTrack = Track(jukebox, "MissionFailed");
+		music.m_MissionSuccessTrack = Track(jukebox, "MissionSuccess");
 		return jukebox;
+	}
+
+	// a track: its audio source with a blank placeholder clip of a track's length
+	static GameObject Track(GameObject jukebox, string name)
+	{
+		AudioSource track = Scenes.Add<AudioSource>(jukebox, name);
+		track.clip = new AudioClip();
+		track.clip.length = 120.0f;
+		return track.gameObject;
 	}
 
 	//--------------------------------------------------------------

@@ -26,7 +26,8 @@ public class MissionTests
 	}
 
 	// in the exit zone while the guards are up the squad is told to take them out first; once they are down (shot by Ian)
-	// the objectives are done and the mission is won: the sitrep, XP and credits gained and kept, no saved game to continue
+	// the objectives are done and the mission is won: the sitrep, XP and credits gained and kept, the success music, no
+	// saved game to continue
 	[Fact]
 	public void TheExitZoneWaitsForTheGuardsThenWinsTheMission()
 	{
@@ -50,6 +51,7 @@ public class MissionTests
 		Assert.Contains("STATUS: MISSION ACCOMPLISHED", sitrep);
 		Assert.Contains("Enemies killed: 3", sitrep);
 		Assert.True(CCredits.GetCurrent() > credits);
+		Assert.True(GameObject.Find("_Jukebox/MissionSuccess").audio.isPlaying);
 		credits = CCredits.GetCurrent();
 
 		Program.Command("click " + c_EndPanel + "ButtonMainMenu");
@@ -59,7 +61,7 @@ public class MissionTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// all operators down: the mission is lost
+	// all operators down: the mission is lost, to the failure music
 	[Fact]
 	public void AllOperatorsDownLoseTheMission()
 	{
@@ -71,6 +73,7 @@ public class MissionTests
 		Engine.RunSeconds(3.0f);
 		Assert.Equal(EMissionDoneResult.FAIL_ALL_OPERATORS_INCAPACITATED, CLevelInit.GetMissionDoneState());
 		Assert.Contains(Program.Show(), line => line.StartsWith("  " + c_EndPanel + "Label: ") && line.Contains("MISSION FAILED"));
+		Assert.True(GameObject.Find("_Jukebox/MissionFailed").audio.isPlaying);
 		Assert.Empty(Engine.Exceptions);
 	}
 
