@@ -219,6 +219,51 @@ public static class LevelGUI
 		Scenes.Label(datapad.m_IntelObjectivesParent, "Title", "@DATAPAD_OBJECTIVES");
 		datapad.m_IntelObjectivesText = Scenes.Label(datapad.m_IntelObjectivesParent, "Primary", string.Empty);
 		datapad.m_IntelObjectivesOptText = Scenes.Label(datapad.m_IntelObjectivesParent, "Secondary", string.Empty);
+
+		// the options (CGUIOptions builds its content and hides it) and the controls' help: basics (pages), keyboard, gamepad
+		datapad.m_OptionsPanel = Scenes.Add<CGUIOptions>(center, "Panel Options").gameObject;
+		datapad.m_ControlsPanel = Scenes.Go(center, "Panel Controls");
+		Button(datapad.m_ControlsPanel, "ButtonBasics", "@GAME_BASIC_BUTTON", "ShowBasicControls");
+		datapad.m_KeyboardSchemeButton = Button(datapad.m_ControlsPanel, "ButtonKeyboard", "@DATAPAD_KEYBOARD", "ShowKeyboardScheme").gameObject;
+		datapad.m_GamepadButton = Button(datapad.m_ControlsPanel, "ButtonGamepad", "@GAME_GAMEPAD_BUTTON", "ShowGamepadScheme").gameObject;
+		datapad.m_ExitControlsButton = Button(datapad.m_ControlsPanel, "ButtonExit", "@MAINMENU_BACK", "CloseControlsPanel").gameObject;
+		GameObject basics = datapad.m_ControlsBasicPanel = Scenes.Go(center, "Panel Basics");
+		Button(basics, "ButtonExit", "@MAINMENU_BACK", "CloseBasicControls");
+		datapad.m_ControlsBasicPrevPageButt = Message(basics, "ButtonPrev", "<", root, "ShowBasicControlsPrevPage");
+		datapad.m_ControlsBasicNextPageButt = Message(basics, "ButtonNext", ">", root, "ShowBasicControlsNextPage");
+		datapad.m_BasicControlsHeaderLabel = Scenes.Label(basics, "Header", string.Empty);
+		datapad.m_BasicControlsLabel = Scenes.Label(basics, "Text", string.Empty);
+		datapad.m_BasicControlsHeaderLabelLarge = Scenes.Label(basics, "HeaderLarge", string.Empty);
+		datapad.m_BasicControlsLargeLabel = Scenes.Label(basics, "TextLarge", string.Empty);
+		datapad.m_BasicControlsLabelBcg = Scenes.Add<UISprite>(basics, "TextBcg");
+		datapad.m_BasicControlsLabelHeaderBcg = Scenes.Add<UISprite>(basics, "HeaderBcg");
+		datapad.m_BasicControlsLabelBcgLarge = Scenes.Add<UISprite>(basics, "TextBcgLarge");
+		datapad.m_BasicControlsLabelHeaderBcgLarge = Scenes.Add<UISprite>(basics, "HeaderBcgLarge");
+		datapad.m_BasicControlsTexture = Scenes.Add<UITexture>(basics, "Texture");
+		datapad.m_KeyboardControlsParent = Scenes.Go(center, "KeyboardControlsParent");
+		Scenes.Add<UITexture>(datapad.m_KeyboardControlsParent, "ControllerTexture");
+		datapad.m_KeyboardControlsContButt = Button(datapad.m_KeyboardControlsParent, "ButtonContinue", "@MAINMENU_BACK", "HideKeyboardScheme").gameObject;
+		datapad.m_GamepadControlsParent = Scenes.Go(center, "GamePadControlsParent");
+		datapad.m_GamepadControlsContButt = Button(datapad.m_GamepadControlsParent, "ButtonContinue", "@MAINMENU_BACK", "HideGamepadScheme").gameObject;
+		GameObject[] pads = new GameObject[7];
+		string[] padNames = { "Xbox", "MogaPro", "MogaPocket", "Shield", "PS3", "WiiU", "Amazon" };
+		for (int i = 0; i < pads.Length; ++i)
+		{
+			pads[i] = Scenes.Go(datapad.m_GamepadControlsParent, padNames[i]);
+			Scenes.Add<UITexture>(pads[i], "ControllerTexture");
+			pads[i].SetActive(false);
+		}
+		datapad.m_GamepadControlsParentXbox = pads[0];
+		datapad.m_GamepadControlsParentMogaPro = pads[1];
+		datapad.m_GamepadControlsParentMogaPocket = pads[2];
+		datapad.m_GamepadControlsParentShield = pads[3];
+		datapad.m_GamepadControlsParentPS3 = pads[4];
+		datapad.m_GamepadControlsParentWiiU = pads[5];
+		datapad.m_GamepadControlsParentAmazon = pads[6];
+		foreach (GameObject panel in new GameObject[] { datapad.m_ControlsPanel, basics, datapad.m_KeyboardControlsParent, datapad.m_GamepadControlsParent })
+		{
+			panel.SetActive(false);
+		}
 		return root;
 	}
 

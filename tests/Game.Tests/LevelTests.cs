@@ -91,4 +91,45 @@ public class LevelTests
 		Assert.DoesNotContain(envelopes, envelope => crate.Contains(envelope.transform.position));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// M opens the datapad over the map and stops the time; its CONTROLS pages through the basics and shows the keyboard's
+	// scheme; its OPTIONS show the options; a drag pans the camera (the characters' screen points follow)
+	[Fact]
+	public void TheDatapadShowsTheMapTheControlsHelpAndTheOptions()
+	{
+		TestGame.Level();
+		const string c_Center = "_GUIDatapad/Camera/AnchorCenter/";
+		Program.Command("key M");
+		Engine.RunSeconds(1.0f);
+		Assert.True(CGUIDatapad.IsDatapadActive());
+		Assert.True(CCameraManager.IsMapCameraActive());
+		Assert.Equal(0.0f, Time.timeScale);
+
+		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonControls");
+		Program.Command("click " + c_Center + "Panel Controls/ButtonBasics");
+		Assert.Contains("  " + c_Center + "Panel Basics/Header: MOVING", Program.Show());
+		Program.Command("click " + c_Center + "Panel Basics/ButtonNext");
+		Assert.Contains("  " + c_Center + "Panel Basics/Header: SHOOTING", Program.Show());
+		Program.Command("click " + c_Center + "Panel Basics/ButtonExit");
+		Engine.RunSeconds(0.5f);
+		Program.Command("click " + c_Center + "Panel Controls/ButtonKeyboard");
+		Assert.True(CGUIDatapad.AreKeyboardControlsVisible());
+		Program.Command("click " + c_Center + "KeyboardControlsParent/ButtonContinue");
+		Engine.RunSeconds(0.5f);
+		Program.Command("click " + c_Center + "Panel Controls/ButtonExit");
+		Engine.RunSeconds(0.5f);
+		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonOptions");
+		Assert.Contains(Program.Show(), line => line.StartsWith("  " + c_Center + "Panel Options/OptionsContent/BasicOptions/GFXText: "));
+		Program.Command("click " + c_Center + "Panel Options/OptionsContent/BasicOptions/ButtonBack");
+		Engine.RunSeconds(0.5f);
+		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonExit");
+		Engine.RunSeconds(1.0f);
+		Assert.False(CGUIDatapad.IsDatapadActive());
+
+		string before = Program.Show().Find(line => line.StartsWith("  Operator1: "));
+		Program.Command("drag 640 200 540 200");
+		Engine.RunSeconds(0.5f);
+		Assert.NotEqual(before, Program.Show().Find(line => line.StartsWith("  Operator1: ")));
+		Assert.Empty(Engine.Exceptions);
+	}
 }
