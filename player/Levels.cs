@@ -57,9 +57,22 @@ public static class Levels
 		cover.Add(Block(level, "Wall1", new Vector3(-10.0f, 1.25f, 8.0f), new Vector3(6.0f, 2.5f, 0.5f)).collider.bounds);
 		Engine.NavMesh = Bake(cover);
 
+		// the graphics' objects: one only with enhanced graphics, one only above the lowest quality, the FPS limiter;
+		// a roof that hides while an operator is inside its house (the zone under it)
+		Scenes.Go(level, "Foliage").AddComponent<CEnhancedGFXFeature>();
+		Scenes.Go(level, "Detail").AddComponent<CQualityDependantAsset>();
+		GameObject.Find("_GeneralManager").AddComponent<CFPSLimiter>();
+		GameObject roof = Scenes.Add<Renderer>(level, "House1_roof").gameObject;
+		roof.transform.position = new Vector3(-8.0f, 3.0f, -4.0f);
+
 		GameObject characters = Scenes.Go(null, "_Characters");
 		characters.AddComponent<CCharacterManager>();
 		GameObject gameplayRoot = Scenes.Go(null, "_Gameplay");
+		CTriggerZone house = Zone(gameplayRoot, "[zone trig] House1", new Vector3(-8.0f, 1.0f, -4.0f), new Vector3(4.0f, 2.0f, 4.0f));
+		house.m_UseOnce = false;
+		house.m_IsInsideHouse = true;
+		house.m_HideGOs = new GameObject[] { roof };
+		house.m_ShowGOsOnLeave = new GameObject[] { roof };
 		gameplay(gameplayRoot);
 
 		GameObject start = GameObject.Find("_Characters/Operator1");

@@ -132,4 +132,33 @@ public class LevelTests
 		Assert.NotEqual(before, Program.Show().Find(line => line.StartsWith("  Operator1: ")));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// the options' HIGH GRAPHICS turns the level's enhanced-graphics objects off and on (CEnhancedGFXFeature); a roof hides
+	// while an operator stands in its house (CTriggerZone, CLevelRoof); the desktop's frame rate is capped (CFPSLimiter)
+	[Fact]
+	public void GraphicsOptionTheRoofAndTheFrameRate()
+	{
+		TestGame.Level();
+		Transform level = GameObject.Find("_Level").transform;
+		GameObject foliage = level.Find("Foliage").gameObject;
+		GameObject roof = level.Find("House1_roof").gameObject;
+		Assert.Equal(CLevelInit.IsEnhGFXModeEnabled(), foliage.activeInHierarchy);
+		Assert.Equal(120, Application.targetFrameRate);
+		bool enhanced = CLevelInit.IsEnhGFXModeEnabled();
+		Program.Command("key Escape");
+		Engine.RunSeconds(1.0f);
+		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonOptions");
+		Program.Command("click _GUIDatapad/Camera/AnchorCenter/Panel Options/OptionsContent/BasicOptions/ButtonGfx");
+		Assert.Equal(!enhanced, CLevelInit.IsEnhGFXModeEnabled());
+		Assert.Equal(!enhanced, foliage.activeInHierarchy);
+
+		CCharacter ian = CCharacterManager.GetOperatorForIdx(0);
+		ian.transform.position = new Vector3(-8.0f, 0.0f, -4.0f);
+		Engine.RunSeconds(2.0f);
+		Assert.False(roof.activeInHierarchy);
+		ian.transform.position = new Vector3(0.0f, 0.0f, -4.0f);
+		Engine.RunSeconds(2.0f);
+		Assert.True(roof.activeInHierarchy);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
