@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public sealed class Debug
     {
-        public static bool isDebugBuild { get { return false; } }
+        public static bool isDebugBuild { get { return StandIn.Engine.DevelopmentBuild; } }
 
         public static void Log(object message) { Console.Out.WriteLine(message); }
         public static void LogWarning(object message) { Console.Out.WriteLine(message); }

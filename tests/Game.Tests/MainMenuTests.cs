@@ -56,4 +56,34 @@ public class MainMenuTests
 		Engine.RunSeconds(12.0f);
 		Assert.True(Engine.QuitRequested);
 	}
+
+	// the debug tools: the demo refuses IWANTARMA; behind the checks (the full game, a development build) it unlocks every
+	// mission, and the debug buttons show: ADD XP adds 200 XP
+	[Fact]
+	public void BehindTheChecksTheDebugToolsUnlockEverything()
+	{
+		TestGame.MainMenu();
+		Type("IWANTARMA");
+		Assert.False(CLevelUnlocking.GetLevelUnlockState(1, 5));
+
+		TestGame.MainMenu(null, () => { TestGame.FullGame(); Engine.DevelopmentBuild = true; });
+		Assert.False(CTools.IsDemo());
+		Assert.Null(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonBuy"));
+		Assert.False(CLevelUnlocking.GetLevelUnlockState(1, 5));
+		Type("IWANTARMA");
+		Assert.True(CLevelUnlocking.GetLevelUnlockState(1, 5));
+		Assert.True(CLevelUnlocking.GetLevelUnlockState(2, 5));
+		int xp = CExperiencePoints.GetCurrent();
+		Program.Command("click UI Root (2D)/Camera/Anchor/ButtonDbgAddXP");
+		Assert.Equal(xp + 200, CExperiencePoints.GetCurrent());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static void Type(string letters)
+	{
+		foreach (char letter in letters)
+		{
+			Program.Command("key " + letter);
+		}
+	}
 }

@@ -32,17 +32,27 @@ static class TestGame
 
 	// the player's start: Scene_Loader, which goes on to the main menu (the player finds src/Resources above the
 	// current folder when the test's build lies outside the tree)
-	public static string Player(string dataPath = null)
+	public static string Player(string dataPath = null, Action behindTheChecks = null)
 	{
 		dataPath = Fresh(dataPath);
 		Directory.SetCurrentDirectory(s_Root);
 		Program.Start(dataPath);
+		if (behindTheChecks != null)
+		{
+			behindTheChecks();
+		}
 		return dataPath;
 	}
 
-	public static string MainMenu(string dataPath = null)
+	// the full game: its first level can be loaded (CTools.IsDemo), here the player's level under that name
+	public static void FullGame()
 	{
-		dataPath = Player(dataPath);
+		Levels.Register("Scene_1_1", gameplay => { });
+	}
+
+	public static string MainMenu(string dataPath = null, Action behindTheChecks = null)
+	{
+		dataPath = Player(dataPath, behindTheChecks);
 		for (int i = 0; i < 300 && Application.loadedLevelName != "Scene_Starter"; ++i)
 		{
 			Engine.Frame();

@@ -6,6 +6,7 @@
 //   string PersistentDataPath { get; set; }      Application.persistentDataPath; PlayerPrefs live in a file there
 //   string ResourcesRoot { get; set; }           folder whose files Resources.Load returns as TextAssets (src/Resources)
 //   bool QuitRequested { get; set; }             set by Application.Quit (unless an OnApplicationQuit calls CancelQuit)
+//   bool DevelopmentBuild { get; set; }          Debug.isDebugBuild: false (a release build) unless a test sets it; Reset clears it
 //   List<Exception> Exceptions { get; }          exceptions thrown by game code the engine called; like Unity, the
 //                                                engine prints them ("Type: message" on stdout, the stack on stderr) and goes on
 //   NavMeshTriangulation NavMesh { get; set; }   the scene's baked navigation mesh (NavMesh.CalculateTriangulation)
@@ -49,6 +50,7 @@ namespace UnityEngine.StandIn
         public static string PersistentDataPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "UnityStandIn");
         public static string ResourcesRoot { get; set; }
         public static bool QuitRequested { get; set; }
+        public static bool DevelopmentBuild { get; set; }
         public static List<Exception> Exceptions { get; } = new List<Exception>();
         public static NavMeshTriangulation NavMesh { get; set; } = new NavMeshTriangulation { vertices = new Vector3[0], indices = new int[0] };
         public static event Action FrameEnd;
@@ -126,6 +128,7 @@ namespace UnityEngine.StandIn
             s_PendingLevel = null;
             s_LoadedLevelName = "";
             QuitRequested = false;
+            DevelopmentBuild = false;
             Exceptions.Clear();
             Time.Reset();
             Input.Reset();
