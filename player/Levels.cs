@@ -253,7 +253,7 @@ public static class Levels
 	// out (CCharacter)
 	//--------------------------------------------------------------
 
-	static void NoDeal(GameObject gameplay)
+	public static void NoDeal(GameObject gameplay)
 	{
 		for (int i = 0; i < 4; ++i)
 		{

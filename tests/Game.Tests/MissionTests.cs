@@ -98,4 +98,39 @@ public class MissionTests
 		Assert.False(CGUICharIngameTalk.IsActive());
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// behind the demo check: Operation Tempest is played mission by mission; winning its mission 4 opens mission 5 (whose
+	// start, the intro cutscene's scene, the player does not build)
+	[Fact]
+	public void TheFullGamesTempestOpensItsNextMission()
+	{
+		TestGame.MainMenu(null, TestGame.FullGame);
+		CLevelUnlocking.SetCampaignUnlockState(1, true);
+		CLevelUnlocking.SetLevelUnlockState(1, 4, true);
+		Assert.Null(GameObject.Find(TestGame.c_Menu + "PanelMainMenu/ButtonBuy"));
+		foreach (string button in new string[] { "PanelMainMenu/ButtonPlay", "PanelCampaingSelect/ButtonOpTempest", "PanelMissionPanel/ButtonMission4" })
+		{
+			Program.Command("click " + TestGame.c_Menu + button);
+			Engine.RunSeconds(1.0f);
+		}
+		for (int i = 0; i < 600 && !(Application.loadedLevelName == "Scene_1_4" && CGUIDatapad.IsDatapadActive()); ++i)
+		{
+			Engine.Frame();
+		}
+		Engine.RunSeconds(1.0f);
+		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonExit");
+		Engine.RunSeconds(1.0f);
+		Program.Command("click _GUIEquip/2D Camera/Panel/Panel2/ButtonExit");
+		TestGame.WaitForControls(true, "Scene_1_4");
+		Assert.False(CLevelUnlocking.GetLevelUnlockState(1, 5));
+		for (int i = 1; i <= 3; ++i)
+		{
+			GameObject.Find("_Characters/Terrorist" + i).GetComponent<CCharacter>().Hit(300, null, Vector3.forward);
+		}
+		IntoTheExitZone();
+		Engine.RunSeconds(2.0f);
+		Assert.Equal(EMissionDoneResult.WON_OPERATORS_REACHED_EXIT_ZONE, CLevelInit.GetMissionDoneState());
+		Assert.True(CLevelUnlocking.GetLevelUnlockState(1, 5));
+		Assert.Empty(Engine.Exceptions);
+	}
 }

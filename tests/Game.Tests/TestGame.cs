@@ -44,10 +44,14 @@ static class TestGame
 		return dataPath;
 	}
 
-	// the full game: its first level can be loaded (CTools.IsDemo), here the player's level under that name
+	// the full game: Operation Tempest's levels can be loaded (CTools.IsDemo: Scene_1_1), here the player's mission level
+	// under their names
 	public static void FullGame()
 	{
-		Levels.Register("Scene_1_1", gameplay => { });
+		for (int mission = 1; mission <= 5; ++mission)
+		{
+			Levels.Register("Scene_1_" + mission, Levels.NoDeal);
+		}
 	}
 
 	public static string MainMenu(string dataPath = null, Action behindTheChecks = null)
