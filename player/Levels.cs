@@ -19,6 +19,7 @@ public static class Levels
 		Register("Scene_0_0", BootCamp);
 		Register("Scene_2_4", NoDeal);
 		LevelPrefabs.Register();
+		Cutscenes.Register();
 	}
 
 	// a level scene of that name: the common level with the level's own objects on top

@@ -133,4 +133,49 @@ public class MissionTests
 		Assert.True(CLevelUnlocking.GetLevelUnlockState(1, 5));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// behind the demo check: Operation Tempest's mission 1 starts with its intro (Scene_Intro): the sequence shows its
+	// text, a double tap skips it, and the mission's level loads; No Deal's mission 1 plays its own to its end
+	[Fact]
+	public void CutscenesPlayOrAreSkippedThenTheirMissionLoads()
+	{
+		TestGame.MainMenu(null, TestGame.FullGame);
+		CLevelUnlocking.SetCampaignUnlockState(1, true);
+		CLevelUnlocking.SetLevelUnlockState(1, 1, true);
+		foreach (string button in new string[] { "PanelMainMenu/ButtonPlay", "PanelCampaingSelect/ButtonOpTempest", "PanelMissionPanel/ButtonMission1" })
+		{
+			Program.Command("click " + TestGame.c_Menu + button);
+			Engine.RunSeconds(1.0f);
+		}
+		for (int i = 0; i < 300 && !CCutscenesManager.IsCutsceneModeActive(); ++i)
+		{
+			Engine.Frame();
+		}
+		Assert.Equal("Scene_Intro", Application.loadedLevelName);
+		Engine.RunSeconds(2.0f);
+		Assert.Contains("  _SequenceGUIOverlay/Camera/Subtitles: A roadblock on the coast road. The squad goes in at first light.", Program.Show());
+		Program.Command("key Space");
+		Program.Command("key Space");
+		for (int i = 0; i < 600 && Application.loadedLevelName != "Scene_1_1"; ++i)
+		{
+			Engine.Frame();
+		}
+		Assert.Equal("Scene_1_1", Application.loadedLevelName);
+
+		TestGame.MainMenu(null, TestGame.FullGame);
+		CLevelUnlocking.SetCampaignUnlockState(2, true);
+		CLevelUnlocking.SetLevelUnlockState(2, 1, true);
+		Levels.Register("Scene_2_1", Levels.NoDeal);
+		foreach (string button in new string[] { "PanelMainMenu/ButtonPlay", "PanelCampaingSelect/ButtonOpNoDeal", "PanelMissionPanel/ButtonMission1" })
+		{
+			Program.Command("click " + TestGame.c_Menu + button);
+			Engine.RunSeconds(1.0f);
+		}
+		for (int i = 0; i < 1200 && Application.loadedLevelName != "Scene_2_1"; ++i)
+		{
+			Engine.Frame();
+		}
+		Assert.Equal("Scene_2_1", Application.loadedLevelName);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
