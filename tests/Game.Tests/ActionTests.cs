@@ -16,7 +16,7 @@ public class ActionTests
 	}
 
 	// the screen point where a spot of the ground shows
-	static string TapAt(Vector3 ground)
+	internal static string TapAt(Vector3 ground)
 	{
 		Vector3 spot = CCameraManager.GetStrategyCamera().GetCameraComponent().WorldToScreenPoint(ground);
 		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0:0} {1:0}", spot.x, spot.y);

@@ -99,8 +99,8 @@ public class MissionTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// behind the demo check: Operation Tempest is played mission by mission; winning its mission 4 opens mission 5 (whose
-	// start, the intro cutscene's scene, the player does not build)
+	// behind the demo check: Operation Tempest is played mission by mission (BUY FULL GAME gone); winning its mission 4
+	// opens mission 5
 	[Fact]
 	public void TheFullGamesTempestOpensItsNextMission()
 	{
@@ -108,18 +108,8 @@ public class MissionTests
 		CLevelUnlocking.SetCampaignUnlockState(1, true);
 		CLevelUnlocking.SetLevelUnlockState(1, 4, true);
 		Assert.Null(GameObject.Find(TestGame.c_Menu + "PanelMainMenu/ButtonBuy"));
-		foreach (string button in new string[] { "PanelMainMenu/ButtonPlay", "PanelCampaingSelect/ButtonOpTempest", "PanelMissionPanel/ButtonMission4" })
-		{
-			Program.Command("click " + TestGame.c_Menu + button);
-			Engine.RunSeconds(1.0f);
-		}
-		for (int i = 0; i < 600 && !(Application.loadedLevelName == "Scene_1_4" && CGUIDatapad.IsDatapadActive()); ++i)
-		{
-			Engine.Frame();
-		}
-		Engine.RunSeconds(1.0f);
-		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonExit");
-		Engine.RunSeconds(1.0f);
+		TestGame.ChooseMission("ButtonOpTempest", 4);
+		TestGame.BriefingContinue("Scene_1_4");
 		Program.Command("click _GUIEquip/2D Camera/Panel/Panel2/ButtonExit");
 		TestGame.WaitForControls(true, "Scene_1_4");
 		Assert.False(CLevelUnlocking.GetLevelUnlockState(1, 5));
@@ -142,11 +132,7 @@ public class MissionTests
 		TestGame.MainMenu(null, TestGame.FullGame);
 		CLevelUnlocking.SetCampaignUnlockState(1, true);
 		CLevelUnlocking.SetLevelUnlockState(1, 1, true);
-		foreach (string button in new string[] { "PanelMainMenu/ButtonPlay", "PanelCampaingSelect/ButtonOpTempest", "PanelMissionPanel/ButtonMission1" })
-		{
-			Program.Command("click " + TestGame.c_Menu + button);
-			Engine.RunSeconds(1.0f);
-		}
+		TestGame.ChooseMission("ButtonOpTempest", 1);
 		for (int i = 0; i < 300 && !CCutscenesManager.IsCutsceneModeActive(); ++i)
 		{
 			Engine.Frame();
@@ -166,11 +152,7 @@ public class MissionTests
 		CLevelUnlocking.SetCampaignUnlockState(2, true);
 		CLevelUnlocking.SetLevelUnlockState(2, 1, true);
 		Levels.Register("Scene_2_1", Levels.NoDeal);
-		foreach (string button in new string[] { "PanelMainMenu/ButtonPlay", "PanelCampaingSelect/ButtonOpNoDeal", "PanelMissionPanel/ButtonMission1" })
-		{
-			Program.Command("click " + TestGame.c_Menu + button);
-			Engine.RunSeconds(1.0f);
-		}
+		TestGame.ChooseMission("ButtonOpNoDeal", 1);
 		for (int i = 0; i < 1200 && Application.loadedLevelName != "Scene_2_1"; ++i)
 		{
 			Engine.Frame();

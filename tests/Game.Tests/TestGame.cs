@@ -106,18 +106,8 @@ static class TestGame
 		}
 		CLevelUnlocking.SetCampaignUnlockState(2, true);
 		CLevelUnlocking.SetLevelUnlockState(2, 4, true);
-		Program.Command("click " + c_Menu + "PanelMainMenu/ButtonPlay");
-		Engine.RunSeconds(1.0f);
-		Program.Command("click " + c_Menu + "PanelCampaingSelect/ButtonOpNoDeal");
-		Engine.RunSeconds(1.0f);
-		Program.Command("click " + c_Menu + "PanelMissionPanel/ButtonMission4");
-		for (int i = 0; i < 600 && (Application.loadedLevelName != c_Level || !CGUIDatapad.IsDatapadActive()); ++i)
-		{
-			Engine.Frame();
-		}
-		Engine.RunSeconds(1.0f);
-		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonExit");
-		Engine.RunSeconds(1.0f);
+		ChooseMission("ButtonOpNoDeal", 4);
+		BriefingContinue(c_Level);
 		int shown = 0;
 		foreach (string order in equip)
 		{
@@ -129,6 +119,28 @@ static class TestGame
 		}
 		Program.Command("click " + c_Equip + "Panel2/ButtonExit");
 		return dataPath;
+	}
+
+	// the main menu's PLAY, the campaign's button, the mission's button
+	public static void ChooseMission(string campaignButton, int mission)
+	{
+		foreach (string button in new string[] { "PanelMainMenu/ButtonPlay", "PanelCampaingSelect/" + campaignButton, "PanelMissionPanel/ButtonMission" + mission })
+		{
+			Program.Command("click " + c_Menu + button);
+			Engine.RunSeconds(1.0f);
+		}
+	}
+
+	// the level's briefing on the datapad, then its CONTINUE, which opens the equip screen
+	public static void BriefingContinue(string level)
+	{
+		for (int i = 0; i < 600 && (Application.loadedLevelName != level || !CGUIDatapad.IsDatapadActive()); ++i)
+		{
+			Engine.Frame();
+		}
+		Engine.RunSeconds(1.0f);
+		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonExit");
+		Engine.RunSeconds(1.0f);
 	}
 
 	// the pool slot that shows the item, under one of the filters, then EQUIP

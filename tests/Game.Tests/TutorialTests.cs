@@ -19,11 +19,7 @@ public class TutorialTests
 	public void TheTutorialPlayedToItsEndOpensOperationNoDeal()
 	{
 		string dataPath = TestGame.MainMenu();
-		foreach (string button in new string[] { "PanelMainMenu/ButtonPlay", "PanelCampaingSelect/ButtonBootCamp", "PanelMissionPanel/ButtonMission1" })
-		{
-			Program.Command("click " + TestGame.c_Menu + button);
-			Engine.RunSeconds(1.0f);
-		}
+		TestGame.ChooseMission("ButtonBootCamp", 1);
 		TestGame.WaitForControls(true, "Scene_0_0");
 		Assert.Equal(1, CTutorial.GetCurrTutorialStage());
 		Assert.Contains("  " + c_Hint + "TapToContinue: TAP TO CONTINUE", Program.Show());
@@ -37,8 +33,7 @@ public class TutorialTests
 		Assert.Equal(2, CTutorial.GetCurrTutorialStage());
 
 		// cover by the crate (Ian's magazine is full, so the reload step is skipped): the others wake up
-		Vector3 spot = CCameraManager.GetStrategyCamera().GetCameraComponent().WorldToScreenPoint(new Vector3(4.0f, 0.0f, 2.3f));
-		string tap = string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0:0} {1:0}", spot.x, spot.y);
+		string tap = ActionTests.TapAt(new Vector3(4.0f, 0.0f, 2.3f));
 		Program.Command(tap);
 		Engine.RunSeconds(0.5f);
 		Program.Command(tap);
@@ -77,26 +72,15 @@ public class TutorialTests
 	{
 		string dataPath = TestGame.MainMenu();
 		CLevelUnlocking.SetLevelUnlockState(0, 2, true);
-		foreach (string button in new string[] { "PanelMainMenu/ButtonPlay", "PanelCampaingSelect/ButtonBootCamp", "PanelMissionPanel/ButtonMission2" })
-		{
-			Program.Command("click " + TestGame.c_Menu + button);
-			Engine.RunSeconds(1.0f);
-		}
-		for (int i = 0; i < 600 && !(Application.loadedLevelName == "Scene_0_0" && CGUIDatapad.IsDatapadActive()); ++i)
-		{
-			Engine.Frame();
-		}
-		Engine.RunSeconds(1.0f);
-		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonExit");
-		Engine.RunSeconds(1.0f);
+		TestGame.ChooseMission("ButtonBootCamp", 2);
+		TestGame.BriefingContinue("Scene_0_0");
 		Program.Command("click _GUIEquip/2D Camera/Panel/Panel2/ButtonExit");
 		TestGame.WaitForControls(false, "Scene_0_0");
 		Assert.False(CTutorial.IsActive());
 		Assert.NotEqual(ECharStates.SLEEPING, GameObject.Find("_Characters/Terrorist4").GetComponent<CCharacter>().GetCurrState());
 
 		int xp = CExperiencePoints.GetCurrent();
-		Vector3 spot = CCameraManager.GetStrategyCamera().GetCameraComponent().WorldToScreenPoint(new Vector3(3.0f, 0.0f, 3.5f));
-		string tap = string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0:0} {1:0}", spot.x, spot.y);
+		string tap = ActionTests.TapAt(new Vector3(3.0f, 0.0f, 3.5f));
 		Program.Command(tap);
 		Engine.RunSeconds(0.5f);
 		Program.Command(tap);
