@@ -219,6 +219,18 @@ public static class Levels
 			Character(ECharType.TERRORIST, EWeaponList.WEAP_AK74, new Vector3(-4.0f + 4.0f * i, 0.0f, 14.0f)).m_StartInSleepMode = i < 2;
 		}
 
+		// the range's shooter, whose shots and reloads are heard in the tutorial's first stages (its clip loops)
+		GameObject shooter = Scenes.Go(gameplay, "NPC_BootCampShooter");
+		AnimationClip firing = new AnimationClip();
+		firing.length = 11.0f;
+		firing.wrapMode = WrapMode.Loop;
+		shooter.AddComponent<Animation>().AddClip(firing, "F_firing_soldier1");
+		shooter.animation.Play("F_firing_soldier1");
+		CNPCBootCampShooter range = shooter.AddComponent<CNPCBootCampShooter>();
+		range.m_ShootSound = new AudioClip();
+		range.m_ReloadInSound = new AudioClip();
+		range.m_ReloadOutSound = new AudioClip();
+
 		CTransLevelData.ELevelMode tutorial = CTransLevelData.ELevelMode.BASIC_TUTORIAL;
 		GameObject.Find("_GeneralManager").GetComponent<CLevelInit>().m_ShowTutorialHints = true;
 		gameplay.AddComponent<CTutorialFlow>();

@@ -9,6 +9,20 @@ public class TutorialTests
 {
 	const string c_Hint = "_GUIHUD/GUICamera/Anchor/TutorialHints/Panel/";
 
+	// a shot of the range's shooter is heard within the shooter's clip (11 s)
+	static bool ShotHeard()
+	{
+		for (int i = 0; i < 360; ++i)
+		{
+			Engine.Frame();
+			if (GameObject.Find("ShotSoundSource") != null)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
 	static void Kill(string terrorist)
 	{
 		GameObject.Find("_Characters/" + terrorist).GetComponent<CCharacter>().Hit(300, CCharacterManager.GetOperatorForIdx(0).gameObject, Vector3.forward, false, EHitDamageType.SHOT);
@@ -22,6 +36,7 @@ public class TutorialTests
 		TestGame.ChooseMission("ButtonBootCamp", 1);
 		TestGame.WaitForControls(true, "Scene_0_0");
 		Assert.Equal(1, CTutorial.GetCurrTutorialStage());
+		Assert.True(ShotHeard());   // the range's shooter (CNPCBootCampShooter), in the first stages only
 		Assert.Contains("  " + c_Hint + "TapToContinue: TAP TO CONTINUE", Program.Show());
 		Program.Command("click " + c_Hint + "ButtonHint");
 		Assert.Contains("  " + c_Hint + "TapToContinue: TAP TO HIDE", Program.Show());
@@ -40,6 +55,7 @@ public class TutorialTests
 		Engine.RunSeconds(4.0f);
 		Assert.Equal(4, CTutorial.GetCurrTutorialStage());
 		TestGame.WaitForControls(false, "Scene_0_0");
+		Assert.False(ShotHeard());
 		Assert.Equal(ECharStates.IDLE, CCharacterManager.GetOperatorForIdx(1).GetCurrState());
 
 		// the target downrange, then the two woken enemies; Marco was hit meanwhile: the end waits for his heal
