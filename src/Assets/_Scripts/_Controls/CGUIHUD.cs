@@ -173,7 +173,7 @@ public class CGUIHUD : MonoBehaviour
                 CGUIDatapad.ExitIntel();
             }
             CGUIDatapad.EnableDatapad(show, show);
-            Time.timeScale = 0.0f;   // still stopped on the equip screen, whose START MISSION lets it run
+            Time.timeScale = 0.0f;   // stopped for the briefing and after it on the equip screen, whose START MISSION lets it run
         }
 
         if (show)
