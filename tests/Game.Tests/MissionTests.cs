@@ -160,4 +160,23 @@ public class MissionTests
 		Assert.Equal("Scene_2_1", Application.loadedLevelName);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// RightShift+L completes the mission in a development build only (CInput.DebugCompleteLevel)
+	[Fact]
+	public void RightShiftLCompletesTheMissionInADevelopmentBuildOnly()
+	{
+		TestGame.Level();
+		Engine.PressKey(KeyCode.RightShift);
+		Engine.PressKey(KeyCode.L);
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(EMissionDoneResult.NOT_DONE, CLevelInit.GetMissionDoneState());
+
+		Engine.DevelopmentBuild = true;
+		Engine.PressKey(KeyCode.RightShift);
+		Engine.PressKey(KeyCode.L);
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(EMissionDoneResult.WON_OPERATORS_REACHED_EXIT_ZONE, CLevelInit.GetMissionDoneState());
+		Assert.Contains(Program.Show(), line => line.StartsWith("  " + c_EndPanel + "Label: ") && line.Contains("MISSION ACCOMPLISHED"));
+		Assert.Empty(Engine.Exceptions);
+	}
 }
