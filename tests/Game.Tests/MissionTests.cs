@@ -100,27 +100,44 @@ public class MissionTests
 	}
 
 	// behind the demo check: Operation Tempest is played mission by mission (BUY FULL GAME gone); winning its mission 4
-	// opens mission 5
+	// opens mission 5 (which starts with the intro scene's Intro_1_ALL_sequence), and winning mission 5 opens No Deal
 	[Fact]
-	public void TheFullGamesTempestOpensItsNextMission()
+	public void TheFullGamesTempestOpensItsNextMissionThenNoDeal()
 	{
-		TestGame.MainMenu(null, TestGame.FullGame);
+		string dataPath = TestGame.MainMenu(null, TestGame.FullGame);
 		CLevelUnlocking.SetCampaignUnlockState(1, true);
 		CLevelUnlocking.SetLevelUnlockState(1, 4, true);
 		Assert.Null(GameObject.Find(TestGame.c_Menu + "PanelMainMenu/ButtonBuy"));
-		TestGame.ChooseMission("ButtonOpTempest", 4);
-		TestGame.BriefingContinue("Scene_1_4");
-		Program.Command("click _GUIEquip/2D Camera/Panel/Panel2/ButtonExit");
-		TestGame.WaitForControls(true, "Scene_1_4");
-		Assert.False(CLevelUnlocking.GetLevelUnlockState(1, 5));
-		for (int i = 1; i <= 3; ++i)
+		for (int mission = 4; mission <= 5; ++mission)
 		{
-			GameObject.Find("_Characters/Terrorist" + i).GetComponent<CCharacter>().Hit(300, null, Vector3.forward);
+			TestGame.ChooseMission("ButtonOpTempest", mission);
+			if (mission == 5)
+			{
+				for (int i = 0; i < 300 && !CCutscenesManager.IsCutsceneModeActive(); ++i)
+				{
+					Engine.Frame();
+				}
+				Assert.Equal("Scene_Intro", Application.loadedLevelName);
+				Program.Command("key Space");
+				Program.Command("key Space");
+			}
+			TestGame.BriefingContinue("Scene_1_" + mission);
+			Program.Command("click _GUIEquip/2D Camera/Panel/Panel2/ButtonExit");
+			TestGame.WaitForControls(true, "Scene_1_" + mission);
+			Assert.False(CLevelUnlocking.GetLevelUnlockState(1, 5) && mission == 4);
+			for (int i = 1; i <= 3; ++i)
+			{
+				GameObject.Find("_Characters/Terrorist" + i).GetComponent<CCharacter>().Hit(300, null, Vector3.forward);
+			}
+			IntoTheExitZone();
+			Engine.RunSeconds(2.0f);
+			Assert.Equal(EMissionDoneResult.WON_OPERATORS_REACHED_EXIT_ZONE, CLevelInit.GetMissionDoneState());
+			Program.Command("click " + c_EndPanel + "ButtonMainMenu");
+			TestGame.MainMenu(dataPath, TestGame.FullGame);
 		}
-		IntoTheExitZone();
-		Engine.RunSeconds(2.0f);
-		Assert.Equal(EMissionDoneResult.WON_OPERATORS_REACHED_EXIT_ZONE, CLevelInit.GetMissionDoneState());
 		Assert.True(CLevelUnlocking.GetLevelUnlockState(1, 5));
+		Assert.True(CLevelUnlocking.GetCampaignUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF));
+		Assert.True(CLevelUnlocking.GetLevelUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF, 1));
 		Assert.Empty(Engine.Exceptions);
 	}
 
