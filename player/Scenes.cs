@@ -222,7 +222,11 @@ public static class Scenes
 		camera.AddComponent<Camera>();
 		camera.AddComponent<UICamera>();
 		GameObject anchor = Go(camera, "Anchor");
-		Label(Go(camera, "AnchorBR"), "DebugBuildTest", string.Empty).enabled = false;
+		// the version label: five quick clicks unlock every mission (not in the demo)
+		GameObject version = Label(Go(camera, "AnchorBR"), "DebugBuildTest", string.Empty).gameObject;
+		version.GetComponent<UILabel>().enabled = false;
+		version.AddComponent<BoxCollider>();
+		Prefabs.Message(version, root, "DebugUnlockClicked");
 
 		// main menu
 		GameObject mainPanel = Panel(anchor, "PanelMainMenu", true);

@@ -57,13 +57,14 @@ public class MainMenuTests
 		Assert.True(Engine.QuitRequested);
 	}
 
-	// the debug tools: the demo refuses IWANTARMA; behind the checks (the full game, a development build) it unlocks every
-	// mission, and the debug buttons show: ADD XP adds 200 XP
+	// the debug tools: the demo refuses IWANTARMA and the version label's five clicks; behind the checks (the full game, a
+	// development build) each unlocks every mission, and the debug buttons show: ADD XP adds 200 XP
 	[Fact]
 	public void BehindTheChecksTheDebugToolsUnlockEverything()
 	{
 		TestGame.MainMenu();
 		Type("IWANTARMA");
+		ClickVersion(5);
 		Assert.False(CLevelUnlocking.GetLevelUnlockState(1, 5));
 
 		TestGame.MainMenu(null, () => { TestGame.FullGame(); Engine.DevelopmentBuild = true; });
@@ -76,7 +77,20 @@ public class MainMenuTests
 		int xp = CExperiencePoints.GetCurrent();
 		Program.Command("click UI Root (2D)/Camera/Anchor/ButtonDbgAddXP");
 		Assert.Equal(xp + 200, CExperiencePoints.GetCurrent());
+
+		TestGame.MainMenu(null, () => { TestGame.FullGame(); Engine.DevelopmentBuild = true; });
+		ClickVersion(5);
+		Assert.True(CLevelUnlocking.GetLevelUnlockState(1, 5));
 		Assert.Empty(Engine.Exceptions);
+	}
+
+	// quick clicks on the main menu's version label
+	static void ClickVersion(int times)
+	{
+		for (int i = 0; i < times; ++i)
+		{
+			Program.Command("click UI Root (2D)/Camera/AnchorBR/DebugBuildTest");
+		}
 	}
 
 	static void Type(string letters)
