@@ -2,6 +2,7 @@
 // uSequencer stand-in plays a sequence's events over its length), their texts and audio (a blank placeholder clip), and
 // CCutscenesManager, which plays the level's first sequence and, at the sequence's end (CUSEndCutscene) or on a double
 // tap, loads the level that the sequence names. No art: the sequences show their texts only.
+using System;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -18,11 +19,11 @@ public static class Cutscenes
 		Prefabs.Register("Prefabs/GUI/SequenceGUIOverlay", Overlay);
 	}
 
-	static void Register(string sceneName, params System.Action[] sequences)
+	static void Register(string sceneName, params Action[] sequences)
 	{
 		Engine.RegisterScene(sceneName, () =>
 		{
-			foreach (System.Action sequence in sequences)
+			foreach (Action sequence in sequences)
 			{
 				sequence();
 			}
@@ -34,7 +35,7 @@ public static class Cutscenes
 	}
 
 	// a sequence: its text as subtitle and time stamp, its audio track, its end that loads the mission
-	static System.Action Sequence(string name, int campaign, int level, string textId)
+	static Action Sequence(string name, int campaign, int level, string textId)
 	{
 		return () =>
 		{

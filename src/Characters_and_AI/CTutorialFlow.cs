@@ -35,7 +35,7 @@ public class CTutorialFlow : MonoBehaviour
 		{
 			CCharData marco = CCharacterManager.GetOperatorForIdx(1).GetCharDataComponent();
 			bool healPending = stage == 5 && marco.GetHP() < marco.GetMaxHP();
-			if (healPending && !GameObject.Find("_Gameplay/Obj_HealMarco").GetComponent<CMissionObjective>().m_Active)
+			if (healPending && !GameObject.Find("_Gameplay/Obj_HealMarco").GetComponent<CMissionObjective>().IsActive())
 			{
 				CGameEvents.ProcessGameEvents(EGameEvent.OBJECTIVE_ACTIVATE, "Obj_HealMarco");
 				CGUITutorialHints.ShowTutorialHint("TUT_HINT_HEAL", 1);

@@ -99,9 +99,7 @@ public class ActionTests
 
 		Program.Command("key Escape");
 		Engine.RunSeconds(1.0f);
-		Program.Command(TapOn("Operator1"));
-		Engine.RunSeconds(1.0f);
-		Program.Command("click " + c_Panels + "ActCharPanel/ButtonReload");
+		UseFromPanel("Operator1", "ButtonReload");
 		Engine.RunSeconds(1.0f);
 		Assert.Contains(Program.Show(), line => line.EndsWith(": RELOADING"));
 		Engine.RunSeconds(3.0f);
@@ -123,9 +121,7 @@ public class ActionTests
 		string spot = TapOn("Terrorist1").Replace("tap ", string.Empty);
 		float[] point = System.Array.ConvertAll(spot.Split(' '), float.Parse);
 
-		Program.Command(TapOn("Operator1"));
-		Engine.RunSeconds(1.0f);
-		Program.Command("click " + c_Panels + "ActCharPanel/ButtonFragGrenade");
+		UseFromPanel("Operator1", "ButtonFragGrenade");
 		Engine.RunSeconds(1.0f);
 		// beside the enemy, on the ground (a tap on him would select him)
 		Program.Command("tap " + (point[0] - 18) + " " + (point[1] - 17));
@@ -147,16 +143,12 @@ public class ActionTests
 		marco.GetCharDataComponent().SetHP(50);
 		CInvItemDef medkit = CArmory.GetItemForName("Medkit");
 		int medkits = ian.GetInventoryComponent().GetItemCount(medkit);
-		Program.Command(TapOn("Operator1"));
-		Engine.RunSeconds(1.0f);
-		Program.Command("click " + c_Panels + "ActCharPanel/ButtonHeal");
+		UseFromPanel("Operator1", "ButtonHeal");
 		Engine.RunSeconds(9.0f);
 		Assert.True(marco.GetCharDataComponent().GetHP() > 50.0f);
 		Assert.Equal(medkits - 1, ian.GetInventoryComponent().GetItemCount(medkit));
 
-		Program.Command(TapOn("Operator1"));
-		Engine.RunSeconds(1.0f);
-		Program.Command("click " + c_Panels + "ActCharPanel/ButtonLoot");
+		UseFromPanel("Operator1", "ButtonLoot");
 		Engine.RunSeconds(6.0f);
 		Assert.True(GameObject.Find("_Gameplay/LootBox1").GetComponent<CLootBox>().GetLooted());
 		Assert.Contains(Program.Show(), line => line.Contains(": CREDITS FOUND: "));

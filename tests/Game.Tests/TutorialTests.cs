@@ -64,7 +64,7 @@ public class TutorialTests
 		CCharacter marco = CCharacterManager.GetOperatorForIdx(1);
 		marco.GetCharDataComponent().SetHP(50);
 		Engine.RunSeconds(1.0f);
-		Assert.True(GameObject.Find("_Gameplay/Obj_HealMarco").GetComponent<CMissionObjective>().m_Active);
+		Assert.True(GameObject.Find("_Gameplay/Obj_HealMarco").GetComponent<CMissionObjective>().IsActive());
 		Kill("Terrorist1");
 		Kill("Terrorist2");
 		Assert.Equal(EMissionDoneResult.NOT_DONE, CLevelInit.GetMissionDoneState());
