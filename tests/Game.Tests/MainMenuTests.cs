@@ -58,7 +58,8 @@ public class MainMenuTests
 	}
 
 	// the debug tools: the demo refuses IWANTARMA and the version label's five clicks; behind the checks (the full game, a
-	// development build) each unlocks every mission, and the debug buttons show: ADD XP adds 200 XP
+	// development build) each unlocks every mission, and the debug buttons show: ADD XP adds 200 XP, the armory's ADD
+	// CREDITS 100 credits, CLEAN INSTALL puts the progress back to a first start
 	[Fact]
 	public void BehindTheChecksTheDebugToolsUnlockEverything()
 	{
@@ -66,6 +67,7 @@ public class MainMenuTests
 		Type("IWANTARMA");
 		ClickVersion(5);
 		Assert.False(CLevelUnlocking.GetLevelUnlockState(1, 5));
+		Assert.Null(GameObject.Find("UI Root (2D)/Camera/Anchor/ButtonDbgCleanInstall"));
 
 		TestGame.MainMenu(null, () => { TestGame.FullGame(); Engine.DevelopmentBuild = true; });
 		Assert.False(CTools.IsDemo());
@@ -81,6 +83,18 @@ public class MainMenuTests
 		TestGame.MainMenu(null, () => { TestGame.FullGame(); Engine.DevelopmentBuild = true; });
 		ClickVersion(5);
 		Assert.True(CLevelUnlocking.GetLevelUnlockState(1, 5));
+		int credits = CCredits.GetCurrent();
+		Program.Command("click UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonArmory");
+		Engine.RunSeconds(1.0f);
+		Program.Command("click UI Root (2D)/Camera/Anchor/PanelArmory/TopPart/ButtonDbgAddCredits");
+		Assert.Equal(credits + 100, CCredits.GetCurrent());
+		Program.Command("click UI Root (2D)/Camera/Anchor/PanelArmory/BottomPart/ButtonExitArm");
+		Engine.RunSeconds(1.0f);
+		Program.Command("click UI Root (2D)/Camera/Anchor/ButtonDbgCleanInstall");
+		Engine.RunSeconds(1.0f);
+		Assert.False(CLevelUnlocking.GetLevelUnlockState(1, 5));
+		Assert.True(CLevelUnlocking.GetLevelUnlockState(0, 1));
+		Assert.Equal(credits, CCredits.GetCurrent());
 		Assert.Empty(Engine.Exceptions);
 	}
 
