@@ -296,5 +296,44 @@ public static class Levels
 		guardsDown.m_RunEventsOnInit = new EGameEvent[] { EGameEvent.OBJECTIVE_COMPLETED };
 		guardsDown.m_RunEventsOnInitPar = new string[] { "Obj_NoDealEliminate" };
 		ExitZone(gameplay, new Vector3(0.0f, 1.0f, 14.0f), "Obj_NoDealExit");
+		GeneratedMissions(gameplay);
+	}
+
+	// the mission generator's missions of the map (CLevelInit looks these four up by name; a generated mission switches the
+	// rest of _Gameplay off): each holds its type's objective, inactive until its mission runs. The enemies down win a
+	// search and destroy or a hold of the position (around the start), the exit zone an escape (behind the start) or a
+	// move through (past the guards)
+	static void GeneratedMissions(GameObject gameplay)
+	{
+		GameObject defs = Scenes.Go(Scenes.Go(gameplay, "_GeneratedMissions"), "MissionDefs");
+		string[] names = { "TestMissionKillTerrorist1", "TestMissionHoldPos1", "TestMissionEscape1", "TestMissionMoveThru1" };
+		EGeneratedMissionType[] types = { EGeneratedMissionType.SEARCH_AND_DESTROY, EGeneratedMissionType.HOLD_POSITION,
+			EGeneratedMissionType.ESCAPE_AND_EVASION, EGeneratedMissionType.MOVE_THROUGH };
+		string[] objectives = { "Obj_GenEliminate", "Obj_GenHold", "Obj_GenExit", "Obj_GenExit" };
+		for (int i = 0; i < 4; ++i)
+		{
+			CGeneratedMissionDef def = Scenes.Add<CGeneratedMissionDef>(defs, names[i]);
+			def.m_MissionType = types[i];
+			Objective(def.gameObject, objectives[i], true, CTransLevelData.ELevelMode.NOT_DEF);
+			if (i < 2)
+			{
+				CEnemyRemovedEvent enemiesDown = Scenes.Add<CEnemyRemovedEvent>(def.gameObject, "[kill trig] Enemies");
+				enemiesDown.m_IsActive = true;
+				enemiesDown.m_RunEventsOnInit = new EGameEvent[] { EGameEvent.OBJECTIVE_COMPLETED, EGameEvent.CONTROL_EVENT };
+				enemiesDown.m_RunEventsOnInitPar = new string[] { objectives[i], "EndZoneReached" };
+			}
+			else
+			{
+				ExitZone(def.gameObject, new Vector3(0.0f, 1.0f, i == 2 ? -12.0f : 14.0f), objectives[i]);
+			}
+			if (i == 1)
+			{
+				def.m_MoveZone = Zone(def.gameObject, "[zone trig] Hold Position", Vector3.zero, new Vector3(8.0f, 2.0f, 8.0f));
+			}
+			foreach (Transform child in def.transform)
+			{
+				child.gameObject.SetActive(false);
+			}
+		}
 	}
 }

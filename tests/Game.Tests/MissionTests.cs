@@ -138,7 +138,63 @@ public class MissionTests
 		Assert.True(CLevelUnlocking.GetLevelUnlockState(1, 5));
 		Assert.True(CLevelUnlocking.GetCampaignUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF));
 		Assert.True(CLevelUnlocking.GetLevelUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF, 1));
+		// Tempest finished went to the full game's services (Google Play), which are not signed in
+		Assert.Equal(EGameServicesName.ANDROID, CGameServicesAbstraction.GetServicesName());
+		Assert.False(CGameServicesAbstraction.IsLoggedIn());
 		Assert.Empty(Engine.Exceptions);
+	}
+
+	// behind the demo check: the mission generator. With no map open its PLAY stays in the menu; with Tempest's first map
+	// open (as winning its mission 1 opens it) the type chosen (SEARCH AND DESTROY) starts in that map: the level's own
+	// scripting off, that type's objective on; the enemies down win it and pay its reward
+	[Fact]
+	public void BehindTheDemoCheckTheMissionGeneratorStartsTheChosenType()
+	{
+		string dataPath = TestGame.MainMenu(null, TestGame.FullGame);
+		Generator("ButtonPlay");
+		Engine.RunSeconds(2.0f);
+		Assert.Equal("Scene_Starter", Application.loadedLevelName);
+		CLevelUnlocking.SetLevelGenMissionUnlockState(1, 1, true);
+
+		TestGame.MainMenu(dataPath, TestGame.FullGame);
+		for (int i = 0; i < 3; ++i)
+		{
+			Generator("ButtonType");
+		}
+		Assert.Contains(Program.Show(), line => line.EndsWith("PanelCreateMission/TypeName: SEARCH AND DESTROY"));
+		Generator("ButtonPlay");
+		TestGame.BriefingContinue("Scene_1_1");
+		Program.Command("click _GUIEquip/2D Camera/Panel/Panel2/ButtonExit");
+		TestGame.WaitForControls(false, "Scene_1_1");
+		Assert.True(CLevelInit.IsGeneratedMission());
+		string objectives = CMissionObjective.GetFormatedObjectivesList(CMissionObjective.EMissionObjectiveType.PRIMARY, CMissionObjective.EMissionObjectiveState.NOTDEF);
+		Assert.Contains("ELIMINATE THE ENEMIES", objectives);
+		Assert.DoesNotContain("GUARDS", objectives);
+		Assert.DoesNotContain("EXIT ZONE", objectives);
+
+		int credits = CCredits.GetCurrent();
+		for (int i = 1; i <= 3; ++i)
+		{
+			GameObject.Find("_Characters/Terrorist" + i).GetComponent<CCharacter>().Hit(300, null, Vector3.forward);
+		}
+		Engine.RunSeconds(2.0f);
+		Assert.Equal(EMissionDoneResult.WON_OPERATORS_REACHED_EXIT_ZONE, CLevelInit.GetMissionDoneState());
+		Assert.True(CCredits.GetCurrent() > credits);
+		Assert.DoesNotContain(Program.Show(), line => line.Contains("TEXT NOT FOUND"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// PLAY, the campaign selection's MISSION GENERATOR, then the generator's button
+	static void Generator(string button)
+	{
+		if (GameObject.Find(TestGame.c_Menu + "PanelCreateMission") == null)
+		{
+			Program.Command("click " + TestGame.c_Menu + "PanelMainMenu/ButtonPlay");
+			Engine.RunSeconds(1.0f);
+			Program.Command("click " + TestGame.c_Menu + "PanelCampaingSelect/ButtonMissionGenerator");
+			Engine.RunSeconds(1.0f);
+		}
+		Program.Command("click " + TestGame.c_Menu + "PanelCreateMission/" + button);
 	}
 
 	// behind the demo check: Operation Tempest's mission 1 starts with its intro (Scene_Intro): the sequence shows its
