@@ -9,7 +9,7 @@ using Xunit;
 public class ActionTests
 {
 	// the screen point where `show` says a tap hits the character
-	static string TapOn(string character)
+	internal static string TapOn(string character)
 	{
 		string line = Program.Show().Find(shown => shown.StartsWith("  " + character + ": "));
 		return "tap " + line.Substring(line.IndexOf("tap ") + 4);

@@ -93,7 +93,7 @@ public class LevelTests
 	}
 
 	// M opens the datapad over the map and stops the time; its CONTROLS pages through the basics and shows the keyboard's
-	// scheme; its OPTIONS show the options; a drag pans the camera (the characters' screen points follow)
+	// scheme; its OPTIONS show the options (FOG OF WAR switches the fog); a drag pans the camera (the characters' screen points follow)
 	[Fact]
 	public void TheDatapadShowsTheMapTheControlsHelpAndTheOptions()
 	{
@@ -120,6 +120,9 @@ public class LevelTests
 		Engine.RunSeconds(0.5f);
 		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonOptions");
 		Assert.Contains(Program.Show(), line => line.StartsWith("  " + c_Center + "Panel Options/OptionsContent/BasicOptions/GFXText: "));
+		bool fogOfWar = FOWSystem.GetEnabledByOptions();
+		Program.Command("click " + c_Center + "Panel Options/OptionsContent/BasicOptions/ButtonFOW");
+		Assert.Equal(!fogOfWar, FOWSystem.GetEnabledByOptions());
 		Program.Command("click " + c_Center + "Panel Options/OptionsContent/BasicOptions/ButtonBack");
 		Engine.RunSeconds(0.5f);
 		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonExit");

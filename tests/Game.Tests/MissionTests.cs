@@ -77,6 +77,46 @@ public class MissionTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// the jukebox plays an ambient track from the level's start; the first shot switches it to an action track, and the
+	// music volume option (the datapad's OPTIONS, AUDIO, MUSIC -) turns the playing track down
+	[Fact]
+	public void TheMusicTurnsToActionOnTheFirstShotAndFollowsTheVolumeOption()
+	{
+		TestGame.Level();
+		Assert.NotNull(PlayingTrack("Ambient"));
+		Assert.Null(PlayingTrack("Action"));
+		Program.Command(ActionTests.TapOn("Terrorist1"));
+		Engine.RunSeconds(1.0f);
+		Program.Command("click _GUICharInteractPanel/Camera/Anchor/EnemyPanel/ButtonShoot");
+		Engine.RunSeconds(5.0f);
+		AudioSource action = PlayingTrack("Action");
+		Assert.NotNull(action);
+		Assert.Null(PlayingTrack("Ambient"));
+
+		float volume = action.volume;
+		Program.Command("key Escape");   // the enemy's panel closes, then the in-game menu opens
+		Engine.RunSeconds(1.0f);
+		Program.Command("key Escape");
+		Engine.RunSeconds(1.0f);
+		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonOptions");
+		Program.Command("click _GUIDatapad/Camera/AnchorCenter/Panel Options/OptionsContent/BasicOptions/ButtonAudio");
+		Program.Command("click _GUIDatapad/Camera/AnchorCenter/Panel Options/OptionsContent/AudioOptions/ButtonMusicMinus");
+		Assert.True(action.volume < volume);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static AudioSource PlayingTrack(string style)
+	{
+		foreach (Transform track in GameObject.Find("_Jukebox").transform)
+		{
+			if (track.name.StartsWith(style) && track.audio.isPlaying)
+			{
+				return track.audio;
+			}
+		}
+		return null;
+	}
+
 	// the level's opening dialog shows its lines with the speaker, and any key moves it on
 	[Fact]
 	public void TheOpeningDialogShowsTheSpeakerAndAnyKeyMovesItOn()

@@ -53,11 +53,11 @@ public class CMusic : MonoBehaviour
 			{
 				if (s_Instance.m_LastMusicStyle == EMusicStyle.ACTION)
 				{
-					s_Instance.m_ActPlayingTrack.audio.volume = s_Instance.m_ActionVolumes[s_Instance.m_LastTrackIndex] * s_MusicVolume;
+					s_Instance.m_ActPlayingTrack.audio.volume = s_Instance.m_ActionVolumes[s_Instance.m_LastTrackIndex] * s_MusicVolume * s_Instance.m_GlobalVolume;
 				}
 				else if (s_Instance.m_LastMusicStyle == EMusicStyle.AMBIENT)
 				{
-					s_Instance.m_ActPlayingTrack.audio.volume = s_Instance.m_AmbientVolumes[s_Instance.m_LastTrackIndex] * s_MusicVolume;
+					s_Instance.m_ActPlayingTrack.audio.volume = s_Instance.m_AmbientVolumes[s_Instance.m_LastTrackIndex] * s_MusicVolume * s_Instance.m_GlobalVolume;
 				}
 			}
 		}
