@@ -157,10 +157,10 @@ public class CTurnManager : MonoBehaviour
         CGUIEndTurn.ShowEndTurnButton(false);
         CCharacterManager.PutOperatorsWithAPToOverwatchState();
 
-        // enemy's turn
+        // enemy's turn: a sleeping terrorist (not spawned yet) has no AP, so CComputerBrain leaves him out
         foreach (CCharacter terrorist in CCharacterManager.GetAliveTerroristsList())
         {
-            terrorist.GetCharDataComponent().ResetAP();
+            terrorist.GetCharDataComponent().SetAP(terrorist.GetCharState() == ECharStates.SLEEPING ? 0 : terrorist.GetCharDataComponent().GetMaxAP());
         }
         CCharacterManager.ResetSpecialStates(ECharType.TERRORIST);
         CCharacterManager.UpdateTerroristsGfxVisibilityForAll();

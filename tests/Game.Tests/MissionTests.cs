@@ -172,6 +172,7 @@ public class MissionTests
 			IntoTheExitZone();
 			Engine.RunSeconds(2.0f);
 			Assert.Equal(EMissionDoneResult.WON_OPERATORS_REACHED_EXIT_ZONE, CLevelInit.GetMissionDoneState());
+			Assert.DoesNotContain(Program.Show(), line => line.Contains("TEXT NOT FOUND"));
 			Program.Command("click " + c_EndPanel + "ButtonMainMenu");
 			TestGame.MainMenu(dataPath, TestGame.FullGame);
 		}

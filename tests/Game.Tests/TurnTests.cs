@@ -33,6 +33,7 @@ public class TurnTests
 		WaitForPlayersTurn();
 		Assert.Equal(ETurnState.WAITING_FOR_PLR_ACTION, CTurnManager.GetCurrState());
 		Assert.Equal(2, CTurnManager.GetCurrentTurn());
+		Assert.Equal(ECharStates.SLEEPING, GameObject.Find("_Characters/Terrorist4").GetComponent<CCharacter>().GetCurrState());   // no turn before his spawn
 		Assert.NotNull(GameObject.Find(c_EndTurn));
 		Assert.Null(GameObject.Find("_GUIHUD/GUICamera/Anchor/EnemyTurnIndicator"));
 		Assert.Empty(Engine.Exceptions);

@@ -57,6 +57,7 @@ public class TutorialTests
 		TestGame.WaitForControls(false, "Scene_0_0");
 		Assert.False(ShotHeard());
 		Assert.Equal(ECharStates.IDLE, CCharacterManager.GetOperatorForIdx(1).GetCurrState());
+		Assert.Equal(ECharStates.IDLE, CCharacterManager.GetOperatorForIdx(0).GetCurrState());   // his move ended before they woke
 
 		// the target downrange, then the two woken enemies; Marco was hit meanwhile: the end waits for his heal
 		Kill("Terrorist3");
@@ -71,7 +72,8 @@ public class TutorialTests
 		marco.HealOperator(25);
 		Engine.RunSeconds(2.0f);
 		Assert.Equal(6, CTutorial.GetCurrTutorialStage());
-		Assert.Contains(Program.Show(), line => line.Contains("MISSION ACCOMPLISHED") && line.EndsWith("Operation No Deal unlocked!"));
+		TestGame.WaitForControls(false, "Scene_0_0");   // Marco's thanks (Dlg_Tut6), then the end
+		Assert.Contains(Program.Show(), line => line.Contains("MISSION ACCOMPLISHED") && line.Contains("Basic training complete.") && line.EndsWith("Operation No Deal unlocked!"));
 
 		Program.Command("click _GUIHUD/GUICamera/Anchor/Panel HUD/Anchor Middle/MissionEndTextPanel/ButtonMainMenu");
 		TestGame.MainMenu(dataPath);

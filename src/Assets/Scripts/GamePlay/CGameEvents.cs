@@ -66,10 +66,10 @@ public class CGameEvents : MonoBehaviour
 					go.GetComponent<CCharacter>().WakeUpChar();
 					break;
 				}
+				bool waking = s_CharsToWakeUp.Count > 0 || s_ExtEventActive;
 				s_CharsToWakeUp.Enqueue(go);
-				if (!s_ExtEventActive)
+				if (!waking)
 				{
-					s_ExtEventActive = true;
 					s_Instance.StartCoroutine(s_Instance.WakeUpCharsCor());
 				}
 				break;
@@ -102,6 +102,13 @@ public class CGameEvents : MonoBehaviour
 	// wakes the queued characters one by one, the camera shows each of them
 	private IEnumerator WakeUpCharsCor()
 	{
+		// the action that woke them (a move's end) ends first: CCharActionManager cuts an action short while an event runs
+		CCharacter active = CCharacterManager.GetActiveChar();
+		while (active && active.GetActionManagerComponent().ActionRuns())
+		{
+			yield return 0;
+		}
+		s_ExtEventActive = true;
 		CCameraManager.SetCameraIsFocusing(true);
 
 		while (s_CharsToWakeUp.Count > 0)
