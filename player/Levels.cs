@@ -234,7 +234,7 @@ public static class Levels
 		CTransLevelData.ELevelMode tutorial = CTransLevelData.ELevelMode.BASIC_TUTORIAL;
 		GameObject.Find("_GeneralManager").GetComponent<CLevelInit>().m_ShowTutorialHints = true;
 		gameplay.AddComponent<CTutorialFlow>();
-		Objective(gameplay, "Obj_TakeCover", true, tutorial);
+		Objective(gameplay, "Obj_TakeCover", false, tutorial);   // CTutorialFlow activates it (a BASIC_TUTORIAL objective shows in any mode)
 		Objective(gameplay, "Obj_Reload", false, tutorial);
 		Objective(gameplay, "Obj_TerminateEnemies", false, tutorial);
 		Objective(gameplay, "Obj_HealMarco", false, tutorial);

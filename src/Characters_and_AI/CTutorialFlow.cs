@@ -1,9 +1,10 @@
 using UnityEngine;
 
 // The basic tutorial's own scripting (on _Gameplay of the boot camp level), for the steps that no action of the squad
-// takes (those move CTutorial's stage themselves): the opening dialog (stage 1), once it is over the hint, once the
-// hint is read the cover step (stage 2); with Terrorist3 down (stage 5) and Marco hit, his heal; with no enemy up and
-// no heal pending, the tutorial is won and opens Operation No Deal (the full game also Operation Tempest) and mission 2.
+// takes (those move CTutorial's stage themselves): the opening dialog and the cover objective (stage 1), once it is over
+// the hint, once the hint is read the cover step (stage 2); with Terrorist3 down (stage 5) and Marco hit, his heal; with
+// no enemy up and no heal pending, the tutorial is won and opens Operation No Deal (the full game also Operation
+// Tempest) and mission 2.
 public class CTutorialFlow : MonoBehaviour
 {
 	private bool m_HintShown = false;
@@ -20,6 +21,7 @@ public class CTutorialFlow : MonoBehaviour
 		if (stage == 0)
 		{
 			CGUICharIngameTalk.PlayDialog("Dlg_Tut1");
+			CGameEvents.ProcessGameEvents(EGameEvent.OBJECTIVE_ACTIVATE, "Obj_TakeCover");
 			CTutorial.NextTutorialStep();
 		}
 		else if (stage == 1 && !m_HintShown)

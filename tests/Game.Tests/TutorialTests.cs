@@ -36,6 +36,7 @@ public class TutorialTests
 		TestGame.ChooseMission("ButtonBootCamp", 1);
 		TestGame.WaitForControls(true, "Scene_0_0");
 		Assert.Equal(1, CTutorial.GetCurrTutorialStage());
+		Assert.Contains("TAKE COVER", CMissionObjective.GetFormatedObjectivesList(CMissionObjective.EMissionObjectiveType.PRIMARY, CMissionObjective.EMissionObjectiveState.NOTDEF));
 		Assert.True(ShotHeard());   // the range's shooter (CNPCBootCampShooter), in the first stages only
 		Assert.Contains("  " + c_Hint + "TapToContinue: TAP TO CONTINUE", Program.Show());
 		Program.Command("click " + c_Hint + "ButtonHint");
@@ -96,6 +97,7 @@ public class TutorialTests
 		TestGame.WaitForControls(false, "Scene_0_0");
 		Assert.False(CTutorial.IsActive());
 		Assert.NotEqual(ECharStates.SLEEPING, GameObject.Find("_Characters/Terrorist4").GetComponent<CCharacter>().GetCurrState());
+		Assert.DoesNotContain("TAKE COVER", CMissionObjective.GetFormatedObjectivesList(CMissionObjective.EMissionObjectiveType.PRIMARY, CMissionObjective.EMissionObjectiveState.NOTDEF));
 
 		int xp = CExperiencePoints.GetCurrent();
 		string tap = ActionTests.TapAt(new Vector3(3.0f, 0.0f, 3.5f));
