@@ -103,15 +103,19 @@ public static class LevelPrefabs
 		return ragdoll;
 	}
 
-	// the action cameras that CCharacter puts on a character; inactive, as CCharacter parents it before it wakes
+	// the action cameras that CCharacter puts on a character, behind his shoulders (the run camera behind his back, where
+	// CCharActionCameras moves its pivot to the spine); inactive, as CCharacter parents it before it wakes
 	static GameObject ActionCameras()
 	{
 		GameObject cams = Scenes.Go(null, "ActionCameras", false);
-		Scenes.Add<Camera>(Scenes.Go(cams, "RunCameraPivot"), "RunCamera");
-		foreach (string cam in new string[] { "ShootLeftShoulderCamera", "ShootRightShoulderCamera", "ShootLeftShoulderStandCamera",
-			"ShootRightShoulderStandCamera", "ShootAroundCornerLeft", "ShootAroundCornerRight", "ShootOverObstacleLeft", "ShootOverObstacleRight" })
+		Scenes.Add<Camera>(Scenes.Go(cams, "RunCameraPivot"), "RunCamera").transform.localPosition = new Vector3(0.0f, 0.5f, -2.5f);
+		string[] names = { "ShootLeftShoulderCamera", "ShootRightShoulderCamera", "ShootLeftShoulderStandCamera",
+			"ShootRightShoulderStandCamera", "ShootAroundCornerLeft", "ShootAroundCornerRight", "ShootOverObstacleLeft", "ShootOverObstacleRight" };
+		for (int i = 0; i < names.Length; ++i)
 		{
-			Scenes.Add<Camera>(cams, cam);
+			float side = (i % 2 == 0 ? -0.6f : 0.6f) * (i == 4 || i == 5 ? 2.0f : 1.0f);   // the corner cameras out past the corner
+			float height = i >= 2 && i < 6 ? 1.8f : 1.3f;                                   // the stand and corner ones at a standing man's
+			Scenes.Add<Camera>(cams, names[i]).transform.localPosition = new Vector3(side, height, -1.2f);
 		}
 		cams.AddComponent<CCharActionCameras>();
 		return cams;

@@ -164,4 +164,44 @@ public class LevelTests
 		Assert.True(roof.activeInHierarchy);
 		Assert.Empty(Engine.Exceptions);
 	}
+	// the options' ACTION CAMERA: at OFTEN a shot takes the camera to the shooter's shoulder and back (CCameraManager,
+	// CCharActionCameras), at NEVER it stays where it was
+	[Fact]
+	public void TheActionCameraShowsAShotWhereTheOptionAllowsIt()
+	{
+		TestGame.Level();
+		const string c_ActionCam = "_GUIDatapad/Camera/AnchorCenter/Panel Options/OptionsContent/BasicOptions/ButtonActionCam";
+		Program.Command("key Escape");
+		Engine.RunSeconds(1.0f);
+		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonOptions");
+		while (!Program.Show().Contains("  " + c_ActionCam + "/Label: ACTION CAMERA: OFTEN"))
+		{
+			Program.Command("click " + c_ActionCam);
+		}
+		Program.Command("click _GUIDatapad/Camera/AnchorCenter/Panel Options/OptionsContent/BasicOptions/ButtonBack");
+		Engine.RunSeconds(0.5f);
+		Program.Command("click _GUIDatapad/Camera/AnchorCenterObj/ButtonExit");
+		Engine.RunSeconds(1.0f);
+		Assert.True(ShotIsShownInActionCamera());
+		Assert.False(CCameraManager.GetStrategyCamera().IsInActionCamera());
+
+		CCameraManager.SetActCamProb("NEVER");
+		Assert.False(ShotIsShownInActionCamera());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// Ian's basic shot at Terrorist1: whether the strategy camera went to an action camera meanwhile
+	static bool ShotIsShownInActionCamera()
+	{
+		Program.Command(ActionTests.TapOn("Terrorist1"));
+		Engine.RunSeconds(1.0f);
+		Program.Command("click _GUICharInteractPanel/Camera/Anchor/EnemyPanel/ButtonShoot");
+		bool shown = false;
+		for (int i = 0; i < 60; ++i)
+		{
+			Engine.RunSeconds(0.1f);
+			shown |= CCameraManager.GetStrategyCamera().IsInActionCamera();
+		}
+		return shown;
+	}
 }
