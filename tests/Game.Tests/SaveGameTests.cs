@@ -1,6 +1,6 @@
 // The saved game: CTurnManager saves the level (CSaveGame) when the player's turn starts; the main menu's CONTINUE
 // finds the save (CLoadGame.SavedGameExists, GetSavedGameLvlInfo) and loads its level, whose CLevelInit restores it
-// (CLoadGame.Load): turn, operators, trigger zones, conditions.
+// (CLoadGame.Load): turn, operators, trigger zones, conditions, the camera.
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -10,7 +10,8 @@ public class SaveGameTests
 	const string c_ExitZone = "_Gameplay/[zone trig] Move to Exit Zone";
 
 	// what the turn's save holds comes back from it: the fresh level of the same mission starts at turn 1 with a full
-	// operator at his place, its zones on and no condition set (the game clears them when a level goes)
+	// operator at his place, its zones on, no condition set (the game clears them when a level goes) and its camera
+	// where the level starts it
 	[Fact]
 	public void ContinueRestoresTheLevelAsThePlayersTurnSavedIt()
 	{
@@ -22,6 +23,7 @@ public class SaveGameTests
 		GameObject.Find(c_ExitZone).GetComponent<CTriggerZone>().SetActiveState(false);
 		CConditions.Set("Cond_2_2_DisabledAlarmIdx1", true);
 		CConditions.Set("InjuredCharNearActChar", false);
+		Program.Command("drag 640 200 540 200");
 		Program.Command("click _GUIHUD/GUICamera/Anchor/EndTurn/ButtonEndTurn");
 		for (int i = 0; i < 900 && CTurnManager.GetCurrentTurn() < 2; ++i)
 		{
@@ -33,6 +35,7 @@ public class SaveGameTests
 		float hp = op.GetCharDataComponent().GetHP();
 		Vector3 position = op.transform.position;
 		int ammo = op.GetWeaponManagerComponent().GetAmmoCount();
+		string seen = ActionTests.TapOn("Operator1");   // where the camera shows him
 		Assert.InRange(hp, 1.0f, 80.0f);
 
 		TestGame.MainMenu(dataPath);
@@ -46,6 +49,7 @@ public class SaveGameTests
 		Assert.Equal(hp, op.GetCharDataComponent().GetHP());
 		Assert.Equal(ammo, op.GetWeaponManagerComponent().GetAmmoCount());
 		Assert.Equal(position, op.transform.position);
+		Assert.Equal(seen, ActionTests.TapOn("Operator1"));
 		Assert.False(GameObject.Find(c_ExitZone).GetComponent<CTriggerZone>().IsActive());
 		Assert.True(CConditions.IsTrue("Cond_2_2_DisabledAlarmIdx1"));
 		Assert.False(CConditions.IsTrue("InjuredCharNearActChar"));
