@@ -164,6 +164,7 @@ public class LevelTests
 		Assert.True(roof.activeInHierarchy);
 		Assert.Empty(Engine.Exceptions);
 	}
+
 	// the options' ACTION CAMERA: at OFTEN a shot takes the camera to the shooter's shoulder and back (CCameraManager,
 	// CCharActionCameras), at NEVER it stays where it was
 	[Fact]
