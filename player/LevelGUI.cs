@@ -380,7 +380,7 @@ public static class LevelGUI
 
 	//--------------------------------------------------------------
 	// the equip screen before a mission: the active operator's inventory, the armory's stock (six slots), the
-	// selected item; its buttons fire the equip events
+	// selected item, the armory; its buttons fire the equip events
 	//--------------------------------------------------------------
 
 	static GameObject EquipMenu()
@@ -432,6 +432,12 @@ public static class LevelGUI
 		equip.m_ArrowMoveLeft = Scenes.Add<UISprite>(Button(pool, "ButtonLeft", null, "EquipShowPrevItem").gameObject, "Arrow");
 		equip.m_ArrowMoveRight = Scenes.Add<UISprite>(Button(pool, "ButtonRight", null, "EquipShowNextItem").gameObject, "Arrow");
 		equip.m_FilterButton = Scenes.Label(Message(pool, "ButtonFilter", null, root, "ChangeFilter"), "Label", string.Empty);
+
+		// the armory inside the equip screen: its button hides the three panels (ShowArmory), its exit brings them back
+		Message(bottom, "ButtonArmory", "@MAINMENU_ARMORY", root, "ShowArmory");
+		equip.m_ArmoryPanel = Scenes.Go(Scenes.Go(camera, "AnchorTop"), "PanelArmory", false);
+		Prefabs.Message(Scenes.BuildArmory(equip.m_ArmoryPanel, "ButtonExit"), root, "ExitArmory");
+		equip.m_ArmoryPanel.transform.Find("TopPart/ButtonBuyCredits").gameObject.SetActive(false);   // the in-app store is the main menu's: its way back is an animated menu transition, and time stands still here
 		return root;
 	}
 }

@@ -86,6 +86,9 @@ public static class Prefabs
 		GameObject gamepad = Scenes.Button(basic, "ButtonGamepad", "@OPTMENU_GAMEPAD");
 		gamepad.AddComponent<UIToggle>();
 		Message(gamepad, content, "ToggleGamepad");
+		GameObject links = Scenes.Go(basic, "Links");   // the links: logos, no label
+		Message(Scenes.Button(links, "ButtonFB", null), content, "OpenFB");
+		Message(Scenes.Button(links, "ButtonZENTAVIO", null), content, "OpenZENTAVIO");
 
 		GameObject audio = Scenes.Go(content, "AudioOptions", false);
 		script.m_AudioPanel = audio;

@@ -302,7 +302,8 @@ public static class Scenes
 		// armory
 		GameObject armoryPanel = Panel(anchor, "PanelArmory", false);
 		menu.m_ArmoryPanel = armoryPanel;
-		GameObject armoryExit = BuildArmory(armoryPanel, menu);
+		GameObject armoryExit = BuildArmory(armoryPanel, "ButtonExitArm");
+		menu.m_BuyCredsGamePadButtIcon = armoryPanel.transform.Find("TopPart/ButtonBuyCredits/GamePad").GetComponent<UISprite>();
 
 		// options (CGUIOptions hides its panel once it has built the panel's content)
 		GameObject optionsPanel = Panel(anchor, "PanelOptions", true);
@@ -371,8 +372,9 @@ public static class Scenes
 		Switch(googleBack, googlePanel, mainPanel, "FocusMainMenu");
 	}
 
-	// the armory panel and its CGUIArmory, which receives its buttons' messages; returns the exit button
-	static GameObject BuildArmory(GameObject panel, CGUIMainMenu menu)
+	// the armory panel and its CGUIArmory, which receives its buttons' messages (the main menu's, and the equip screen's
+	// in a level); returns the exit button
+	public static GameObject BuildArmory(GameObject panel, string exitName)
 	{
 		GameObject receiver = s_Receiver;
 		s_Receiver = panel;
@@ -380,7 +382,7 @@ public static class Scenes
 		GameObject top = Go(panel, "TopPart");
 		GameObject bottom = Go(panel, "BottomPart");
 		GameObject buyCredits = Button(top, "ButtonBuyCredits", "@ARMORY_SCREEN_BUY_CREDITS", "OpenInappMenu");
-		menu.m_BuyCredsGamePadButtIcon = Add<UISprite>(buyCredits, "GamePad");
+		Add<UISprite>(buyCredits, "GamePad");
 		armory.m_AvailableCreditsText = Label(top, "Credits", string.Empty);
 		armory.m_ItemSlot = new GameObject[6];
 		for (int i = 0; i < 6; ++i)
@@ -406,7 +408,7 @@ public static class Scenes
 		armory.m_BuyButton = Button(bottom, "ButtonBuy", "BUY", "BuySelected");
 		Add<UISprite>(armory.m_BuyButton, "GamePad");
 		armory.m_DbgAddCreditsButton = Button(top, "ButtonDbgAddCredits", "ADD CREDITS", "DbgAddCredits");
-		armory.m_ExitButton = Button(bottom, "ButtonExitArm", "@MAINMENU_BACK", "ExitArmory");
+		armory.m_ExitButton = Button(bottom, exitName, "@MAINMENU_BACK", "ExitArmory");
 
 		// the in-app store the armory opens: nothing can be bought in it; its back button returns to the armory
 		s_Receiver = receiver;

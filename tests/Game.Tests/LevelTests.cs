@@ -60,6 +60,40 @@ public class LevelTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// the equip screen's ARMORY (CGUIEquipScreen.ShowArmory): an item bought there comes to the equip screen's pool after
+	// the armory's BACK (Escape presses it), and EQUIP gives it to the operator; START MISSION works as before
+	[Fact]
+	public void TheEquipScreensArmorySellsToThePool()
+	{
+		TestGame.MainMenu();
+		CLevelUnlocking.SetCampaignUnlockState(2, true);
+		CLevelUnlocking.SetLevelUnlockState(2, 4, true);
+		TestGame.ChooseMission("ButtonOpNoDeal", 4);
+		TestGame.BriefingContinue(TestGame.c_Level);
+		Program.Command("click " + c_Equip + "Panel1/ButtonArmory");
+		Engine.RunSeconds(0.5f);
+		Assert.True(CGUIArmory.armoryActive);
+		Assert.Null(GameObject.Find(c_Equip + "Panel2"));
+		CInvItemDef gun = CArmory.GetItemForName("Weap M249");
+		int credits = CCredits.GetCurrent();
+		int stock = CArmory.GetAvailableItemCount(gun);
+		Program.Command("click _GUIEquip/2D Camera/AnchorTop/PanelArmory/BottomPart/PoolSlot5");
+		Program.Command("click _GUIEquip/2D Camera/AnchorTop/PanelArmory/BottomPart/ButtonBuy");
+		Assert.Equal(credits - gun.m_ItemCreditsCost, CCredits.GetCurrent());
+
+		Program.Command("key Escape");
+		Assert.False(CGUIArmory.armoryActive);
+		Assert.True(CGUIEquipScreen.IsEquipScreenActive());
+		Assert.Contains(Program.Show(), line => line.StartsWith("  " + c_Equip + "AnchorBottom/Panel/PoolSlot") && line.EndsWith("/ItemName: M249"));
+		Assert.Equal(stock + 1, CArmory.GetAvailableItemCount(gun));
+		TestGame.Equip("M249");
+		Assert.Equal(1, CCharacterManager.GetCharForIdx(0).GetInventoryComponent().GetItemCount(gun));
+		Program.Command("click " + c_Equip + "Panel2/ButtonExit");
+		TestGame.WaitForControls();
+		Assert.False(CGUIEquipScreen.IsEquipScreenActive());
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// Boot Camp, mission 1, on a fresh start: the basic tutorial begins at once (no briefing, no equip screen) with Ian
 	// alone awake; the cover envelopes lie along the crates and walls, on the side the squad can walk
 	[Fact]

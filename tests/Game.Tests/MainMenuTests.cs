@@ -57,6 +57,24 @@ public class MainMenuTests
 		Assert.True(Engine.QuitRequested);
 	}
 
+	// the options' two links (CGUIOptionsContent.OpenFB, OpenZENTAVIO) record their analytics event and open their page
+	[Fact]
+	public void TheOptionsLinksOpenTheirPages()
+	{
+		TestGame.MainMenu();
+		Program.Command("click UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonOptions");
+		Engine.RunSeconds(1.0f);
+		System.IO.TextWriter console = System.Console.Out;
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		System.Console.SetOut(log);
+		Program.Command("click UI Root (2D)/Camera/Anchor/PanelOptions/OptionsContent/BasicOptions/Links/ButtonFB");
+		Program.Command("click UI Root (2D)/Camera/Anchor/PanelOptions/OptionsContent/BasicOptions/Links/ButtonZENTAVIO");
+		System.Console.SetOut(console);
+		string newLine = System.Environment.NewLine;
+		Assert.Contains("GA design event: Misc:FacebookLinkClicked" + newLine + "Application.OpenURL: http://social.example/game-page", log.ToString());
+		Assert.Contains("GA design event: Misc:ZENTAVIOLinkClicked" + newLine + "Application.OpenURL: http://forums.studio.example/", log.ToString());
+	}
+
 	// the debug tools: the demo refuses IWANTARMA and the version label's five clicks; behind the checks (the full game, a
 	// development build) each unlocks every mission, and the debug buttons show: ADD XP adds 200 XP, the armory's ADD
 	// CREDITS 100 credits, CLEAN INSTALL puts the progress back to a first start

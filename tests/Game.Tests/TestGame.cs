@@ -144,7 +144,7 @@ static class TestGame
 	}
 
 	// the pool slot that shows the item, under one of the filters, then EQUIP
-	static void Equip(string itemName)
+	internal static void Equip(string itemName)
 	{
 		for (int filter = 0; filter < 4; ++filter)
 		{

@@ -84,6 +84,30 @@ public class TutorialTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// Marco, woken at the cover step (CCharacter.WakeUpChar), gets his HUD button back; the third operator, still asleep, has none
+	[Fact]
+	public void AWokenOperatorsHUDButtonShows()
+	{
+		const string c_Buttons = "_GUIHUD/GUICamera/Anchor/Panel HUD/Anchor BL/ActiveCharHUD/";
+		TestGame.MainMenu();
+		TestGame.ChooseMission("ButtonBootCamp", 1);
+		TestGame.WaitForControls(true, "Scene_0_0");
+		Assert.Null(GameObject.Find(c_Buttons + "Char2 New"));
+		Program.Command("click " + c_Hint + "ButtonHint");
+		Engine.RunSeconds(1.0f);
+		Program.Command("click " + c_Hint + "ButtonHint");
+		Engine.RunSeconds(2.0f);
+		string tap = ActionTests.TapAt(new Vector3(4.0f, 0.0f, 2.3f));
+		Program.Command(tap);
+		Engine.RunSeconds(0.5f);
+		Program.Command(tap);
+		Engine.RunSeconds(4.0f);
+		TestGame.WaitForControls(false, "Scene_0_0");
+		Assert.Equal(ECharStates.SLEEPING, CCharacterManager.GetOperatorForIdx(2).GetCurrState());
+		Assert.Contains("  " + c_Buttons + "Char2 New/Name: MARCO", Program.Show());
+		Assert.Null(GameObject.Find(c_Buttons + "Char3 New"));
+	}
+
 	// Boot Camp, mission 2 (EXP_ZONES): CLevelInit spawns the XP training's enemies; an XP spot gives its XP, kept for
 	// the team screen, which spends it; the way out ends the training won (XP gathered)
 	[Fact]

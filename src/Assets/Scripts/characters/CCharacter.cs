@@ -486,7 +486,7 @@ public class CCharacter : MonoBehaviour {
 		if(GetCharType() == ECharType.OPERATOR)
 		{
 			SetCharacterVisualMode(ECharVisualMode.NORMAL);
-			CGUIHUD.RefreshOperatorButtons();
+			CGUIHUD.RefreshOperatorButtons(false, true);
 		}
 	}
 	
