@@ -433,11 +433,12 @@ public static class LevelGUI
 		equip.m_ArrowMoveRight = Scenes.Add<UISprite>(Button(pool, "ButtonRight", null, "EquipShowNextItem").gameObject, "Arrow");
 		equip.m_FilterButton = Scenes.Label(Message(pool, "ButtonFilter", null, root, "ChangeFilter"), "Label", string.Empty);
 
-		// the armory inside the equip screen: its button hides the three panels (ShowArmory), its exit brings them back
+		// the armory inside the equip screen: its button hides the three panels (ShowArmory), its exit brings them back;
+		// no BUY CREDITS: the in-app store's way back is the main menu's animated transition, and time stands still here
 		Message(bottom, "ButtonArmory", "@MAINMENU_ARMORY", root, "ShowArmory");
 		equip.m_ArmoryPanel = Scenes.Go(Scenes.Go(camera, "AnchorTop"), "PanelArmory", false);
 		Prefabs.Message(Scenes.BuildArmory(equip.m_ArmoryPanel, "ButtonExit"), root, "ExitArmory");
-		equip.m_ArmoryPanel.transform.Find("TopPart/ButtonBuyCredits").gameObject.SetActive(false);   // the in-app store is the main menu's: its way back is an animated menu transition, and time stands still here
+		equip.m_ArmoryPanel.transform.Find("TopPart/ButtonBuyCredits").gameObject.SetActive(false);
 		return root;
 	}
 }
