@@ -171,7 +171,9 @@ public class CTurnManager : MonoBehaviour
 
         yield return StartCoroutine(CComputerBrain.ProcessTurn());
 
-        while (s_TurnInterrupted)
+        // the player's turn waits for the operators' actions begun in the enemy's turn (an overwatch shot takes its AP at
+        // its end); an operator's action may never end once the mission is over (the last one incapacitated)
+        while (s_TurnInterrupted || (IsAnyOperatorInAction() && CLevelInit.GetMissionDoneState() == EMissionDoneResult.NOT_DONE))
         {
             yield return 0;
         }
@@ -226,6 +228,18 @@ public class CTurnManager : MonoBehaviour
             CSaveGame.Save(false);
         }
         CGUIEndTurn.ShowTurnAnnouncement(true);
+    }
+
+    private static bool IsAnyOperatorInAction()
+    {
+        foreach (CCharacter op in CCharacterManager.GetOperatorsList())
+        {
+            if (op.GetActionManagerComponent().ActionRuns())
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     private static void ResetOperatorsAP()

@@ -39,6 +39,53 @@ public class TurnTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// Operator4 walks out beyond his sight of Terrorist1 (26 m) and keeps an AP for overwatch; the others step back, so
+	// that the guards come on after their shots: Terrorist1 walks into Operator4's sight and he fires in the enemy's turn.
+	// The player's turn waits for the shot's end (where it takes its AP), so every operator starts it with full AP
+	[Fact]
+	public void ThePlayersTurnWaitsForAnOverwatchShotAndStartsWithFullAP()
+	{
+		TestGame.Level();
+		Walk("Operator4", new Vector3(10.05f, 0.0f, -8.32f));   // 2 AP
+		UICamera.Click(GameObject.Find(c_EndTurn));
+		WaitForPlayersTurn();
+
+		Walk("Operator4", new Vector3(12.5f, 0.0f, -12.0f));    // 1 AP
+		for (int i = 1; i <= 3; ++i)
+		{
+			Walk("Operator" + i, new Vector3(1.5f * (i - 1), 0.0f, -2.5f));
+		}
+		CCharacter watcher = GameObject.Find("_Characters/Operator4").GetComponent<CCharacter>();
+		int ammo = watcher.GetWeaponManagerComponent().GetAmmoCount();
+		UICamera.Click(GameObject.Find(c_EndTurn));
+		WaitForPlayersTurn();
+		Assert.Equal(3, CTurnManager.GetCurrentTurn());
+		Assert.Equal(ammo - 1, watcher.GetWeaponManagerComponent().GetAmmoCount());   // his shot has ended
+		Assert.Same(watcher, GameObject.Find("_Characters/Terrorist1").GetComponent<CCharacter>().GetAIComponent().GetLastAttacker());
+
+		Engine.RunSeconds(3.0f);
+		foreach (CCharacter op in CCharacterManager.GetOperatorsList())
+		{
+			if (op.GetCharState() != ECharStates.INCAPACITATED && op.GetCharState() != ECharStates.DEAD)
+			{
+				Assert.Equal(op.GetCharDataComponent().GetMaxAP(), op.GetCharDataComponent().GetCurrAP());
+			}
+		}
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// a tap selects the operator, two taps on a spot of the ground walk him there
+	static void Walk(string name, Vector3 spot)
+	{
+		Program.Command(ActionTests.TapOn(name));
+		Engine.RunSeconds(1.0f);
+		string tap = ActionTests.TapAt(spot);
+		Program.Command(tap);
+		Engine.RunSeconds(0.5f);
+		Program.Command(tap);
+		Engine.RunSeconds(5.0f);
+	}
+
 	// out of turn mode (no enemy about) there is no turn to end; the mission's "StartTurnMode" brings the turns back
 	[Fact]
 	public void TurnsEndOnlyInTurnMode()
