@@ -197,7 +197,8 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    current.Add((trigger, other));
+                    // an overlap kept from an earlier frame keeps its order (two triggers meet from either side)
+                    current.Add(s_TriggerPairs.Contains((other, trigger)) ? (other, trigger) : (trigger, other));
                 }
             }
             foreach ((Collider, Collider) pair in current)

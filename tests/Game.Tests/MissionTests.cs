@@ -25,6 +25,17 @@ public class MissionTests
 		Engine.RunSeconds(1.0f);
 	}
 
+	// Ian shoots the three guards down
+	static void GuardsDown()
+	{
+		GameObject ian = CCharacterManager.GetCharForIdx(0).gameObject;
+		for (int i = 1; i <= 3; ++i)
+		{
+			GameObject.Find("_Characters/Terrorist" + i).GetComponent<CCharacter>().Hit(300, ian, Vector3.forward, false, EHitDamageType.SHOT);
+		}
+		Engine.RunSeconds(3.0f);
+	}
+
 	// in the exit zone while the guards are up the squad is told to take them out first; once they are down (shot by Ian)
 	// the objectives are done and the mission is won: the sitrep, XP and credits gained and kept, the success music, no
 	// saved game to continue
@@ -38,12 +49,7 @@ public class MissionTests
 		TestGame.WaitForControls(false);
 
 		int credits = CCredits.GetCurrent();
-		GameObject ian = CCharacterManager.GetCharForIdx(0).gameObject;
-		for (int i = 1; i <= 3; ++i)
-		{
-			GameObject.Find("_Characters/Terrorist" + i).GetComponent<CCharacter>().Hit(300, ian, Vector3.forward, false, EHitDamageType.SHOT);
-		}
-		Engine.RunSeconds(3.0f);
+		GuardsDown();
 		Assert.Equal(CMissionObjective.EMissionObjectiveState.COMPLETED, Objective("Obj_NoDealEliminate").GetObjectiveState());
 		Assert.Equal(CMissionObjective.EMissionObjectiveState.COMPLETED, Objective("Obj_NoDealExit").GetObjectiveState());
 		Assert.Equal(EMissionDoneResult.WON_OPERATORS_REACHED_EXIT_ZONE, CLevelInit.GetMissionDoneState());
@@ -58,6 +64,26 @@ public class MissionTests
 		TestGame.MainMenu(dataPath);
 		Assert.Equal(credits, CCredits.GetCurrent());
 		Assert.Null(GameObject.Find(TestGame.c_Menu + "PanelMainMenu/ButtonContinue"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// the guards down, the squad walks into the exit zone over two turns: who stands in it stays counted (his capsule, a
+	// trigger too, meets the zone's from either side as colliders come and go), and the last one's arrival wins
+	[Fact]
+	public void TheSquadWalkingIntoTheExitZoneAfterTheGuardsWinsTheMission()
+	{
+		TestGame.Level();
+		GuardsDown();
+		for (int turn = 0; turn < 2; ++turn)
+		{
+			TurnTests.WaitForPlayersTurn();
+			for (int i = 0; i < 4; ++i)
+			{
+				TurnTests.Walk(i + 1, new Vector3(-1.2f + 2.0f * (i % 2), 0.0f, 6.0f + 7.2f * turn + 1.6f * (i / 2)));
+			}
+		}
+		Assert.Equal(EMissionDoneResult.WON_OPERATORS_REACHED_EXIT_ZONE, CLevelInit.GetMissionDoneState());
+		Assert.Contains(Program.Show(), line => line.StartsWith("  " + c_EndPanel + "Label: ") && line.Contains("MISSION ACCOMPLISHED"));
 		Assert.Empty(Engine.Exceptions);
 	}
 

@@ -46,14 +46,14 @@ public class TurnTests
 	public void ThePlayersTurnWaitsForAnOverwatchShotAndStartsWithFullAP()
 	{
 		TestGame.Level();
-		Walk("Operator4", new Vector3(10.05f, 0.0f, -8.32f));   // 2 AP
+		Walk(4, new Vector3(10.05f, 0.0f, -8.32f));   // 2 AP
 		UICamera.Click(GameObject.Find(c_EndTurn));
 		WaitForPlayersTurn();
 
-		Walk("Operator4", new Vector3(12.5f, 0.0f, -12.0f));    // 1 AP
+		Walk(4, new Vector3(12.5f, 0.0f, -12.0f));    // 1 AP
 		for (int i = 1; i <= 3; ++i)
 		{
-			Walk("Operator" + i, new Vector3(1.5f * (i - 1), 0.0f, -2.5f));
+			Walk(i, new Vector3(1.5f * (i - 1), 0.0f, -2.5f));
 		}
 		CCharacter watcher = GameObject.Find("_Characters/Operator4").GetComponent<CCharacter>();
 		int ammo = watcher.GetWeaponManagerComponent().GetAmmoCount();
@@ -74,10 +74,10 @@ public class TurnTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// a tap selects the operator, two taps on a spot of the ground walk him there
-	static void Walk(string name, Vector3 spot)
+	// a key (Alpha1..4) selects the operator, two taps on a spot of the ground walk him there
+	internal static void Walk(int number, Vector3 spot)
 	{
-		Program.Command(ActionTests.TapOn(name));
+		Program.Command("key Alpha" + number);
 		Engine.RunSeconds(1.0f);
 		string tap = ActionTests.TapAt(spot);
 		Program.Command(tap);
