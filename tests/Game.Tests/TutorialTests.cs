@@ -75,6 +75,7 @@ public class TutorialTests
 		Assert.Equal(6, CTutorial.GetCurrTutorialStage());
 		TestGame.WaitForControls(false, "Scene_0_0");   // Marco's thanks (Dlg_Tut6), then the end
 		Assert.Contains(Program.Show(), line => line.Contains("MISSION ACCOMPLISHED") && line.Contains("Basic training complete.") && line.EndsWith("Operation No Deal unlocked!"));
+		Assert.DoesNotContain(Program.Show(), line => line.Contains("Time played: 0s"));   // up to the end, the datapad never opened
 
 		Program.Command("click _GUIHUD/GUICamera/Anchor/Panel HUD/Anchor Middle/MissionEndTextPanel/ButtonMainMenu");
 		TestGame.MainMenu(dataPath);

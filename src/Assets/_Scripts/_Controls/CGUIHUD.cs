@@ -210,6 +210,7 @@ public class CGUIHUD : MonoBehaviour
 
         if (show)
         {
+            CLevelInit.RefreshTimePlayedStat();
             s_Instance.m_MissionEndTextLabel.text = CMissionState.GetMissionResultText();
             s_Instance.m_NextLevelButton.SetActive(!CMissionState.s_MissionFailed && !CLevelInit.IsGeneratedMission() &&
                 Application.CanStreamedLevelBeLoaded("Scene_" + CLevelInit.GetCurrCampaignIdx() + "_" + (CLevelInit.GetCurrLevelIdx() + 1)));
