@@ -8,6 +8,7 @@ using Xunit;
 public class TutorialTests
 {
 	const string c_Hint = "_GUIHUD/GUICamera/Anchor/TutorialHints/Panel/";
+	const string c_Buttons = "_GUIHUD/GUICamera/Anchor/Panel HUD/Anchor BL/ActiveCharHUD/";
 
 	// a shot of the range's shooter is heard within the shooter's clip (11 s)
 	static bool ShotHeard()
@@ -37,6 +38,7 @@ public class TutorialTests
 		TestGame.WaitForControls(true, "Scene_0_0");
 		Assert.Equal(1, CTutorial.GetCurrTutorialStage());
 		Assert.Contains("TAKE COVER", CMissionObjective.GetFormatedObjectivesList(CMissionObjective.EMissionObjectiveType.PRIMARY, CMissionObjective.EMissionObjectiveState.NOTDEF));
+		Assert.Null(GameObject.Find(c_Buttons + "Char2 New"));
 		Assert.True(ShotHeard());   // the range's shooter (CNPCBootCampShooter), in the first stages only
 		Assert.Contains("  " + c_Hint + "TapToContinue: TAP TO CONTINUE", Program.Show());
 		Program.Command("click " + c_Hint + "ButtonHint");
@@ -59,6 +61,9 @@ public class TutorialTests
 		Assert.False(ShotHeard());
 		Assert.Equal(ECharStates.IDLE, CCharacterManager.GetOperatorForIdx(1).GetCurrState());
 		Assert.Equal(ECharStates.IDLE, CCharacterManager.GetOperatorForIdx(0).GetCurrState());   // his move ended before they woke
+		Assert.Equal(ECharStates.SLEEPING, CCharacterManager.GetOperatorForIdx(2).GetCurrState());
+		Assert.Contains("  " + c_Buttons + "Char2 New/Name: MARCO", Program.Show());   // woken (CCharacter.WakeUpChar): his HUD button
+		Assert.Null(GameObject.Find(c_Buttons + "Char3 New"));
 
 		// the target downrange, then the two woken enemies; Marco was hit meanwhile: the end waits for his heal
 		Kill("Terrorist3");
@@ -83,30 +88,6 @@ public class TutorialTests
 		Assert.True(CLevelUnlocking.GetLevelUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF, 4));
 		Assert.True(CLevelUnlocking.GetLevelUnlockState(0, 2));
 		Assert.Empty(Engine.Exceptions);
-	}
-
-	// Marco, woken at the cover step (CCharacter.WakeUpChar), gets his HUD button back; the third operator, still asleep, has none
-	[Fact]
-	public void AWokenOperatorsHUDButtonShows()
-	{
-		const string c_Buttons = "_GUIHUD/GUICamera/Anchor/Panel HUD/Anchor BL/ActiveCharHUD/";
-		TestGame.MainMenu();
-		TestGame.ChooseMission("ButtonBootCamp", 1);
-		TestGame.WaitForControls(true, "Scene_0_0");
-		Assert.Null(GameObject.Find(c_Buttons + "Char2 New"));
-		Program.Command("click " + c_Hint + "ButtonHint");
-		Engine.RunSeconds(1.0f);
-		Program.Command("click " + c_Hint + "ButtonHint");
-		Engine.RunSeconds(2.0f);
-		string tap = ActionTests.TapAt(new Vector3(4.0f, 0.0f, 2.3f));
-		Program.Command(tap);
-		Engine.RunSeconds(0.5f);
-		Program.Command(tap);
-		Engine.RunSeconds(4.0f);
-		TestGame.WaitForControls(false, "Scene_0_0");
-		Assert.Equal(ECharStates.SLEEPING, CCharacterManager.GetOperatorForIdx(2).GetCurrState());
-		Assert.Contains("  " + c_Buttons + "Char2 New/Name: MARCO", Program.Show());
-		Assert.Null(GameObject.Find(c_Buttons + "Char3 New"));
 	}
 
 	// Boot Camp, mission 2 (EXP_ZONES): CLevelInit spawns the XP training's enemies; an XP spot gives its XP, kept for
