@@ -89,7 +89,7 @@ public class CAchievements : MonoBehaviour {
 			s_GooglePlayTranslationIds.Add (EAchievement.MINE_KILL, "CgkI_LTc8c4JEAIQCQ");
 			s_GooglePlayTranslationIds.Add (EAchievement.REMOTE_MINE_KILL, "CgkI_LTc8c4JEAIQCg");
 			s_GooglePlayTranslationIds.Add (EAchievement.MEDIC, "CgkI_LTc8c4JEAIQCw");
-			s_GooglePlayTranslationIds.Add (EAchievement.MASTER_MEDIC, "CgkI5aDe1YoDEAIQDA");
+			s_GooglePlayTranslationIds.Add (EAchievement.MASTER_MEDIC, "CgkI_LTc8c4JEAIQDA");
 			s_GooglePlayTranslationIds.Add (EAchievement.ASSASSIN, "CgkI_LTc8c4JEAIQDQ");
 			s_GooglePlayTranslationIds.Add (EAchievement.MASTER_ASSASSIN, "CgkI_LTc8c4JEAIQDg");
 			s_GooglePlayTranslationIds.Add (EAchievement.KILLER, "CgkI_LTc8c4JEAIQFQ");
