@@ -60,7 +60,11 @@ public class CGameServicesKindle : IGameServicesBridge {
         }
 		else
 		{
+			if(m_Achievements == null)
+				return;
 			AGSAchievement achievement = GetAchievementById(achievementID);
+			if(achievement == null)
+				return;
 			AGSAchievementsClient.UpdateAchievementProgress(achievementID, achievement.progress + percentageIncrement);
 			
 			achievement.progress += percentageIncrement;
