@@ -146,6 +146,7 @@ public static class CCoverEnvelopesGen {
             loop.Add(loopFirstEdge);
             // Iterate while loop is not closed
             while ((lastVertex - loopFirstVertex).magnitude > 0.001f) {
+                int remainingEdges = s_NavMeshEdges.Count;
                 for (int i = 0; i < s_NavMeshEdges.Count; ++i) {
                     TNavMeshEdge edge = s_NavMeshEdges[i];
                     if ((edge.Vertex1 - lastVertex).magnitude < 0.001f) {
@@ -168,8 +169,13 @@ public static class CCoverEnvelopesGen {
                         break;
                     }
                 }
+                if (s_NavMeshEdges.Count == remainingEdges) {
+                    break;
+                }
             }
-            s_NavMeshEdgeLoops.Add(loop);
+            if ((lastVertex - loopFirstVertex).magnitude <= 0.001f) {
+                s_NavMeshEdgeLoops.Add(loop);
+            }
         }
     }
 
@@ -381,6 +387,7 @@ public static class CCoverEnvelopesGen {
                 GetEnvelopeIntervals(edge, 0.0f, (edge.Vertex2 - edge.Vertex1).magnitude, s_EnvelopeDuckHeight, intervalsDuckHeight);
                 float cornerOrientation = Vector3.Cross(edgeBtw, edge.Normal).y;
                 for (int i = 0; i < intervalsDuckHeight.Count; i += 2) {
+                    intervalsNormalHeight.Clear();
                     GetEnvelopeIntervals(edge, intervalsDuckHeight[i], intervalsDuckHeight[i + 1], s_EnvelopeNormalHeight, intervalsNormalHeight);
                     if (intervalsNormalHeight.Count == 0) {
                         // NO INTERSECTIONS
