@@ -49,11 +49,11 @@ public class CMusic : MonoBehaviour
 			if (s_Instance == null)
 				return;
 
-			if (s_Instance.m_ActPlayingTrack != null)
+			if (s_Instance.m_ActPlayingTrack != null && s_Instance.m_MusicOn)
 			{
 				if (s_Instance.m_LastMusicStyle == EMusicStyle.ACTION)
 				{
-					s_Instance.m_ActPlayingTrack.audio.volume = s_Instance.m_ActionVolumes[s_Instance.m_LastTrackIndex] * s_MusicVolume * s_Instance.m_GlobalVolume;
+					s_Instance.m_ActPlayingTrack.audio.volume = s_Instance.m_ActionVolumes[s_Instance.m_LastTrackIndex % s_Instance.m_ActionTracks.Count] * s_MusicVolume * s_Instance.m_GlobalVolume;
 				}
 				else if (s_Instance.m_LastMusicStyle == EMusicStyle.AMBIENT)
 				{
@@ -101,7 +101,7 @@ public class CMusic : MonoBehaviour
 		{
 			if (state)
 			{
-                s_Instance.m_ActPlayingTrack.audio.volume = s_Instance.GetTrackFullVolume(s_Instance.m_LastMusicStyle, -1);
+                s_Instance.m_ActPlayingTrack.audio.volume = s_Instance.GetTrackFullVolume(s_Instance.m_LastMusicStyle, -1) * s_MusicVolume;
 				if (s_Instance.m_ActPlayingTrack.audio.isPlaying == false)
 				{
 					s_Instance.m_ActPlayingTrack.audio.Play();
@@ -130,7 +130,7 @@ public class CMusic : MonoBehaviour
 		s_Instance.m_LastTrackIndex = 0;
 
 		s_Instance.m_JukeboxInProgress = true;
-		s_Instance.PlayTrackLocal(EMusicStyle.AMBIENT, false, s_Instance.m_LastTrackIndex);
+		s_Instance.PlayTrackLocal(EMusicStyle.AMBIENT, true, s_Instance.m_LastTrackIndex);
 
 	}
 
@@ -150,7 +150,7 @@ public class CMusic : MonoBehaviour
 
 	public static void SwitchToActionStyle()
 	{
-		s_Instance.PlayTrackLocal(EMusicStyle.ACTION, s_Instance.m_LastMusicStyle == EMusicStyle.AMBIENT, s_Instance.m_LastTrackIndex);
+		s_Instance.PlayTrackLocal(EMusicStyle.ACTION, s_Instance.m_LastMusicStyle == EMusicStyle.AMBIENT, s_Instance.m_LastTrackIndex % s_Instance.m_ActionTracks.Count);
 	}
 
 	public static void PlayMissionSuccessTrack()
@@ -256,7 +256,8 @@ public class CMusic : MonoBehaviour
 			if (m_MusicOn == false)
 			{
 				track.Stop();
-				m_ActPlayingTrack = null;
+				if (m_ActPlayingTrack == track.gameObject)
+					m_ActPlayingTrack = null;
 				yield break;
 			}
 
@@ -268,7 +269,8 @@ public class CMusic : MonoBehaviour
 		}
 
 		track.Stop();
-		m_ActPlayingTrack = null;
+		if (m_ActPlayingTrack == track.gameObject)
+			m_ActPlayingTrack = null;
 	}
 
 	private IEnumerator PlayMusicWithFadeIn(AudioSource track, float targetVolume, float fadeInTime)
