@@ -609,7 +609,7 @@ public class CCharDestGhost : MonoBehaviour, IOnDemandUpdate
 			}
 		}
 
-		if( CLevelInit.GetMoveOnlyInsideArea() && Vector3.Distance(s_TappedPosition,CLevelInit.GetMoveAreaCenter()) > CLevelInit.GetMoveAreaMaxDistFromCenter() )
+		if( CLevelInit.GetMoveOnlyInsideArea() && Vector3.Distance(s_CurrentSpot,CLevelInit.GetMoveAreaCenter()) > CLevelInit.GetMoveAreaMaxDistFromCenter() )
 		{
 			validity = ESpotValidity.INVALID_AREA ;
 			invalid = true ;
