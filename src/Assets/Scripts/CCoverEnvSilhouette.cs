@@ -64,6 +64,7 @@ public class CCoverEnvSilhouette : MonoBehaviour
 	{
 		s_Instance = null;
 		s_SnapEnvelope = null;
+		s_UsedEnvelopes.Clear();
 	
 	}
 
@@ -287,7 +288,8 @@ public class CCoverEnvSilhouette : MonoBehaviour
 
 		s_SnapEnvelopeIdx = -1;
 
-		IsCoverEnvSilhouettePresent( envelope, envelopeIdx, out s_SnapEnvelopeIdx );
+		if( !IsCoverEnvSilhouettePresent( envelope, envelopeIdx, out s_SnapEnvelopeIdx ) )
+			return;
 
 		s_SnapEnvelope = envelope;
 
