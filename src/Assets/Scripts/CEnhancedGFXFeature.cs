@@ -53,8 +53,9 @@ public class CEnhancedGFXFeature : MonoBehaviour
 	{
 		bool isEnhGfxModeEnabled = CLevelInit.IsEnhGFXModeEnabled();
 		
-		foreach( CEnhancedGFXFeature it in s_Objects )
+		for( int i = 0; i < s_Objects.Count; ++i )
 		{
+			CEnhancedGFXFeature it = s_Objects[i];
 			if( it.m_InitialState == true )
 			{
 				if( it.m_IsSimpleGFXFeature == true )
