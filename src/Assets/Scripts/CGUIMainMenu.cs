@@ -2387,7 +2387,7 @@ string.Format(CText.GetText("TEAM_SKILL_DETAIL_CURR_EFFECT_WEAPON"), CCharSkills
 
             case EMissionGeneratorMaps.RANDOM:
                 {
-                    m_CurrGenMissionMap = GetRandomUnlockedMap(l_CampaignToLoad);
+                    m_CurrGenMissionMap = GetRandomUnlockedMap(CLevelUnlocking.CAMPAIGN_BT);
                     LoadGeneratedMission();
                     return;
                 }
@@ -2472,9 +2472,9 @@ string.Format(CText.GetText("TEAM_SKILL_DETAIL_CURR_EFFECT_WEAPON"), CCharSkills
     {
         int l_UnlockedMissions = 0;
 
-        for (int i = 0; i > 5; i++)
+        for (int i = 1; i <= 5; i++)
         {
-            if (CLevelUnlocking.GetLevelUnlockState(campaginIdx, i) == true)
+            if (CLevelUnlocking.GetLevelGenMissionUnlockState(campaginIdx, i) == true)
             {
                 l_UnlockedMissions++;
             }
