@@ -775,7 +775,6 @@ public class CLevelInit : MonoBehaviour
         }
 
         m_LevelInitedTimes += 1;
-        CLevelInit.InitialGameFadeInStatic();
         yield break;
     }
 
