@@ -98,7 +98,7 @@ public class CLevelUnlocking : MonoBehaviour
 			}
 		}
 
-		if ( !GetCampaignUnlockState( campaignIdx ) && GetLevelUnlockState(campaignIdx, 0) )
+		if ( !GetCampaignUnlockState( campaignIdx ) && GetLevelUnlockState(campaignIdx, 1) )
 		{
 			SetCampaignUnlockState( campaignIdx, true );
 		}
