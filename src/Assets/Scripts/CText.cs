@@ -200,7 +200,7 @@ public class CText : MonoBehaviour
 		}
 		if (!secondTry)
 		{
-			return GetText(text_name + "_GPVER", character, out file_name, secondTry: true);
+			return GetText(text_name + "_GPVER", string.Empty, out file_name, secondTry: true);
 		}
 		return "TEXT NOT FOUND, PLEASE REPORT:\n" + text_name + " " + character;
 	}
