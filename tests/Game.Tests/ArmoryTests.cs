@@ -57,7 +57,7 @@ public class ArmoryTests
 		Assert.Equal(credits, CCredits.GetCurrent());
 	}
 
-	// the right arrow pages on only while items lie beyond the sixth slot (the explosives fit on one page)
+	// the right arrow pages on only while items lie beyond the sixth slot (the explosives fit on one page); an empty slot selects nothing
 	[Fact]
 	public void PagingStopsAtTheLastItem()
 	{
@@ -66,6 +66,7 @@ public class ArmoryTests
 		Assert.InRange(CArmory.GetArmoryItemCount(EInvItemType.EXPLOSIVES, false), 2, 5);
 		Program.Command("click " + c_Panel + "BottomPart/ButtonRight");
 		Program.Command("click " + c_Panel + "BottomPart/PoolSlot2");
+		Program.Command("click " + c_Panel + "BottomPart/PoolSlot6");
 		Assert.Equal(CText.GetText(CArmory.GetArmoryItem(1, EInvItemType.EXPLOSIVES, false).m_ItemName),
 			GameObject.Find(c_Panel + "TopPart/ItemName").GetComponent<UILabel>().text);
 		Assert.Empty(Engine.Exceptions);

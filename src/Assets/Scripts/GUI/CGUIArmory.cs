@@ -188,6 +188,9 @@ public class CGUIArmory : MonoBehaviour
 			if( prevUpgradeIdx == givenSlot ) // basically an equip item func, so don't send unless new weap idx
 				return;
 
+			if( m_ShownItems[givenSlot] == null ) // empty slot, nothing to select
+				return;
+
 			m_SelItemIdx = givenSlot; // set the new select weap idx
 			ShowBuyButton( CanBuyItem( m_ShownItems[givenSlot] ) );
 		}
