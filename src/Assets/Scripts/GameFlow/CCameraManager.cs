@@ -854,7 +854,7 @@ public class CCameraManager : MonoBehaviour
             SwitchBackFromActionCamera();
         }
 
-        s_LastSwitchedActionCamera = chr.GetActionGamerasComponent().ChooseCameraByActionType(EActionCameraType.RUN, targetPos, param);
+        s_LastSwitchedActionCamera = chr.GetActionGamerasComponent().ChooseCameraByActionType(actionCameraType, targetPos, param);
         GetStrategyCamera().gameObject.SetActive(false);
 
         if (actionCameraType == EActionCameraType.RUN)
