@@ -199,6 +199,8 @@ public class CCharMovement : MonoBehaviour
 
         StopAllCoroutines();
 
+		m_CharIsTurning = false;
+
 		StartCoroutine(MoveToDestLoop(dest_pos, dest_envelope, stop_dist));
     }
 
