@@ -107,7 +107,7 @@ public class CAreaDamage : MonoBehaviour
 			}
 		}
 		
-		if(explosionKill >= 2){
+		if(explosionKill >= 2 || (explosion_type == EExplosionType.FLASHBANG && explosionHit >= 2)){
 			if(explosion_type == EExplosionType.FRAG_GRENADE)
 			{
 				CAchievements.AchievementEventActivated(CAchievements.EAchievement.MULTIKILL_GRENADE);
