@@ -108,6 +108,7 @@ public class CCharPath : MonoBehaviour
 					s_LineRendererGO.renderer.enabled = true;
 				}
 				
+				Vector3[] pathCorners = path.corners;
 				for(int i = 0; i < path.corners.Length; i++)
 				{
 					Vector3 newPos = Vector3.zero;
@@ -133,7 +134,7 @@ public class CCharPath : MonoBehaviour
 						newPos.y -= 0.05f;
 					}
 
-					path.corners[i] = newPos;
+					pathCorners[i] = newPos;
 				}
 				
 				if(path.corners.Length == 2)
@@ -148,15 +149,15 @@ public class CCharPath : MonoBehaviour
 				CSpline.InitNewSpline();
 				s_PathSplinePoints.Clear();
 
-				s_PathSplinePoints.Add(path.corners[0]);
+				s_PathSplinePoints.Add(pathCorners[0]);
 				for(int i = 1; i < corners - 1; i++)
 				{
-					if(Vector3.Distance(path.corners[i], path.corners[i+1]) < c_SplinePointsNearThreshold)
+					if(Vector3.Distance(pathCorners[i], pathCorners[i+1]) < c_SplinePointsNearThreshold)
                         continue;
 
-					s_PathSplinePoints.Add(path.corners[i]);
+					s_PathSplinePoints.Add(pathCorners[i]);
 				}
-				s_PathSplinePoints.Add(path.corners[corners - 1]);
+				s_PathSplinePoints.Add(pathCorners[corners - 1]);
 				
 				int pointsToDraw = ((s_PathSplinePoints.Count - 1) * c_SplineFragmentsCount) + 1;
 				if(s_LastPathCornersCount != s_PathSplinePoints.Count)
@@ -181,8 +182,8 @@ public class CCharPath : MonoBehaviour
 						splinePointsList.Add(newPoint);
 					}
 				}
-				s_LineRenderer.SetPosition(pointsToDraw-1, path.corners[corners - 1]);
-				splinePointsList.Add(path.corners[corners - 1]);
+				s_LineRenderer.SetPosition(pointsToDraw-1, pathCorners[corners - 1]);
+				splinePointsList.Add(pathCorners[corners - 1]);
 
 				if (showFarToTargetMat)
 				{
