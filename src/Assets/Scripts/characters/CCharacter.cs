@@ -963,12 +963,14 @@ public class CCharacter : MonoBehaviour {
 	{
 		float time_to_stay_looted = 5.0f;
 		float remaining_time = m_DeadBodyRemainsTime;
+		bool loot_time_applied = false;
 		
 		while(remaining_time > 0.0f){
 			yield return new WaitForSeconds(1.0f);
 			remaining_time--;
-			if(m_HasBeenLooted && remaining_time < time_to_stay_looted){
-				remaining_time = time_to_stay_looted;
+			if(m_HasBeenLooted && loot_time_applied == false){
+				loot_time_applied = true;
+				if(remaining_time < time_to_stay_looted) remaining_time = time_to_stay_looted;
 			}
 		}
 		while(m_Body.renderer.isVisible == true){
