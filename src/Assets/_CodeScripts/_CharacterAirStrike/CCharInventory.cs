@@ -45,7 +45,7 @@ public class CCharInventory : MonoBehaviour
 		{
 			// If we try to store an <blank> item in an occupied not InvCount slot, dont do anything
 			if(	(m_Inventory[slotIdx].isUsed) 
-				&& (item.GetMaxInvCount() == 1))
+				&& ((item.GetMaxInvCount() == 1) || (m_Inventory[slotIdx].itemType != item)))
 			{
 				// if new item is the same as already existing do nothing
 				if(m_Inventory[slotIdx].itemType == item)
