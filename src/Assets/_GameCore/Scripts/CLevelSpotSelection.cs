@@ -163,6 +163,8 @@ public class CLevelSpotSelection : MonoBehaviour, IOnDemandUpdate
 
         if (s_InsideTriggetZone && (s_PrevInsideTriggerZone != s_InsideTriggetZone))
         {
+            if (s_PrevInsideTriggerZone)
+                s_PrevInsideTriggerZone.GhostDestLeftZone();
             s_InsideTriggetZone.GhostDestEnteredZone();
         }
         else if (s_PrevInsideTriggerZone && (!s_InsideTriggetZone))
