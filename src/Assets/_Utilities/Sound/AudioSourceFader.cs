@@ -13,7 +13,7 @@ public class CAudioSourceFader : MonoBehaviour
 	
 	private void OnDestroy()
 	{
-		s_AudioSources.Clear();
+		s_AudioSources.Remove(this);
 	}
 	
 	public static void FadeOutAll(float time)
