@@ -48,7 +48,7 @@ public class CLoadGame : MonoBehaviour
     {
       FileStream	stream_file		= new FileStream	(Application.persistentDataPath + "/" + saveGameName + ".sav", FileMode.Open);
       GZipStream	stream_compress	= new GZipStream	(stream_file, CompressionMode.Decompress);
-      reader	= XmlReader.Create	(stream_compress);
+      reader	= XmlReader.Create	(stream_compress, new XmlReaderSettings { CloseInput = true });
     }
     else
     {
@@ -177,6 +177,8 @@ public class CLoadGame : MonoBehaviour
 
 
     // start reading
+    try
+    {
     while(reader.Read())
     {
       switch (reader.NodeType)
@@ -756,6 +758,11 @@ public class CLoadGame : MonoBehaviour
       }
 
     }
+    }
+    finally
+    {
+      reader.Close();
+    }
 
     // set active char idx and do char related stuff
     CCharacterManager.SetActiveChar(tempActiveCharIdx, true);
@@ -860,13 +867,15 @@ public class CLoadGame : MonoBehaviour
     {
       FileStream	stream_file		= new FileStream	(Application.persistentDataPath + "/" + saveGameName + ".sav", FileMode.Open);
       GZipStream	stream_compress	= new GZipStream	(stream_file, CompressionMode.Decompress);
-      reader	= XmlReader.Create	(stream_compress);
+      reader	= XmlReader.Create	(stream_compress, new XmlReaderSettings { CloseInput = true });
     }
     else
     {
       reader	= XmlReader.Create	(Application.persistentDataPath + "/" + saveGameName + ".xml");
     }
 
+    try
+    {
     while(reader.Read())
     {
       if (reader.NodeType == XmlNodeType.Element)
@@ -886,6 +895,11 @@ public class CLoadGame : MonoBehaviour
         }
       }
     }
+    }
+    finally
+    {
+      reader.Close();
+    }
   }
 
 
@@ -904,13 +918,15 @@ public class CLoadGame : MonoBehaviour
     {
       FileStream	stream_file		= new FileStream	(Application.persistentDataPath + "/" + saveGameName + ".sav", FileMode.Open);
       GZipStream	stream_compress	= new GZipStream	(stream_file, CompressionMode.Decompress);
-      reader	= XmlReader.Create	(stream_compress);
+      reader	= XmlReader.Create	(stream_compress, new XmlReaderSettings { CloseInput = true });
     }
     else
     {
       reader	= XmlReader.Create	(Application.persistentDataPath + "/" + saveGameName + ".xml");
     }
 
+    try
+    {
     while(reader.Read())
     {
       if (reader.NodeType == XmlNodeType.Element)
@@ -944,6 +960,11 @@ public class CLoadGame : MonoBehaviour
             break;
         }
       }
+    }
+    }
+    finally
+    {
+      reader.Close();
     }
 
     return success;
