@@ -167,6 +167,7 @@ public class CGUISecondaryScreen : MonoBehaviour {
 	
 	private void SetStatNames()
 	{
+		m_StatNames.text = string.Empty;
 		m_StatNames.text += CText.GetText("STATS_TIME_PLAYED") + "\n";
 		m_StatNames.text += CText.GetText("STATS_TURNS_PLAYED") + "\n";
 		m_StatNames.text += CText.GetText("STATS_TIMES_FIRED") + "\n";
