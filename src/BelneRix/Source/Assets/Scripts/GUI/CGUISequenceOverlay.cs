@@ -74,6 +74,7 @@ public class CGUISequenceOverlay : MonoBehaviour {
 		
 		if( CTools.GetScreenAspect() == CTools.EScreenAspect.ASPECT_4_3  || CTools.GetScreenAspect() == CTools.EScreenAspect.ASPECT_3_2)
 		{
+			s_Instance.m_TimeStampTextsTop[textIdx].enabled = true;
 			s_Instance.m_TimeStampTextsTop[textIdx].color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 			s_Instance.m_TimeStampTextsTop[textIdx].text = CText.GetText(textId);
 	
@@ -81,6 +82,7 @@ public class CGUISequenceOverlay : MonoBehaviour {
 		}
 		else
 		{
+			s_Instance.m_TimeStampTexts[textIdx].enabled = true;
 			s_Instance.m_TimeStampTexts[textIdx].color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 			s_Instance.m_TimeStampTexts[textIdx].text = CText.GetText(textId);
 	
@@ -92,6 +94,7 @@ public class CGUISequenceOverlay : MonoBehaviour {
 	{
 		s_Instance.gameObject.SetActive(true);
 
+		s_Instance.m_Subtitles.enabled = true;
 		s_Instance.m_Subtitles.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 		s_Instance.m_Subtitles.text = CText.GetText(textId);
 
