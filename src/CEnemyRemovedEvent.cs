@@ -46,7 +46,7 @@ public class CEnemyRemovedEvent : MonoBehaviour
 					for(int i = 0; i < l_Event.m_RunEventsOnInit.Length; ++i)
 					{
 						CGameEvents.ProcessGameEvents(l_Event.m_RunEventsOnInit[i]
-													, l_Event.m_RunEventsOnInitPar[i]
+													, i < l_Event.m_RunEventsOnInitPar.Length ? l_Event.m_RunEventsOnInitPar[i] : ""
 													, null);
 													
 					}
