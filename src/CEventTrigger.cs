@@ -99,16 +99,19 @@ public class CEventTrigger : MonoBehaviour
 			{
 				InitTrigger();
 				l_Triggered = true;
+				m_CondWereMetOnLastCheck = true;
 			}
 			m_HeardShooting = false;
-			m_CondWereMetOnLastCheck = true;
 		}
 		if(name == "[event trig] Detected at turn end" 
 				&& !l_Triggered)
 		{
 			l_ConditionNotTrue = true;
 		}
-		m_CondWereMetOnLastCheck = l_ConditionNotTrue;
+		if(l_ConditionNotTrue)
+		{
+			m_CondWereMetOnLastCheck = false;
+		}
 		return l_Triggered;
 	}
 	//--------------------------------------------------------------
