@@ -201,6 +201,10 @@ public class CGUIEquip: MonoBehaviour
 		if(s_Instance.m_SelectedItemIdx==item_idx)
 		{
 			// ... then add another on x cost
+			if(s_Instance.m_TPAvailable<s_Instance.m_AvailableItems[s_Instance.m_SelectedItemIdx].m_ItemCreditsCost)
+			{
+				return;
+			}
 		
 			// equip and deduct TP
 			if(already_equipped_idx!=-1)
