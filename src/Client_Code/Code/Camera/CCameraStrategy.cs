@@ -584,7 +584,7 @@ public class CCameraStrategy : MonoBehaviour
 		
         // dont zoom in
         m_ReturnToLastFOV = false;
-        Move(targetPos);
+        Move(targetPos, false);
 
         if (m_LastFOV > cMinTargetFOV)
         {
@@ -655,7 +655,7 @@ public class CCameraStrategy : MonoBehaviour
         // fov
         m_LastFOV = m_Camera.fieldOfView;
         m_ReturnToLastFOV = false;
-        Move(targetPos);
+        Move(targetPos, false);
 
         StartCoroutine(ZoomInterpolation(reqFOV, duration, true));
         m_ReturnToLastFOV = true;
