@@ -23,7 +23,7 @@ public class CMathHelper
     // the angle itself when it lies in the arc from min to max (degrees, any winding), else the nearer end of the arc
     public static float ClampAngleToRange(float angle, float min, float max)
     {
-        float halfArc = (max - min) * 0.5f;
+        float halfArc = (max < min ? max - min + 360.0f : max - min) * 0.5f;
         float center = min + halfArc;
         float delta = BaseAngle(angle - center);
 
