@@ -157,7 +157,7 @@ public class ActionTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// the operators are selected by key (CInput: Alpha1..4) and by their HUD buttons; one without AP is not, and says so
+	// the operators are selected by key (CInput: Alpha1..4) and by their HUD buttons; one without AP is not, and says so; NEXT skips him
 	[Fact]
 	public void KeysAndHUDButtonsSelectOperatorsThatHaveAP()
 	{
@@ -175,6 +175,9 @@ public class ActionTests
 		Engine.RunSeconds(0.5f);
 		Assert.Equal(2, CCharacterManager.GetActiveCharIdx());
 		Assert.Contains(Program.Show(), line => line.EndsWith(": NO AP LEFT"));
+		Program.Command("click _GUIHUD/GUICamera/Anchor/Panel HUD/Anchor BL/ButtonNextChar");
+		Engine.RunSeconds(1.0f);
+		Assert.Equal(0, CCharacterManager.GetActiveCharIdx());
 		Assert.Empty(Engine.Exceptions);
 	}
 

@@ -694,7 +694,7 @@ public class CCharacterManager : MonoBehaviour
         }
 
         // get next idx
-        int idx = getPrev? GetNextActiveOperatorIdx( true ) : GetPrevActiveOperatorIdx( true );
+        int idx = getPrev? GetPrevActiveOperatorIdx( true ) : GetNextActiveOperatorIdx( true );
         if ( idx != -1 )
         {
             SetActiveChar( idx );
@@ -1397,7 +1397,7 @@ public class CCharacterManager : MonoBehaviour
             }
             
             
-            if ( chr.GetCharType() != type )
+            if ( chr.GetCharType() != type && globalVisibility != null )
                 UpdateGlobalVisibility( globalVisibility, chr, item, spotted );
         }
             

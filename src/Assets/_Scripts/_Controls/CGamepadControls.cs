@@ -838,7 +838,7 @@ public class CGamepadControls : MonoBehaviour
 		}
 		else if (!CGUIDatapad.IsDatapadActive())
 		{
-			CCharacterManager.SelectNextOperator(0f, true);
+			CCharacterManager.SelectNextOperator(0f, false);
 		}
 	}	
 	
@@ -890,7 +890,7 @@ public class CGamepadControls : MonoBehaviour
 			}
 			else
 			{
-				CCharacterManager.SelectNextOperator(0f, false);
+				CCharacterManager.SelectNextOperator(0f, true);
 			}			
 		}
 	}
