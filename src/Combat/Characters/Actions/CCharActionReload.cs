@@ -93,7 +93,26 @@ public class CCharActionReload : MonoBehaviour
             }
             else
             {
-                reload_anim = CCharAnimDefs.GetAnimName(ECharAnimations.RELOAD_ARIFLE_STAND);
+                if (weaponType == EWeaponType.ASSAULT_RIFLE)
+                {
+                    reload_anim = CCharAnimDefs.GetAnimName(ECharAnimations.RELOAD_ARIFLE_STAND);
+                }
+                else if (weaponType == EWeaponType.LIGHT_MACHINE_GUN)
+                {
+                    reload_anim = CCharAnimDefs.GetAnimName(ECharAnimations.RELOAD_LMG_STAND);
+                }
+                else if (weaponType == EWeaponType.SHOTGUN)
+                {
+                    reload_anim = CCharAnimDefs.GetAnimName(ECharAnimations.RELOAD_SHOTGUN_STAND);
+                }
+                else if (weaponType == EWeaponType.SNIPER_RIFLE)
+                {
+                    reload_anim = CCharAnimDefs.GetAnimName(ECharAnimations.RELOAD_SNIPER_STAND);
+                }
+                else
+                {
+                    reload_anim = CCharAnimDefs.GetAnimName(ECharAnimations.RELOAD_PISTOL_STAND);
+                }
             }
 
         }
