@@ -24,13 +24,16 @@ public class CGUIEqPreviewItem : MonoBehaviour
     IEnumerator ShowItem()
     {
         float scale = 0f;
+        float lastShowTime = Time.realtimeSinceStartup;
         m_Transform.localScale = Vector3.zero;
 
-        for (float i = 0f; i < 1f; i += (Time.realtimeSinceStartup - m_LastTimeChecked) * 1500f)
+        for (float i = 0f; i < 1f; i += (Time.realtimeSinceStartup - lastShowTime) * 1500f)
         {
             scale = Mathf.Lerp(0f, m_InitScale, i);
             m_Transform.localScale = new Vector3(scale, scale, scale);
+            lastShowTime = Time.realtimeSinceStartup;
             yield return null;
         }
+        m_Transform.localScale = new Vector3(m_InitScale, m_InitScale, m_InitScale);
     }
 }
