@@ -32,9 +32,20 @@ public class CItemScreenText : MonoBehaviour, IOnDemandUpdate
 		Init();
 	}
 
+	void OnEnable()
+	{
+		if(m_Label)
+		{
+			m_Label.enabled = true;
+		}
+	}
+
 	void OnDisable() 
 	{
-		Remove();
+		if(m_Label)
+		{
+			m_Label.enabled = false;
+		}
 	}
 
 	void OnDestroy()
