@@ -467,7 +467,8 @@ public class CTools : MonoBehaviour
         ////USE NAVMESH
         NavMeshPath path = new NavMeshPath();
 
-        NavMesh.CalculatePath(attacker.gameObject.transform.position, target.gameObject.transform.position, -1, path);
+        if (!NavMesh.CalculatePath(attacker.gameObject.transform.position, target.gameObject.transform.position, -1, path))
+            return false;
 
         float magnitude = 0f;
         Vector3 prev_pos = Vector3.zero;
@@ -475,12 +476,12 @@ public class CTools : MonoBehaviour
         {            
             if (prev_pos != Vector3.zero)
             {                
-                magnitude += (prev_pos - pos).sqrMagnitude;
+                magnitude += (prev_pos - pos).magnitude;
             }
             prev_pos = pos;
         }
 
-        if (magnitude < CCharacterManager.GetActivateStKillSqrDist())
+        if (magnitude * magnitude < CCharacterManager.GetActivateStKillSqrDist())
         {
             return true;
         }
