@@ -492,6 +492,7 @@ public class CCharWeaponManager : MonoBehaviour
 		int upgrades_count = CArmory.GetArmoryItemMaxUpgradesCount( invItemDef );
 		m_UpgradeHitProbBonus = 0.0f;
 		m_UpgradeExtraAmmo = 0;
+		m_UpgradeSilencerAvailable = false;
 		for( int i = 0; i < upgrades_count; i++ )
 		{
 			if( CArmory.IsArmoryItemUpgradeBought( invItemDef, i ) )
@@ -515,6 +516,10 @@ public class CCharWeaponManager : MonoBehaviour
 					m_UpgradeSilencerAvailable = true;
 				}
 			}
+		}
+		if ( !m_UpgradeSilencerAvailable )
+		{
+			m_SilencerActive = false;
 		}
 	}
 
