@@ -752,6 +752,8 @@ public class CCharAnimation : MonoBehaviour
 
     private IEnumerator PlayAimingAnimation(AnimationState anim, float factor)
     {
+        anim.speed = 1.0f;
+        anim.time = 0.0f;
         animation.Play(anim.name, PlayMode.StopSameLayer);
         yield return new WaitForSeconds(anim.length * factor);
         anim.speed = 0.0f;
