@@ -653,6 +653,11 @@ public partial class CCharWalkRange : MonoBehaviour
     private void SetupRenderer( CSplinePointList splinePoints )
     {
         int numPoints = splinePoints.Count;
+        if ( numPoints == 0 )
+        {
+            m_Renderer.SetVertexCount( 0 );
+            return;
+        }
 
         int numVertices = c_SplineFragmentsCount * (numPoints - 1) + 1;
         int numSegments = (numPoints - 1) * 1000;
