@@ -172,7 +172,7 @@ public class CGUIButton : MonoBehaviour
 
 		CControls.ResetLastUserInputTime();
 		
-		if (Time.realtimeSinceStartup - m_LastTimeEventFired < 0.5f)
+		if (state && Time.realtimeSinceStartup - m_LastTimeEventFired < 0.5f)
 			return;
 		
 		if (!m_IsInitFrame)
