@@ -86,8 +86,6 @@ public partial class CGUIActCharPanel : MonoBehaviour, IOnDemandUpdate
             return;
         }
 		
-		CGamepadControls.EnableControls(!show, 122u);
-        
         CCharacter char1 = CCharacterManager.GetActiveChar();
 
         if (show && CCharacterManager.GetActiveCharAP() == 0)
@@ -101,6 +99,8 @@ public partial class CGUIActCharPanel : MonoBehaviour, IOnDemandUpdate
         {
             return;
         }
+
+		CGamepadControls.EnableControls(!show, 122u);
 
         if (show && CLevelSpotSelection.IsActive())
         {
@@ -138,6 +138,15 @@ public partial class CGUIActCharPanel : MonoBehaviour, IOnDemandUpdate
 				if (buttonCount == 0)
 				{
 					CGUIFlyOutText.CreateFlyOutText(CCharacterManager.GetActiveChar(), CText.GetText("CHAR_NOT_ENOUGH_AP_OR_AMMO"), CGUIFlyOutText.EFlyOutTextType.WARNING, 1f);
+					CGamepadControls.EnableControls(true, 122u);
+					if (s_Instance.m_PanelVisible)
+					{
+						s_Instance.HidePanelAnim();
+					}
+					else
+					{
+						s_Instance.gameObject.SetActive(false);
+					}
 					return;
 				}
 				PositionVisibleButtons();
