@@ -10,6 +10,11 @@ public class CQualityDependantAsset : MonoBehaviour
 		s_QualityDependantAssets.Add( this.gameObject );
 	}
 
+	void OnDestroy()
+	{
+		s_QualityDependantAssets.Remove( this.gameObject );
+	}
+
 	public static void RefreshQualityDepAssets()
 	{
 		foreach( GameObject o in s_QualityDependantAssets ) {
