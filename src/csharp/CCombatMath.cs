@@ -160,7 +160,7 @@ public class CCombatMath : MonoBehaviour
         bool hasGreatCover = attacker.GetSensesComponent().HasTargetGreatCover(target);
         bool isCoweringBehindExtraCover = target.GetStateManagerComponent().GetCurrentSpecialState() == ESpecialStates.EXTRA_COVER;
         bool smokeInBetween = CTools.IsSmokeBetweenChars(attacker, target);
-        bool isShaken = target.GetStateManagerComponent().IsShaken();
+        bool isShaken = attacker.GetStateManagerComponent().IsShaken();
         bool hasSilencer = attacker.GetWeaponManagerComponent().HasSilencerAttached();
         bool isCrouchedOrProne = (target.GetMovementComponent().IsStanding()==false);
         bool isOperator = (target.GetCharType() == ECharType.OPERATOR);
@@ -342,8 +342,8 @@ public class CCombatMath : MonoBehaviour
             {
                 if(hitProbability > 0.5f)
                 {
-                    ++s_TimesOperatorsMissedInRow;
                     hits = (randomValue < hitProbability + 15.0f * s_TimesOperatorsMissedInRow);
+                    ++s_TimesOperatorsMissedInRow;
                 }
                 if(hits)
                 {

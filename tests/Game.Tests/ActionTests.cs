@@ -202,8 +202,9 @@ public class ActionTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// Marco's flashbang shakes the guard within its blast and not the one beyond it (CAreaDamage); his smoke between
-	// Ian and that other guard lowers Ian's chance to hit him (CTools.IsSmokeBetweenChars, CCombatMath)
+	// Marco's flashbang shakes the guard within its blast and not the one beyond it (CAreaDamage); a shaken target is no
+	// harder to hit (only a shaken shooter aims worse); Marco's smoke between Ian and that other guard lowers Ian's chance
+	// to hit him (CTools.IsSmokeBetweenChars, CCombatMath)
 	[Fact]
 	public void FlashbangShakesWhoIsInTheBlastAndSmokeLowersTheChanceToHit()
 	{
@@ -212,6 +213,7 @@ public class ActionTests
 		CCharacter near = GameObject.Find("_Characters/Terrorist1").GetComponent<CCharacter>();
 		CCharacter beyond = GameObject.Find("_Characters/Terrorist2").GetComponent<CCharacter>();
 		float chance = CCombatMath.GetAbilityProb(EAbilities.BASIC_SHOT, ian, beyond);
+		float chanceNear = CCombatMath.GetAbilityProb(EAbilities.BASIC_SHOT, ian, near);
 
 		UseFromPanel("Operator2", "ButtonFlashBang");
 		Engine.RunSeconds(1.0f);
@@ -220,6 +222,7 @@ public class ActionTests
 		Assert.True(near.GetStateManagerComponent().IsShaken());
 		Assert.False(beyond.GetStateManagerComponent().IsShaken());
 		Assert.Equal(100.0f, near.GetCharDataComponent().GetHP());
+		Assert.Equal(chanceNear, CCombatMath.GetAbilityProb(EAbilities.BASIC_SHOT, ian, near));
 
 		UseFromPanel("Operator2", "ButtonSmokeGrenade");
 		Engine.RunSeconds(1.0f);
