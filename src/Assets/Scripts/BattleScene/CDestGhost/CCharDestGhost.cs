@@ -552,6 +552,8 @@ public class CCharDestGhost : MonoBehaviour, IOnDemandUpdate
 		
 		if (s_InsideTriggetZone != null && s_PrevInsideTriggerZone != s_InsideTriggetZone)
 		{
+			if (s_PrevInsideTriggerZone)
+				s_PrevInsideTriggerZone.GhostDestLeftZone();
 			s_InsideTriggetZone.GhostDestEnteredZone();
 		}
 		else if (s_PrevInsideTriggerZone && s_InsideTriggetZone == null)
