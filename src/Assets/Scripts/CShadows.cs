@@ -26,7 +26,7 @@ public class CShadows : MonoBehaviour
     {
         s_Enabled = enable;
 
-        foreach (CShadows obj in s_Objects)
+        foreach (CShadows obj in s_Objects.ToArray())
         {
             obj.gameObject.SetActive(ShadowsShown());
         }
