@@ -132,8 +132,6 @@ public partial class CGUIEnemyPanel : MonoBehaviour, IOnDemandUpdate
         if (show && CGUIActCharPanel.IsPanelVisible())
             CGUIActCharPanel.ToggleActiveCharPanel(false);
 
-        CGamepadControls.EnableControls(!show);
-
         if (show && !CTurnManager.IsTurnModeActive())
         {
             return; //skip when not in turn mode
@@ -143,6 +141,8 @@ public partial class CGUIEnemyPanel : MonoBehaviour, IOnDemandUpdate
         {
             return; //skip if no action points available for the active char
         }
+
+        CGamepadControls.EnableControls(!show);
 
         //hide the level spot selection
         if (show && CLevelSpotSelection.IsActive())
