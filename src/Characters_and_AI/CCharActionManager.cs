@@ -146,7 +146,7 @@ public class CCharActionManager : MonoBehaviour
 
             if (doFocus)
             {
-                cam.Move(charPos);
+                cam.Move(charPos, false);
             }
 
             // wait for camera to reach the destination
