@@ -10,17 +10,17 @@ public class CGameplayInitValues: MonoBehaviour
     public static void SetInitCharacterSkills()
     {
         // Define skills for each of the playable characters
-        string marian = "IAN";
-        CCharSkills.ResetSkills( marian );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.CLOSE_COMBAT, marian, 5 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.EXPLOSIVES, marian, 0 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.GRENADE, marian, 0 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.MEDICAL, marian, 0 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.MOVEMENT, marian, 0 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.RIFLES, marian, 5 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.SNIPER_RIFLES, marian, 0 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.LMACHINE_GUNS, marian, 0 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.SHOTGUNS, marian, 0 );
+        string ian = "IAN";
+        CCharSkills.ResetSkills( ian );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.CLOSE_COMBAT, ian, 5 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.EXPLOSIVES, ian, 0 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.GRENADE, ian, 0 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.MEDICAL, ian, 0 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.MOVEMENT, ian, 0 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.RIFLES, ian, 5 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.SNIPER_RIFLES, ian, 0 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.LMACHINE_GUNS, ian, 0 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.SHOTGUNS, ian, 0 );
 
         string marco = "MARCO";
         CCharSkills.ResetSkills( marco );
@@ -47,18 +47,18 @@ public class CGameplayInitValues: MonoBehaviour
         CCharSkills.StoreSkill( CCharSkills.ECharSkills.LMACHINE_GUNS, derek, 5 );
         CCharSkills.StoreSkill( CCharSkills.ECharSkills.SHOTGUNS, derek, 0 );
 
-        string claudia = "STAN";
-        CCharSkills.ResetSkills( claudia );
-        CCharSkills.ResetSkills( claudia );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.CLOSE_COMBAT, claudia, 0 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.EXPLOSIVES, claudia, 0 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.GRENADE, claudia, 0 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.MEDICAL, claudia, 10 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.MOVEMENT, claudia, 0 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.RIFLES, claudia, 0 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.SNIPER_RIFLES, claudia, 0 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.LMACHINE_GUNS, claudia, 0 );
-        CCharSkills.StoreSkill( CCharSkills.ECharSkills.SHOTGUNS, claudia, 0 );
+        string stan = "STAN";
+        CCharSkills.ResetSkills( stan );
+        CCharSkills.ResetSkills( stan );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.CLOSE_COMBAT, stan, 0 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.EXPLOSIVES, stan, 0 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.GRENADE, stan, 0 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.MEDICAL, stan, 10 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.MOVEMENT, stan, 0 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.RIFLES, stan, 0 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.SNIPER_RIFLES, stan, 0 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.LMACHINE_GUNS, stan, 0 );
+        CCharSkills.StoreSkill( CCharSkills.ECharSkills.SHOTGUNS, stan, 0 );
     }
 
 }
