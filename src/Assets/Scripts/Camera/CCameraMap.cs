@@ -127,18 +127,18 @@ public class CCameraMap : MonoBehaviour {
         // that is in relation to the relative distance of the camera (multiply by factor)
         dist *= 15;
 
-        float sqrday = 0;
+        float height = 0;
 
-        sqrday = s_Instance.gameObject.transform.position.y;
+        height = s_Instance.gameObject.transform.position.y;
 
-        sqrday += dist;
+        height += dist;
 
-        if (sqrday < 25)
-            sqrday = 25;
-        if (sqrday > 45)
-            sqrday = 45;
+        if (height < 25)
+            height = 25;
+        if (height > 45)
+            height = 45;
 
-        s_Instance.gameObject.transform.position = new Vector3(s_Instance.gameObject.transform.position.x, sqrday, s_Instance.gameObject.transform.position.z);
+        s_Instance.gameObject.transform.position = new Vector3(s_Instance.gameObject.transform.position.x, height, s_Instance.gameObject.transform.position.z);
     }
     #endregion
 }
