@@ -1538,18 +1538,18 @@ public class CCharacterManager : MonoBehaviour
     {
         List<CCharacter> knownEnemies = new List<CCharacter>();
         
-        CCharacterVisDictionaryGlobal ded = null;
+        CCharacterVisDictionaryGlobal dic = null;
         switch ( enemiesType )
         {
             case ECharType.OPERATOR:
-                ded = s_Instance.m_OpponentGlobalVisibility;
+                dic = s_Instance.m_OpponentGlobalVisibility;
                 break;
             case ECharType.TERRORIST:
-                ded = s_Instance.m_PlayerGlobalVisibility;
+                dic = s_Instance.m_PlayerGlobalVisibility;
                 break;
         }
         
-        foreach ( KeyValuePair<CCharacter, TCharacterVisGlobal> entry in ded )
+        foreach ( KeyValuePair<CCharacter, TCharacterVisGlobal> entry in dic )
         {
             if ( entry.Key.GetCurrState() == ECharStates.DEAD || entry.Key.GetCurrState() == ECharStates.SLEEPING )
                 continue;
@@ -1566,20 +1566,20 @@ public class CCharacterManager : MonoBehaviour
     {
         ECharType charType = character.GetCharType();
         
-        CCharacterVisDictionaryGlobal ded = null;
+        CCharacterVisDictionaryGlobal dic = null;
         switch ( charType )
         {
             case ECharType.OPERATOR:
-                ded = s_Instance.m_PlayerGlobalVisibility;
+                dic = s_Instance.m_PlayerGlobalVisibility;
                 break;
             case ECharType.TERRORIST:
-                ded = s_Instance.m_OpponentGlobalVisibility;
+                dic = s_Instance.m_OpponentGlobalVisibility;
                 break;
         }
         
         int count = 0;
         
-        foreach ( KeyValuePair<CCharacter, TCharacterVisGlobal> entry in ded )
+        foreach ( KeyValuePair<CCharacter, TCharacterVisGlobal> entry in dic )
         {
             if ( entry.Key.GetCurrState() == ECharStates.DEAD )
                 continue;
