@@ -2824,13 +2824,13 @@ string.Format(CText.GetText("TEAM_SKILL_DETAIL_CURR_EFFECT_WEAPON"), CCharSkills
 
     private IEnumerator DemoEndCountDown()
     {
-        int l_Agre = 10;
+        int l_SecondsLeft = 10;
 
-        while (l_Agre > 0)
+        while (l_SecondsLeft > 0)
         {
-            m_DemoCounter.text = "" + l_Agre;
+            m_DemoCounter.text = "" + l_SecondsLeft;
             yield return new WaitForSeconds(1.0f);
-            l_Agre--;
+            l_SecondsLeft--;
         }
 
         m_AllowQuit = true;
