@@ -27,14 +27,14 @@ public class CAmbientSoundManager : MonoBehaviour
 	{
 		for (int i = 0; i < transform.childCount; i++)
 		{
-			CAmbientSound moo = transform.GetChild(i).GetComponent<CAmbientSound>();
+			CAmbientSound sound = transform.GetChild(i).GetComponent<CAmbientSound>();
 			
-			if (moo == null || !moo.gameObject.activeInHierarchy)
+			if (sound == null || !sound.gameObject.activeInHierarchy)
 			{
 				continue;
 			}
 			
-			m_SoundList.Add(moo);
+			m_SoundList.Add(sound);
 		}
 	}
 	
