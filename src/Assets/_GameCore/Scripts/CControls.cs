@@ -258,7 +258,7 @@ public class CLevelTapSolver : MonoBehaviour {
 	}
     #endregion
 
-    #region onweroperate
+    #region level_tap
     /// <summary>
     /// Processes a tap on the level.
     /// </summary>
