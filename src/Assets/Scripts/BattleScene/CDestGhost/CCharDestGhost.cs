@@ -775,8 +775,8 @@ public class CCharDestGhost : MonoBehaviour, IOnDemandUpdate
 	private static void ResetVirtTouchPos()
 	{
 		
-		Vector3 velen_cursor = CCameraManager.GetStrategyCamera().GetCameraComponent().WorldToScreenPoint(s_ValidWalkPosSignTransform.position);
-		s_VirtualPos = new Vector2(velen_cursor.x, velen_cursor.y);
+		Vector3 sign_screen_pos = CCameraManager.GetStrategyCamera().GetCameraComponent().WorldToScreenPoint(s_ValidWalkPosSignTransform.position);
+		s_VirtualPos = new Vector2(sign_screen_pos.x, sign_screen_pos.y);
 	}
 	
 	public static void MoveToCurrDest()
