@@ -1249,17 +1249,17 @@ public class CCameraStrategy : MonoBehaviour
 		// check which collisions are outdated
 		for (int iCtr = m_ActiveCollisions.Count - 1;iCtr >= 0;iCtr--)
 		{
-			int frdx = -1;
+			int foundIdx = -1;
 			for (int i = 0; i < m_CollisionHits.Count; i ++)
 			{
 				CCameraCollider cc = m_CollisionHits[i].collider.gameObject.GetComponent<CCameraCollider>();
 				if (cc != null && m_ActiveCollisions[iCtr] == cc)
 				{
-					frdx = iCtr;
+					foundIdx = iCtr;
 					break;
 				}
 			}
-			if (frdx == -1)
+			if (foundIdx == -1)
 			{
 				StartCoroutine(m_ActiveCollisions[iCtr].ShowCollider (false));
 				m_ActiveCollisions.RemoveAt(iCtr);
@@ -1292,17 +1292,17 @@ public class CCameraStrategy : MonoBehaviour
 		// check which collisions are outdated
 		for (int iCtr = m_ActiveCharsCollisions.Count - 1; iCtr >= 0;iCtr--)
 		{
-			int frdx = -1;
+			int foundIdx = -1;
             
 			for (int i = 0; i < m_CharsInCollision.Count; i ++)
 			{
                 CCharacter chr = m_CharsInCollision[i];
 				
                 if (m_ActiveCharsCollisions[iCtr] == chr)
-				{ frdx = iCtr; break; }
+				{ foundIdx = iCtr; break; }
 			}
             
-			if (frdx == -1)
+			if (foundIdx == -1)
 			{ // remove ghost mode
                 m_ActiveCharsCollisions[iCtr].ResetForcedVisMode();
                 m_ActiveCharsCollisions.RemoveAt(iCtr);
