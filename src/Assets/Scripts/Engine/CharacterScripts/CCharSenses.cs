@@ -367,10 +367,10 @@ public class CCharSenses
       }
 
       // dot product of look direction to enemy and possible stand position from char position
-      float doCharHimProdn = Vector3.Dot ( vecStand, vecLookEnemyXZ );
+      float standDotEnemyDir = Vector3.Dot ( vecStand, vecLookEnemyXZ );
 
       // don't close to enemy (if it's in front) test
-      if ( doCharHimProdn > 0.0f &&
+      if ( standDotEnemyDir > 0.0f &&
            distToEnemy - length < c_MinDistanceBetweenCoverAndEnemy )
         continue; // don't run around near players
 
@@ -384,14 +384,14 @@ public class CCharSenses
 
       // if this stand position is in the back but AI is ordered defensive one
       if ( disposition == ECoverSearchDisposition.DEFENSIVE &&
-           doCharHimProdn > 0.0f )
+           standDotEnemyDir > 0.0f )
       {
         continue;
       }
 
       // if this stand position is the front (closer to enemy) one but AI is ordered agressive
       if ( disposition == ECoverSearchDisposition.AGRESSIVE &&
-           doCharHimProdn < 0.0f )
+           standDotEnemyDir < 0.0f )
       {
         continue;
       }
