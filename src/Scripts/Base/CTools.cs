@@ -39,24 +39,24 @@ public class CTools : MonoBehaviour
 
     public static float GetGUIOrtographicsSizeByPlatformAndAspect()
     {
-        float newOgroAspectMultiplier = 1f;
+        float newOrthoAspectMultiplier = 1f;
         if (PlayedOnComputer())
         {
-            newOgroAspectMultiplier = 1.25f;
+            newOrthoAspectMultiplier = 1.25f;
         }
         else
         {
             switch (GetScreenAspect())
             {
                 case EScreenAspect.ASPECT_3_2:
-                    newOgroAspectMultiplier = 1.12f;
+                    newOrthoAspectMultiplier = 1.12f;
                     break;
                 case EScreenAspect.ASPECT_4_3:
-                    newOgroAspectMultiplier = 1.25f;
+                    newOrthoAspectMultiplier = 1.25f;
                     break;
             }
         }
-        return newOgroAspectMultiplier;
+        return newOrthoAspectMultiplier;
     }
 
     public static void InvertScreenModeCheck()
