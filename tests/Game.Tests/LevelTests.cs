@@ -20,8 +20,8 @@ public class LevelTests
 	public void MainMenuToBriefingEquipScreenAndHUD()
 	{
 		TestGame.MainMenu();
-		CLevelUnlocking.SetCampaignUnlockState(2, true);
-		CLevelUnlocking.SetLevelUnlockState(2, 4, true);
+		CLevelUnlocking.SetCampaignUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF, true);
+		CLevelUnlocking.SetLevelUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF, 4, true);
 		foreach (string button in new string[] { "PanelMainMenu/ButtonPlay", "PanelCampaingSelect/ButtonOpNoDeal", "PanelMissionPanel/ButtonMission4" })
 		{
 			Program.Command("click " + TestGame.c_Menu + button);
@@ -66,8 +66,8 @@ public class LevelTests
 	public void TheEquipScreensArmorySellsToThePool()
 	{
 		TestGame.MainMenu();
-		CLevelUnlocking.SetCampaignUnlockState(2, true);
-		CLevelUnlocking.SetLevelUnlockState(2, 4, true);
+		CLevelUnlocking.SetCampaignUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF, true);
+		CLevelUnlocking.SetLevelUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF, 4, true);
 		TestGame.ChooseMission("ButtonOpNoDeal", 4);
 		TestGame.BriefingContinue(TestGame.c_Level);
 		Program.Command("click " + c_Equip + "Panel1/ButtonArmory");

@@ -84,23 +84,23 @@ public class MainMenuTests
 		TestGame.MainMenu();
 		Type("IWANTARMA");
 		ClickVersion(5);
-		Assert.False(CLevelUnlocking.GetLevelUnlockState(1, 5));
+		Assert.False(CLevelUnlocking.GetLevelUnlockState(CLevelUnlocking.CAMPAIGN_BT, 5));
 		Assert.Null(GameObject.Find("UI Root (2D)/Camera/Anchor/ButtonDbgCleanInstall"));
 
 		TestGame.MainMenu(null, () => { TestGame.FullGame(); Engine.DevelopmentBuild = true; });
 		Assert.False(CTools.IsDemo());
 		Assert.Null(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonBuy"));
-		Assert.False(CLevelUnlocking.GetLevelUnlockState(1, 5));
+		Assert.False(CLevelUnlocking.GetLevelUnlockState(CLevelUnlocking.CAMPAIGN_BT, 5));
 		Type("IWANTARMA");
-		Assert.True(CLevelUnlocking.GetLevelUnlockState(1, 5));
-		Assert.True(CLevelUnlocking.GetLevelUnlockState(2, 5));
+		Assert.True(CLevelUnlocking.GetLevelUnlockState(CLevelUnlocking.CAMPAIGN_BT, 5));
+		Assert.True(CLevelUnlocking.GetLevelUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF, 5));
 		int xp = CExperiencePoints.GetCurrent();
 		Program.Command("click UI Root (2D)/Camera/Anchor/ButtonDbgAddXP");
 		Assert.Equal(xp + 200, CExperiencePoints.GetCurrent());
 
 		TestGame.MainMenu(null, () => { TestGame.FullGame(); Engine.DevelopmentBuild = true; });
 		ClickVersion(5);
-		Assert.True(CLevelUnlocking.GetLevelUnlockState(1, 5));
+		Assert.True(CLevelUnlocking.GetLevelUnlockState(CLevelUnlocking.CAMPAIGN_BT, 5));
 		int credits = CCredits.GetCurrent();
 		Program.Command("click UI Root (2D)/Camera/Anchor/PanelMainMenu/ButtonArmory");
 		Engine.RunSeconds(1.0f);
@@ -110,7 +110,7 @@ public class MainMenuTests
 		Engine.RunSeconds(1.0f);
 		Program.Command("click UI Root (2D)/Camera/Anchor/ButtonDbgCleanInstall");
 		Engine.RunSeconds(1.0f);
-		Assert.False(CLevelUnlocking.GetLevelUnlockState(1, 5));
+		Assert.False(CLevelUnlocking.GetLevelUnlockState(CLevelUnlocking.CAMPAIGN_BT, 5));
 		Assert.True(CLevelUnlocking.GetLevelUnlockState(0, 1));
 		Assert.Equal(credits, CCredits.GetCurrent());
 		Assert.Empty(Engine.Exceptions);

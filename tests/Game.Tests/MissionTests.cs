@@ -171,8 +171,8 @@ public class MissionTests
 	public void TheFullGamesTempestOpensItsNextMissionThenNoDeal()
 	{
 		string dataPath = TestGame.MainMenu(null, TestGame.FullGame);
-		CLevelUnlocking.SetCampaignUnlockState(1, true);
-		CLevelUnlocking.SetLevelUnlockState(1, 4, true);
+		CLevelUnlocking.SetCampaignUnlockState(CLevelUnlocking.CAMPAIGN_BT, true);
+		CLevelUnlocking.SetLevelUnlockState(CLevelUnlocking.CAMPAIGN_BT, 4, true);
 		Assert.Null(GameObject.Find(TestGame.c_Menu + "PanelMainMenu/ButtonBuy"));
 		for (int mission = 4; mission <= 5; ++mission)
 		{
@@ -190,7 +190,7 @@ public class MissionTests
 			TestGame.BriefingContinue("Scene_1_" + mission);
 			Program.Command("click _GUIEquip/2D Camera/Panel/Panel2/ButtonExit");
 			TestGame.WaitForControls(true, "Scene_1_" + mission);
-			Assert.False(CLevelUnlocking.GetLevelUnlockState(1, 5) && mission == 4);
+			Assert.False(CLevelUnlocking.GetLevelUnlockState(CLevelUnlocking.CAMPAIGN_BT, 5) && mission == 4);
 			for (int i = 1; i <= 3; ++i)
 			{
 				GameObject.Find("_Characters/Terrorist" + i).GetComponent<CCharacter>().Hit(300, null, Vector3.forward);
@@ -202,7 +202,7 @@ public class MissionTests
 			Program.Command("click " + c_EndPanel + "ButtonMainMenu");
 			TestGame.MainMenu(dataPath, TestGame.FullGame);
 		}
-		Assert.True(CLevelUnlocking.GetLevelUnlockState(1, 5));
+		Assert.True(CLevelUnlocking.GetLevelUnlockState(CLevelUnlocking.CAMPAIGN_BT, 5));
 		Assert.True(CLevelUnlocking.GetCampaignUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF));
 		Assert.True(CLevelUnlocking.GetLevelUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF, 1));
 		// Tempest finished went to the full game's services (Google Play), which are not signed in
@@ -221,7 +221,7 @@ public class MissionTests
 		Generator("ButtonPlay");
 		Engine.RunSeconds(2.0f);
 		Assert.Equal("Scene_Starter", Application.loadedLevelName);
-		CLevelUnlocking.SetLevelGenMissionUnlockState(1, 1, true);
+		CLevelUnlocking.SetLevelGenMissionUnlockState(CLevelUnlocking.CAMPAIGN_BT, 1, true);
 
 		TestGame.MainMenu(dataPath, TestGame.FullGame);
 		for (int i = 0; i < 3; ++i)
@@ -270,8 +270,8 @@ public class MissionTests
 	public void CutscenesPlayOrAreSkippedThenTheirMissionLoads()
 	{
 		TestGame.MainMenu(null, TestGame.FullGame);
-		CLevelUnlocking.SetCampaignUnlockState(1, true);
-		CLevelUnlocking.SetLevelUnlockState(1, 1, true);
+		CLevelUnlocking.SetCampaignUnlockState(CLevelUnlocking.CAMPAIGN_BT, true);
+		CLevelUnlocking.SetLevelUnlockState(CLevelUnlocking.CAMPAIGN_BT, 1, true);
 		TestGame.ChooseMission("ButtonOpTempest", 1);
 		for (int i = 0; i < 300 && !CCutscenesManager.IsCutsceneModeActive(); ++i)
 		{
@@ -289,8 +289,8 @@ public class MissionTests
 		Assert.Equal("Scene_1_1", Application.loadedLevelName);
 
 		TestGame.MainMenu(null, TestGame.FullGame);
-		CLevelUnlocking.SetCampaignUnlockState(2, true);
-		CLevelUnlocking.SetLevelUnlockState(2, 1, true);
+		CLevelUnlocking.SetCampaignUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF, true);
+		CLevelUnlocking.SetLevelUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF, 1, true);
 		Levels.Register("Scene_2_1", Levels.NoDeal);
 		TestGame.ChooseMission("ButtonOpNoDeal", 1);
 		for (int i = 0; i < 1200 && Application.loadedLevelName != "Scene_2_1"; ++i)

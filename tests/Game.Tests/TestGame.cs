@@ -104,8 +104,8 @@ static class TestGame
 		{
 			CArmory.AddArmoryBoughtItem(CArmory.GetItemForName(order.Substring(2)), 1);
 		}
-		CLevelUnlocking.SetCampaignUnlockState(2, true);
-		CLevelUnlocking.SetLevelUnlockState(2, 4, true);
+		CLevelUnlocking.SetCampaignUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF, true);
+		CLevelUnlocking.SetLevelUnlockState(CLevelUnlocking.CAMPAIGN_CLIFF, 4, true);
 		ChooseMission("ButtonOpNoDeal", 4);
 		BriefingContinue(c_Level);
 		int shown = 0;
