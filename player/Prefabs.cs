@@ -127,7 +127,6 @@ public static class Prefabs
 		CGUIButton button = EventButton(parent, name, "@OPTMENU_" + name.Substring(6).ToUpper(), clickEvent);
 		button.m_InitBasedOnRegistry = pref;
 		button.m_InitBasedOnRegistryDefault = prefDefault;
-		UIToggle toggle = button.gameObject.AddComponent<UIToggle>();
-		toggle.functionName = "CheckBoxClicked";
+		button.gameObject.AddComponent<UIToggle>().functionName = "CheckBoxClicked";
 	}
 }
