@@ -36,4 +36,30 @@ public class StringTableTests
 		Assert.Equal("Hi, I'm Ian", CText.GetText("GREETING", "IAN"));
 		Assert.StartsWith("TEXT NOT FOUND, PLEASE REPORT:\nNO_SUCH_KEY", CText.GetText("NO_SUCH_KEY"));
 	}
+
+	// the CSV import writes the table that the game loads; quotes, ampersands and brackets in a text stay as written
+	[Fact]
+	public void ImportedCSVTextsLoadAsWritten()
+	{
+		string table = Path.Combine(Path.GetTempPath(), "tactics-texts-" + System.Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(table, "ASSETS/RESOURCES/TEXTS/CSV_SOURCES"));
+		Directory.CreateDirectory(Path.Combine(table, "Texts"));
+		File.WriteAllText(Path.Combine(table, "ASSETS/RESOURCES/TEXTS/CSV_SOURCES/at_texts.csv"),
+			"TEXT ID\tTEXT STRING\tSAID BY CHAR\tCOMMENT\nGREETING\tSay \"hi\" & <wave>\tIan\n");
+		string cwd = Directory.GetCurrentDirectory();
+		Directory.SetCurrentDirectory(table);
+		try
+		{
+			CText.ImportCSVtoXML();
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(cwd);
+		}
+		File.Move(Path.Combine(table, "at_strings.xml"), Path.Combine(table, "Texts", "AT_STRINGS.xml"));
+		TestGame.Scene("Scene_Loader", () => new GameObject("GUILoader").AddComponent<CText>(), table);
+
+		Assert.Empty(Engine.Exceptions);
+		Assert.Equal("Say \"hi\" & <wave>", CText.GetText("GREETING"));
+	}
 }

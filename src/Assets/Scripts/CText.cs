@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security;
 using System.Xml;
 using System.Text;
 using System.Linq;
@@ -494,7 +495,7 @@ public class CText : MonoBehaviour
 				{
 					empty3 = string.Empty;
 				}
-				empty4 = "<" + text3 + " text=\"" + text4 + "\" character=\"" + text5 + "\" comment=\"\" />";
+				empty4 = "<" + text3 + " text=\"" + SecurityElement.Escape(text4) + "\" character=\"" + SecurityElement.Escape(text5) + "\" comment=\"\" />";
 				streamWriter.WriteLine(empty4);
 			}
 			streamWriter.WriteLine("</Texts>");
